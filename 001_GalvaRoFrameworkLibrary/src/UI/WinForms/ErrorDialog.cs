@@ -1,0 +1,172 @@
+using System;
+using System.Text;
+using System.Windows.Forms;
+
+namespace GalvaRo.Framework.Library.UI.WinForms
+{
+    /// <summary>
+    /// Class derives from the base Form class and displays error information to the user.
+    /// The class is used by the Error Handler.
+    /// </summary>
+    public partial class ErrorDialog : Form
+    {
+        #region Constructors
+
+        /// <summary>
+        /// Class instance constructor.
+        /// </summary>
+        /// <param name="ExceptionToInitialiseWith">Exception object to use for initialising the class instance.</param>
+        internal ErrorDialog( GeneralException ExceptionToInitialiseWith )
+        {
+            if( null != ExceptionToInitialiseWith )
+            {
+                // InitializeComponent must run first, because InitialiseVisuals writes to the text
+                // boxes and form sizes that it creates.
+                InitializeComponent();
+                InitialiseVisuals( ExceptionToInitialiseWith );
+            }
+        }
+
+        /// <summary>
+        /// Class instance constructor.
+        /// </summary>
+        /// <param name="ErrorMessageToInitialiseWith">Message associated with the error.</param>
+        /// <param name="ErrorCauseToInitialiseWith">Cause of the error.</param>
+        internal ErrorDialog( string ErrorMessageToInitialiseWith, string ErrorCauseToInitialiseWith )
+        {
+            // InitializeComponent must run before InitialiseVisuals, which sets the text boxes it
+            // creates.
+            InitializeComponent();
+            InitialiseVisuals( ErrorMessageToInitialiseWith, ErrorCauseToInitialiseWith );
+        }
+
+        #endregion Constructors
+
+        #region Methods
+
+        /// <summary>
+        /// Initialises the visuals using the exception object.
+        /// </summary>
+        /// <param name="ExceptionToInitialiseWith">Exception object to use for initialising the visuals.</param>
+        private void InitialiseVisuals( GeneralException ExceptionToInitialiseWith )
+        {
+            // A null or empty cause takes the else branch and leaves the details text empty.
+            if( ExceptionToInitialiseWith.HasCauseAssociated() )
+            {
+                StringBuilder CauseMessage = new StringBuilder();
+                // The builder holds only the cause text, so the details area shows Cause
+                // unchanged.
+                CauseMessage.Append( ExceptionToInitialiseWith.Cause );
+
+                InitialiseVisuals( ExceptionToInitialiseWith.Message, CauseMessage.ToString() );
+            }
+            else
+            {
+                InitialiseVisuals( ExceptionToInitialiseWith.Message, string.Empty );
+            }
+        }
+
+        /// <summary>
+        /// Initialises the visuals using a error message and cause.
+        /// </summary>
+        /// <param name="ExceptionMessageToInitialiseWith">Exception message to be used to initialise the visuals.</param>
+        /// <param name="ExceptionCauseToInitialiseWith">Exception cause to be used to initialise the visuals.</param>
+        private void InitialiseVisuals( string ExceptionMessageToInitialiseWith, string ExceptionCauseToInitialiseWith )
+        {
+            textBoxDescription.Text = ExceptionMessageToInitialiseWith;
+            // Set before AdjustVisuals, which chooses the height and the button state from this
+            // text.
+            textBoxDetails.Text = ExceptionCauseToInitialiseWith;
+
+            AdjustVisuals();
+        }
+
+        /// <summary>
+        /// Adjusts the visual representation of the exception data.
+        /// </summary>
+        private void AdjustVisuals()
+        {
+            // With a cause the form opens at the maximum height (406 in the designer) and the
+            // button is enabled. Without one it opens at the minimum (176) and the button stays
+            // disabled.
+            if( false == string.IsNullOrEmpty( textBoxDetails.Text ) )
+            {
+                this.Height = this.MaximumSize.Height;
+                this.buttonDetails.Enabled = true;
+            }
+            else
+            {
+                this.buttonDetails.Enabled = false;
+                this.Height = this.MinimumSize.Height;
+            }
+        }
+
+        /// <summary>
+        /// Returns true if the details area of the dialog is expended, false otherwise.
+        /// </summary>
+        /// <returns></returns>
+        private bool IsDetailsExpanded()
+        {
+            // The expanded state is held only in the button text, so Collapse and Expand must both
+            // set it, and the two resource strings must differ.
+            return ( this.buttonDetails.Text == GalvaRo.Framework.Library.Properties.Resources.DetailsButtonCollapsed );
+        }
+
+        /// <summary>
+        /// Collapses the area on the dialog that displays the details of the exception.
+        /// </summary>
+        private void CollapseDetails()
+        {
+            this.buttonDetails.Text = GalvaRo.Framework.Library.Properties.Resources.DetailsButtonExpanded;
+            // With the designer sizes this is 98 + 76 = 174, below the 176 minimum, so the form
+            // stops at 176.
+            this.Height = this.buttonDetails.Top + this.textBoxDescription.Height;
+        }
+
+        /// <summary>
+        /// Expands the area on the dialog that displays the details of the exception.
+        /// </summary>
+        private void ExpandDetails()
+        {
+            this.buttonDetails.Text = GalvaRo.Framework.Library.Properties.Resources.DetailsButtonCollapsed;
+            // With the designer sizes this is 76 + 357 + 4 + padding, at least 437, above the 406
+            // maximum, so the form stops at 406.
+            this.Height = this.textBoxDescription.Height + this.textBoxDetails.Bottom + textBoxDetails.Margin.Bottom + this.Padding.Bottom;
+        }
+
+        /// <summary>
+        /// Click event handler for the Detail Button.
+        /// </summary>
+        /// <param name="sender"></param>
+        /// <param name="e"></param>
+        private void buttonDetails_Click( object sender, EventArgs e )
+        {
+            AdjustDetailsArea();
+        }
+
+        /// <summary>
+        /// Handles the click event of the OK Button on the error dialog.
+        /// </summary>
+        /// <param name="sender">Sender of the event.</param>
+        /// <param name="e">Any event arguments associated with the event.</param>
+        private void buttonOK_Click(object sender, EventArgs e)
+        {
+            // Closing a form that was opened with Show also disposes it.
+            Close();
+        }
+
+        /// <summary>
+        /// Adjusts the details area on the dialog, if necessary.
+        /// </summary>
+        private void AdjustDetailsArea()
+        {
+            // Each click flips between the two states, based on the current button text.
+            if( IsDetailsExpanded() )
+                CollapseDetails();
+            else
+                ExpandDetails();
+        }
+
+        #endregion Methods
+    }
+}

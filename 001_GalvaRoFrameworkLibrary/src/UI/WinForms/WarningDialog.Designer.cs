@@ -1,0 +1,118 @@
+namespace GalvaRo.Framework.Library.UI.WinForms
+{
+    partial class WarningDialog
+    {
+        /// <summary>
+        /// Required designer variable.
+        /// </summary>
+        private System.ComponentModel.IContainer components = null;
+
+        /// <summary>
+        /// Clean up any resources being used.
+        /// </summary>
+        /// <param name="disposing">true if managed resources should be disposed; otherwise, false.</param>
+        protected override void Dispose( bool disposing )
+        {
+            if( disposing && ( components != null ) )
+            {
+                components.Dispose();
+            }
+            base.Dispose( disposing );
+        }
+
+        #region Windows Form Designer generated code
+
+        /// <summary>
+        /// Required method for Designer support - do not modify
+        /// the contents of this method with the code editor.
+        /// </summary>
+        private void InitializeComponent()
+        {
+            System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager( typeof( WarningDialog ) );
+            this.buttonDetails = new System.Windows.Forms.Button();
+            this.textBoxDescription = new System.Windows.Forms.TextBox();
+            this.textBoxDetails = new System.Windows.Forms.TextBox();
+            System.Windows.Forms.Button buttonOK;
+            buttonOK = new System.Windows.Forms.Button();
+            this.SuspendLayout();
+            // 
+            // buttonOK
+            // 
+            buttonOK.DialogResult = System.Windows.Forms.DialogResult.OK;
+            buttonOK.Location = new System.Drawing.Point( 366, 99 );
+            buttonOK.Margin = new System.Windows.Forms.Padding( 3, 4, 3, 4 );
+            buttonOK.Name = "buttonOK";
+            buttonOK.Size = new System.Drawing.Size( 97, 31 );
+            buttonOK.TabIndex = 2;
+            buttonOK.Text = "OK";
+            buttonOK.UseVisualStyleBackColor = true;
+            buttonOK.Click += new System.EventHandler( this.buttonOK_Click );
+            // 
+            // buttonDetails
+            // 
+            this.buttonDetails.Location = new System.Drawing.Point( 12, 98 );
+            this.buttonDetails.Margin = new System.Windows.Forms.Padding( 3, 4, 3, 4 );
+            this.buttonDetails.Name = "buttonDetails";
+            this.buttonDetails.Size = new System.Drawing.Size( 97, 31 );
+            this.buttonDetails.TabIndex = 3;
+            this.buttonDetails.Text = "Details >>";
+            this.buttonDetails.UseVisualStyleBackColor = true;
+            this.buttonDetails.Click += new System.EventHandler( this.buttonDetails_Click );
+            // 
+            // textBoxDescription
+            // 
+            this.textBoxDescription.BackColor = System.Drawing.SystemColors.Window;
+            this.textBoxDescription.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
+            this.textBoxDescription.Location = new System.Drawing.Point( 12, 15 );
+            this.textBoxDescription.Margin = new System.Windows.Forms.Padding( 3, 4, 3, 4 );
+            this.textBoxDescription.Multiline = true;
+            this.textBoxDescription.Name = "textBoxDescription";
+            this.textBoxDescription.ReadOnly = true;
+            this.textBoxDescription.Size = new System.Drawing.Size( 451, 76 );
+            this.textBoxDescription.TabIndex = 0;
+            // 
+            // textBoxDetails
+            // 
+            this.textBoxDetails.BackColor = System.Drawing.SystemColors.Window;
+            this.textBoxDetails.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
+            this.textBoxDetails.Location = new System.Drawing.Point( 12, 138 );
+            this.textBoxDetails.Margin = new System.Windows.Forms.Padding( 3, 4, 3, 4 );
+            this.textBoxDetails.Multiline = true;
+            this.textBoxDetails.Name = "textBoxDetails";
+            this.textBoxDetails.ReadOnly = true;
+            this.textBoxDetails.Size = new System.Drawing.Size( 451, 219 );
+            this.textBoxDetails.TabIndex = 4;
+            // 
+            // WarningDialog
+            // 
+            this.AutoScaleDimensions = new System.Drawing.SizeF( 6F, 16F );
+            this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
+            this.BackColor = System.Drawing.SystemColors.Window;
+            this.ClientSize = new System.Drawing.Size( 475, 138 );
+            this.Controls.Add( this.textBoxDetails );
+            this.Controls.Add( this.buttonDetails );
+            this.Controls.Add( buttonOK );
+            this.Controls.Add( this.textBoxDescription );
+            this.Font = new System.Drawing.Font( "Arial Narrow", 9.75F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ( ( byte )( 0 ) ) );
+            this.Icon = ( ( System.Drawing.Icon )( resources.GetObject( "$this.Icon" ) ) );
+            this.Margin = new System.Windows.Forms.Padding( 3, 4, 3, 4 );
+            this.MaximizeBox = false;
+            this.MaximumSize = new System.Drawing.Size( 625, 406 );
+            this.MinimizeBox = false;
+            this.MinimumSize = new System.Drawing.Size( 491, 176 );
+            this.Name = "WarningDialog";
+            this.ShowInTaskbar = false;
+            this.StartPosition = System.Windows.Forms.FormStartPosition.CenterParent;
+            this.Text = "Warning";
+            this.ResumeLayout( false );
+            this.PerformLayout();
+
+        }
+
+        #endregion
+
+        private System.Windows.Forms.TextBox textBoxDescription;
+        private System.Windows.Forms.TextBox textBoxDetails;
+        private System.Windows.Forms.Button buttonDetails;
+    }
+}
