@@ -7,8 +7,8 @@ namespace Selsarix
 {
     using System;
     using System.Xml;
-    using MigraDoc.DocumentObjectModel;
-    using MigraDoc.DocumentObjectModel.Tables;
+    using MigraDocCore.DocumentObjectModel;
+    using MigraDocCore.DocumentObjectModel.Tables;
 
     internal class AUGovPensions : TableItemBase
     {
@@ -576,8 +576,8 @@ namespace Selsarix
             column1.Format.Alignment = ParagraphAlignment.Right;
 
             // Create the header of the table
-           MigraDoc.DocumentObjectModel.Tables.Row row = tableEmp.AddRow();
-            MigraDoc.DocumentObjectModel.Tables.Row headerRow = row;
+           MigraDocCore.DocumentObjectModel.Tables.Row row = tableEmp.AddRow();
+            MigraDocCore.DocumentObjectModel.Tables.Row headerRow = row;
             // HeadingFormat makes the header row repeat when the table spans pages.
             row.HeadingFormat = true;
             row.Format.Alignment = ParagraphAlignment.Center;

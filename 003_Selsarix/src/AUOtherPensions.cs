@@ -5,10 +5,9 @@ using System.Data;
 using System.Xml;
 
 using GalvaRo.Framework.Library;
-using GalvaRo.Framework.Library.SQLite;
 
-using MigraDoc.DocumentObjectModel;
-using MigraDoc.DocumentObjectModel.Tables;
+using MigraDocCore.DocumentObjectModel;
+using MigraDocCore.DocumentObjectModel.Tables;
 
 namespace Selsarix
 {

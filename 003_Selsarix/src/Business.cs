@@ -1,9 +1,8 @@
 using System;
-using MigraDoc.DocumentObjectModel;
-using MigraDoc.DocumentObjectModel.Tables;
+using MigraDocCore.DocumentObjectModel;
+using MigraDocCore.DocumentObjectModel.Tables;
 using System.Xml;
 using System.ComponentModel;
-using GalvaRo.DataView;
 
 
 namespace Selsarix

@@ -4,8 +4,8 @@ using System.Linq;
 using System.Data;
 using System.Xml;
 using GalvaRo.Framework.Library;
-using MigraDoc.DocumentObjectModel;
-using MigraDoc.DocumentObjectModel.Tables;
+using MigraDocCore.DocumentObjectModel;
+using MigraDocCore.DocumentObjectModel.Tables;
 
 namespace Selsarix
 {

@@ -6,8 +6,8 @@ using System.Xml;
 using System.Data;
 using System.Windows.Controls;
 
-using MigraDoc.DocumentObjectModel;
-using MigraDoc.DocumentObjectModel.Tables;
+using MigraDocCore.DocumentObjectModel;
+using MigraDocCore.DocumentObjectModel.Tables;
 
 namespace Selsarix
 {

@@ -4,15 +4,13 @@ using System.Linq;
 using System.Data;
 using System.Xml;
 
-using GalvaRo.Library;
 using GalvaRo.Framework.Library;
 
-using TaxStar;
-using MigraDoc.Rendering;
-using MigraDoc.DocumentObjectModel;
-using MigraDoc.DocumentObjectModel.Tables;
-using MigraDoc.DocumentObjectModel.Shapes;
-using PdfSharp;
+using MigraDocCore.Rendering;
+using MigraDocCore.DocumentObjectModel;
+using MigraDocCore.DocumentObjectModel.Tables;
+using MigraDocCore.DocumentObjectModel.Shapes;
+using PdfSharpCore;
 
 namespace Selsarix
 {

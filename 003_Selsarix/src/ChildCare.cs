@@ -5,8 +5,8 @@ using System.Data;
 using System.Data.OleDb;
 using System.Xml;
 using GalvaRo.Framework.Library;
-using MigraDoc.DocumentObjectModel;
-using MigraDoc.DocumentObjectModel.Tables;
+using MigraDocCore.DocumentObjectModel;
+using MigraDocCore.DocumentObjectModel.Tables;
 
 namespace Selsarix
 {

@@ -3,11 +3,10 @@ using System.Data;
 using System.Xml;
 using System.Xml.XPath;
 using System.Collections.Generic;
-using Medo;
 using GalvaRo.Framework.Library;
 
-using MigraDoc.DocumentObjectModel;
-using MigraDoc.DocumentObjectModel.Tables;
+using MigraDocCore.DocumentObjectModel;
+using MigraDocCore.DocumentObjectModel.Tables;
 
 namespace Selsarix{
 

@@ -2,9 +2,9 @@ using System;
 using System.Linq;
 using GalvaRo.Framework.Library;
 using System.Xml;
-using MigraDoc.DocumentObjectModel;
-using MigraDoc.DocumentObjectModel.Tables;
-using MigraDoc.DocumentObjectModel.Shapes;
+using MigraDocCore.DocumentObjectModel;
+using MigraDocCore.DocumentObjectModel.Tables;
+using MigraDocCore.DocumentObjectModel.Shapes;
 using System.Data.SqlServerCe;  //for SQL Server CE db
 
 namespace Selsarix

@@ -3,7 +3,7 @@ using System.IO;
 using System.Data;
 using System.Xml;
 using System.Windows;
-using MigraDoc.DocumentObjectModel;
+using MigraDocCore.DocumentObjectModel;
 using GalvaRo.Framework.Library;
 
 namespace Selsarix

@@ -4,10 +4,10 @@ using System.Data;
 using GalvaRo.Framework.Library;
 
 using System.Xml;
-using MigraDoc.Rendering;
+using MigraDocCore.Rendering;
 
-using MigraDoc.DocumentObjectModel;
-using MigraDoc.DocumentObjectModel.Tables;
+using MigraDocCore.DocumentObjectModel;
+using MigraDocCore.DocumentObjectModel.Tables;
 
 namespace Selsarix
 {

@@ -4,8 +4,8 @@ using System.Data;
 using System.IO;
 using System.Xml;
 using GalvaRo.Framework.Library;
-using MigraDoc.DocumentObjectModel;
-using MigraDoc.DocumentObjectModel.Tables;
+using MigraDocCore.DocumentObjectModel;
+using MigraDocCore.DocumentObjectModel.Tables;
 
 namespace Selsarix
 {
@@ -237,7 +237,7 @@ namespace Selsarix
             coldol.Format.Alignment = ParagraphAlignment.Right;
 
             // Create the header of the table
-            MigraDoc.DocumentObjectModel.Tables.Row row = tblGridAssets.AddRow();
+            MigraDocCore.DocumentObjectModel.Tables.Row row = tblGridAssets.AddRow();
             row.HeadingFormat = true;
             row.Format.Alignment = ParagraphAlignment.Center;
             row.Format.Font.Bold = true;

@@ -4,14 +4,13 @@ using System.Xml;
 using System.Xml.Serialization;
 using System.Collections.Generic;
 using GalvaRo.Framework.Library;
-using GalvaRo.Framework.ServiceLibrary;
-using MigraDoc.DocumentObjectModel;
-using MigraDoc.DocumentObjectModel.Fields;
-using MigraDoc.DocumentObjectModel.Shapes;
-using MigraDoc.DocumentObjectModel.Shapes.Charts;
-using MigraDoc.DocumentObjectModel.Tables;
-using MigraDoc.Rendering;
-using PdfSharp.Pdf;
+using MigraDocCore.DocumentObjectModel;
+using MigraDocCore.DocumentObjectModel.Fields;
+using MigraDocCore.DocumentObjectModel.Shapes;
+using MigraDocCore.DocumentObjectModel.Shapes.Charts;
+using MigraDocCore.DocumentObjectModel.Tables;
+using MigraDocCore.Rendering;
+using PdfSharpCore.Pdf;
 
 namespace Selsarix
 {
@@ -582,19 +581,19 @@ namespace Selsarix
             row.Shading.Color = PDFSetStyles.TableBlue;
             row.Cells[0].AddParagraph("Date");
             row.Cells[0].Format.Alignment = ParagraphAlignment.Left;
-            row.Cells[0].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Bottom;
+            row.Cells[0].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Bottom;
             row.Cells[0].Format.Font.Bold = true;
             row.Cells[1].AddParagraph("Description");
             row.Cells[1].Format.Alignment = ParagraphAlignment.Left;
-            row.Cells[1].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Bottom;
+            row.Cells[1].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Bottom;
             row.Cells[1].Format.Font.Bold = true;
             row.Cells[2].AddParagraph("Expense Type");
             row.Cells[2].Format.Alignment = ParagraphAlignment.Left;
-            row.Cells[2].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Bottom;
+            row.Cells[2].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Bottom;
             row.Cells[2].Format.Font.Bold = true;
             row.Cells[3].AddParagraph("AmountPaid");
             row.Cells[3].Format.Alignment = ParagraphAlignment.Right;
-            row.Cells[3].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Bottom;
+            row.Cells[3].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Bottom;
             row.Cells[3].Format.Font.Bold = true;
 
             // Set the borders of the specified cell range
@@ -615,7 +614,7 @@ namespace Selsarix
                     row.Format.Font.Bold = false;
                     row.TopPadding = 1.5;
                     row.Cells[0].Shading.Color = PDFSetStyles.TableGray;
-                    row.Cells[0].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Center;
+                    row.Cells[0].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Center;
                     row.Cells[0].AddParagraph((dtDateCreated.ToShortDateString()));
                     row.Cells[1].Format.Alignment = ParagraphAlignment.Left;
                     row.Cells[1].AddParagraph((DataHelper.DecodeString(_ItemTable.Rows[i]["Description"].ToString())));
@@ -633,7 +632,7 @@ namespace Selsarix
             row.Format.Font.Size = 10;
             row.Format.Font.Bold = true;
             row.Cells[0].Shading.Color = PDFSetStyles.TableGray;
-            row.Cells[0].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Center;
+            row.Cells[0].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Center;
             row.Cells[0].Format.Alignment = ParagraphAlignment.Left;
             row.Cells[0].AddParagraph(("Total"));
             row.Cells[1].Format.Alignment = ParagraphAlignment.Left;

@@ -3,8 +3,7 @@ using System.Windows;
 using System.Xml;
 
 using GalvaRo.Framework.Library;
-using GalvaRo.Framework.LibraryServices;
-using MigraDoc.DocumentObjectModel;
+using MigraDocCore.DocumentObjectModel;
 
 
 namespace Selsarix

@@ -6,7 +6,6 @@ using System.Windows.Media;
 using System.Windows.Input;
 using Ionic.Zip;
 using GalvaRo.Framework.Library;
-using GalvaRo.Framework.LibraryServices;
 
 namespace Selsarix
 {

@@ -2,8 +2,6 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
-using GalvaRo.Framework.LibraryServices;
-using GalvaRo.TaxStarDAL;
 
 namespace Selsarix {
     /// <summary>

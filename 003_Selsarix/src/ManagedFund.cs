@@ -1,7 +1,7 @@
 using System;
 using System.Xml;
 using GalvaRo.Framework.Library;
-using MigraDoc.DocumentObjectModel;
+using MigraDocCore.DocumentObjectModel;
 
 namespace Selsarix
 {

@@ -9,14 +9,12 @@ using System.Collections.Generic;
 
 using GalvaRo.Framework.Library;
 
-using BPLocalData;
 
-using MigraDoc.DocumentObjectModel;
-using MigraDoc.DocumentObjectModel.Tables;
+using MigraDocCore.DocumentObjectModel;
+using MigraDocCore.DocumentObjectModel.Tables;
 using Label = System.Windows.Controls.Label;
-using VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment;
+using VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment;
 using System.Linq.Expressions;
-using GalvaRo.Taxstar.BaseClasses;
 
 namespace Selsarix
 {

@@ -3,8 +3,8 @@ using System.Data;
 using System.Xml;
 using System.Collections.Generic;
 using GalvaRo.Framework.Library;
-using MigraDoc.DocumentObjectModel;
-using MigraDoc.DocumentObjectModel.Tables;
+using MigraDocCore.DocumentObjectModel;
+using MigraDocCore.DocumentObjectModel.Tables;
 
 namespace Selsarix
 {
@@ -651,7 +651,7 @@ namespace Selsarix
             rowHeading.Cells[4].VerticalAlignment = VerticalAlignment.Bottom;
             rowHeading.Cells[4].Format.Font.Bold = true;
 
-            tblOtherExpenses.SetEdge(0, 0, 2, 0, MigraDoc.DocumentObjectModel.Tables.Edge.Box, BorderStyle.Single, 0.75, MigraDoc.DocumentObjectModel.Color.Empty);
+            tblOtherExpenses.SetEdge(0, 0, 2, 0, MigraDocCore.DocumentObjectModel.Tables.Edge.Box, BorderStyle.Single, 0.75, MigraDocCore.DocumentObjectModel.Color.Empty);
             // With no rows, only the heading and a total row of 0.00 are printed.
             if (_ItemTable.Rows.Count > 0)
             {

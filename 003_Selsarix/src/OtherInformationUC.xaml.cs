@@ -1,4 +1,3 @@
-using GalvaRo.Selsarix;
 using System;
 using System.Windows;
 using System.Windows.Controls;

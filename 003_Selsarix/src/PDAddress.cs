@@ -1,10 +1,9 @@
 using System;
 using System.Linq;
 using System.Xml;
-using GalvaRo.Framework.BusinessObject;
 using GalvaRo.Framework.Library;
-using MigraDoc.DocumentObjectModel;
-using MigraDoc.DocumentObjectModel.Tables;
+using MigraDocCore.DocumentObjectModel;
+using MigraDocCore.DocumentObjectModel.Tables;
 
 namespace Selsarix
 {

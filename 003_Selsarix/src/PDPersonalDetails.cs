@@ -9,12 +9,10 @@ using System.Data.Sql;
 using System.Data.SqlTypes;
 using System.Data.SqlClient;
 using GalvaRo.Framework.Library;
-using GalvaRo.Framework.LibraryServices;
-using GalvaRo.Framework.Library.Authorization;
-using MigraDoc.DocumentObjectModel;
-using MigraDoc.DocumentObjectModel.Tables;
-using MigraDoc.DocumentObjectModel.Shapes;
-using MigraDoc.Rendering;
+using MigraDocCore.DocumentObjectModel;
+using MigraDocCore.DocumentObjectModel.Tables;
+using MigraDocCore.DocumentObjectModel.Shapes;
+using MigraDocCore.Rendering;
 
 namespace Selsarix
 {
@@ -414,7 +412,7 @@ namespace Selsarix
         public void PrintToPdf(Section sect)
         {
             Paragraph para;
-            MigraDoc.DocumentObjectModel.FormattedText ftext;
+            MigraDocCore.DocumentObjectModel.FormattedText ftext;
 
             para = sect.AddParagraph();
 

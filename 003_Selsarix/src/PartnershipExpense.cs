@@ -3,8 +3,8 @@ using System.Collections.Generic;
 using GalvaRo.Framework.Library;
 using System.Data;
 using System.Xml;
-using MigraDoc.DocumentObjectModel;
-using MigraDoc.DocumentObjectModel.Tables;
+using MigraDocCore.DocumentObjectModel;
+using MigraDocCore.DocumentObjectModel.Tables;
 
 
 namespace Selsarix

@@ -2,7 +2,6 @@
 using System;
 using System.Windows.Controls;
 using GalvaRo.Framework.Library;
-using GalvaRo.Framework.LibraryDB;
 using System.Data;
 using System.Windows;
 using System.Windows.Media;

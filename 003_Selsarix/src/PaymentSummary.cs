@@ -2,8 +2,8 @@ using System;
 using System.Xml;
 using System.Windows.Forms;
 using GalvaRo.Framework.Library;
-using MigraDoc.DocumentObjectModel;
-using MigraDoc.DocumentObjectModel.Tables;
+using MigraDocCore.DocumentObjectModel;
+using MigraDocCore.DocumentObjectModel.Tables;
 
 namespace Selsarix
 {
@@ -869,7 +869,7 @@ namespace Selsarix
 
                 row.Cells[0].Shading.Color = PDFSetStyles.TableGray;
                 row.Cells[0].Format.Alignment = ParagraphAlignment.Left;
-                row.Cells[0].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Center;
+                row.Cells[0].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Center;
                 row.Cells[0].AddParagraph("Gross Payments");
 
                 row.Cells[1].Format.Alignment = ParagraphAlignment.Right;
@@ -880,7 +880,7 @@ namespace Selsarix
 
                 row.Cells[2].Shading.Color = PDFSetStyles.TableGray;
                 row.Cells[2].Format.Alignment = ParagraphAlignment.Left;
-                row.Cells[2].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Center;
+                row.Cells[2].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Center;
                 row.Cells[2].AddParagraph("Lump Sum A");
 
                 row.Cells[3].Format.Alignment = ParagraphAlignment.Right;
@@ -893,7 +893,7 @@ namespace Selsarix
 
                 row.Cells[0].Shading.Color = PDFSetStyles.TableGray;
                 row.Cells[0].Format.Alignment = ParagraphAlignment.Left;
-                row.Cells[0].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Center;
+                row.Cells[0].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Center;
                 row.Cells[0].AddParagraph("Tax Withheld");
 
                 row.Cells[1].Format.Alignment = ParagraphAlignment.Right;
@@ -901,7 +901,7 @@ namespace Selsarix
 
                 row.Cells[2].Shading.Color = PDFSetStyles.TableGray;
                 row.Cells[2].Format.Alignment = ParagraphAlignment.Left;
-                row.Cells[2].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Center;
+                row.Cells[2].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Center;
                 row.Cells[2].AddParagraph("Lump Sum A Tax");
 
                 row.Cells[3].Format.Alignment = ParagraphAlignment.Right;
@@ -914,7 +914,7 @@ namespace Selsarix
 
                 row.Cells[0].Shading.Color = PDFSetStyles.TableGray;
                 row.Cells[0].Format.Alignment = ParagraphAlignment.Left;
-                row.Cells[0].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Center;
+                row.Cells[0].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Center;
                 row.Cells[0].AddParagraph("FBT");
 
                 row.Cells[1].Format.Alignment = ParagraphAlignment.Right;
@@ -922,7 +922,7 @@ namespace Selsarix
 
                 row.Cells[2].Shading.Color = PDFSetStyles.TableGray;
                 row.Cells[2].Format.Alignment = ParagraphAlignment.Left;
-                row.Cells[2].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Center;
+                row.Cells[2].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Center;
                 row.Cells[2].AddParagraph("Lump Sum A type");
 
                 row.Cells[3].Format.Alignment = ParagraphAlignment.Right;
@@ -936,7 +936,7 @@ namespace Selsarix
 
                 row.Cells[0].Shading.Color = PDFSetStyles.TableGray;
                 row.Cells[0].Format.Alignment = ParagraphAlignment.Left;
-                row.Cells[0].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Center;
+                row.Cells[0].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Center;
                 row.Cells[0].AddParagraph("CDEP");
 
                 row.Cells[1].Format.Alignment = ParagraphAlignment.Right;
@@ -944,7 +944,7 @@ namespace Selsarix
 
                 row.Cells[2].Shading.Color = PDFSetStyles.TableGray;
                 row.Cells[2].Format.Alignment = ParagraphAlignment.Left;
-                row.Cells[2].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Center;
+                row.Cells[2].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Center;
                 row.Cells[2].AddParagraph("Lump Sum B");
 
                 row.Cells[3].Format.Alignment = ParagraphAlignment.Right;
@@ -957,7 +957,7 @@ namespace Selsarix
 
                 row.Cells[0].Shading.Color = PDFSetStyles.TableGray;
                 row.Cells[0].Format.Alignment = ParagraphAlignment.Left;
-                row.Cells[0].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Center;
+                row.Cells[0].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Center;
                 row.Cells[0].AddParagraph("Other Exempt");
 
                 row.Cells[1].Format.Alignment = ParagraphAlignment.Right;
@@ -965,7 +965,7 @@ namespace Selsarix
 
                 row.Cells[2].Shading.Color = PDFSetStyles.TableGray;
                 row.Cells[2].Format.Alignment = ParagraphAlignment.Left;
-                row.Cells[2].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Center;
+                row.Cells[2].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Center;
                 row.Cells[2].AddParagraph("Lump Sum B Tax");
 
                 row.Cells[3].Format.Alignment = ParagraphAlignment.Right;
@@ -980,7 +980,7 @@ namespace Selsarix
 
                 row.Cells[0].Shading.Color = PDFSetStyles.TableGray;
                 row.Cells[0].Format.Alignment = ParagraphAlignment.Left;
-                row.Cells[0].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Center;
+                row.Cells[0].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Center;
                 row.Cells[0].AddParagraph("");
 
                 row.Cells[1].Format.Alignment = ParagraphAlignment.Right;
@@ -988,7 +988,7 @@ namespace Selsarix
 
                 row.Cells[2].Shading.Color = PDFSetStyles.TableGray;
                 row.Cells[2].Format.Alignment = ParagraphAlignment.Left;
-                row.Cells[2].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Center;
+                row.Cells[2].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Center;
                 row.Cells[2].AddParagraph("Lump Sum D");
 
                 row.Cells[3].Format.Alignment = ParagraphAlignment.Right;
@@ -1001,7 +1001,7 @@ namespace Selsarix
 
                 row.Cells[0].Shading.Color = PDFSetStyles.TableGray;
                 row.Cells[0].Format.Alignment = ParagraphAlignment.Left;
-                row.Cells[0].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Center;
+                row.Cells[0].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Center;
                 row.Cells[0].AddParagraph("");
 
                 row.Cells[1].Format.Alignment = ParagraphAlignment.Right;
@@ -1009,7 +1009,7 @@ namespace Selsarix
 
                 row.Cells[2].Shading.Color = PDFSetStyles.TableGray;
                 row.Cells[2].Format.Alignment = ParagraphAlignment.Left;
-                row.Cells[2].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Center;
+                row.Cells[2].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Center;
                 row.Cells[2].AddParagraph("Lump Sum E");
 
                 row.Cells[3].Format.Alignment = ParagraphAlignment.Right;

@@ -8,9 +8,6 @@ using System.ComponentModel;
 using System.Data;
 
 using GalvaRo.Framework.Library;
-using GalvaRo.Framework.Views;
-using GalvaRo.Framework.Tenant;
-using GalvaRo.Framework.Tenant.Modules.Dialogs;
 using Microsoft.Windows.Controls;
 
 

@@ -6,8 +6,8 @@ using System.Data;
 using System.Windows;
 using System.Xml;
 using GalvaRo.Framework.Library;
-using MigraDoc.DocumentObjectModel;
-using MigraDoc.DocumentObjectModel.Tables;
+using MigraDocCore.DocumentObjectModel;
+using MigraDocCore.DocumentObjectModel.Tables;
 
 namespace Selsarix
 {
@@ -700,7 +700,7 @@ namespace Selsarix
             row.Cells[3].Format.Font.Bold = true;
 
             // A 0.75 box is drawn around the header row only, from column 0 to 2 on row 0.
-            tabEmp.SetEdge(0, 0, 2, 0, Edge.Box, BorderStyle.Single, 0.75, MigraDoc.DocumentObjectModel.Color.Empty);
+            tabEmp.SetEdge(0, 0, 2, 0, Edge.Box, BorderStyle.Single, 0.75, MigraDocCore.DocumentObjectModel.Color.Empty);
 
             // add table
             if (this._ItemTable.Rows.Count > 0)

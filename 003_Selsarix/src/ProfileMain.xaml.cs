@@ -6,7 +6,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media.Animation;
-using PdfSharp;
+using PdfSharpCore;
 
 namespace Selsarix
 { 

@@ -2,10 +2,7 @@ using System;
 using System.Data;
 using System.Data.SqlServerCe;
 using GalvaRo.Framework;
-using GalvaRo.Framework.Data;
 using GalvaRo.Framework.Library;
-using Selsarix.App_Code;
-using Selsarix.App_Code.BLL;
 
 namespace Selsarix
 {

@@ -1,8 +1,8 @@
 using System;
 using System.Xml;
 using GalvaRo.Framework.Library;
-using MigraDoc.DocumentObjectModel.Shapes;
-using MigraDoc.DocumentObjectModel;
+using MigraDocCore.DocumentObjectModel.Shapes;
+using MigraDocCore.DocumentObjectModel;
 
 namespace Selsarix
 {
@@ -1005,7 +1005,7 @@ namespace Selsarix
         /// rows. The number of tabs after each label differs by label length, so that the values
         /// line up in one column. Changing a label may need a different tab count.
         /// </summary>
-        public void PrintToPdf(MigraDoc.DocumentObjectModel.Section sectEmp)
+        public void PrintToPdf(MigraDocCore.DocumentObjectModel.Section sectEmp)
         {
             // property asset header paragraph
             Paragraph theParagraph = sectEmp.AddParagraph();

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using GalvaRo.Framework.Library;
-using GalvaRo.TXDataException;
 
 namespace Selsarix
 {

@@ -3,12 +3,12 @@ using System.Collections.Generic;
 using System.Data;
 using System.Xml;
 
-using MigraDoc.DocumentObjectModel;
-using MigraDoc.DocumentObjectModel.Shapes;
-using MigraDoc.DocumentObjectModel.Tables;
-using MigraDoc.Rendering;
-using PdfSharp.Drawing;
-using PdfSharp.Pdf;
+using MigraDocCore.DocumentObjectModel;
+using MigraDocCore.DocumentObjectModel.Shapes;
+using MigraDocCore.DocumentObjectModel.Tables;
+using MigraDocCore.Rendering;
+using PdfSharpCore.Drawing;
+using PdfSharpCore.Pdf;
 
 using GalvaRo.Framework.Library;
 
@@ -592,7 +592,7 @@ namespace Selsarix
             row.Cells[4].VerticalAlignment = VerticalAlignment.Bottom;
             row.Cells[4].Format.Font.Bold = true;
             // Draws a heavier box around the header row, from cell 0 to cell 2.
-            table.SetEdge(0, 0, 2, 0, MigraDoc.DocumentObjectModel.Tables.Edge.Box, BorderStyle.Single, 0.75, Color.Empty);
+            table.SetEdge(0, 0, 2, 0, MigraDocCore.DocumentObjectModel.Tables.Edge.Box, BorderStyle.Single, 0.75, Color.Empty);
 
             Row row2;
             if (_ItemTable.Rows.Count > 0)

@@ -4,12 +4,12 @@ using System.Xml;
 using System.Data;
 using System.Data.SqlServerCe;
 
-using MigraDoc.DocumentObjectModel.Tables;
-using MigraDoc.DocumentObjectModel.Shapes.Charts;
-using MigraDoc.Rendering;
-using MigraDoc.DocumentObjectModel;
-using MigraDoc.DocumentObjectModel.Shapes;
-using MigraDoc.DocumentObjectModel.Fields;
+using MigraDocCore.DocumentObjectModel.Tables;
+using MigraDocCore.DocumentObjectModel.Shapes.Charts;
+using MigraDocCore.Rendering;
+using MigraDocCore.DocumentObjectModel;
+using MigraDocCore.DocumentObjectModel.Shapes;
+using MigraDocCore.DocumentObjectModel.Fields;
 
 using GalvaRo.Framework.Library;
 
@@ -653,7 +653,7 @@ namespace Selsarix
         // 5. PDF METHODS
         #region PDF Compilation
 
-        public void PrintToPdf(MigraDoc.DocumentObjectModel.Section sectEmp)
+        public void PrintToPdf(MigraDocCore.DocumentObjectModel.Section sectEmp)
         {
             #region Workpaper
 
@@ -664,7 +664,7 @@ namespace Selsarix
             Cell cell;
 
             para = sectEmp.AddParagraph();
-            para.AddFormattedText("Share Income", MigraDoc.DocumentObjectModel.TextFormat.Bold).Font.Size = 12;
+            para.AddFormattedText("Share Income", MigraDocCore.DocumentObjectModel.TextFormat.Bold).Font.Size = 12;
             para.AddLineBreak();
 
             // Create the item table
@@ -740,7 +740,7 @@ namespace Selsarix
             cell.Format.Font.Bold = true;
 
             // Draws a box around the header row only.
-            tableEmp.SetEdge(0, 0, 2, 0, MigraDoc.DocumentObjectModel.Tables.Edge.Box, BorderStyle.Single, 0.75);
+            tableEmp.SetEdge(0, 0, 2, 0, MigraDocCore.DocumentObjectModel.Tables.Edge.Box, BorderStyle.Single, 0.75);
 
             int ix = 0;
             if (_ItemTable.Rows.Count > 0)

@@ -1,9 +1,7 @@
 using System;
-using GalvaRo.Framework.IO;
 
 using System.Data;
 using System.Data.SqlClient;
-using System.Data.SQLite;
 using System.Windows;
 
 namespace Selsarix

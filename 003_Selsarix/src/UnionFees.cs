@@ -5,8 +5,8 @@ using System.Data;
 using System.Security.Cryptography;
 using GalvaRo.Framework.Library;
 
-using MigraDoc.DocumentObjectModel;
-using MigraDoc.DocumentObjectModel.Tables;
+using MigraDocCore.DocumentObjectModel;
+using MigraDocCore.DocumentObjectModel.Tables;
 using Winforms = System.Windows.Forms;
 
 namespace Selsarix

@@ -2,9 +2,8 @@ using System.Collections.Generic;
 using System.Data;
 using System.Windows.Controls;
 using System.Xml;
-using Selsarix.BusinessClasses;
-using MigraDoc.DocumentObjectModel;
-using MigraDoc.DocumentObjectModel.Tables;
+using MigraDocCore.DocumentObjectModel;
+using MigraDocCore.DocumentObjectModel.Tables;
 
 namespace Selsarix
 {

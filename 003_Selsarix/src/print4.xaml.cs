@@ -10,18 +10,18 @@ using System.Windows.Documents;
 using System.Windows.Input;
 using System.Windows.Media;
 
-using MigraDoc.DocumentObjectModel;
-using MigraDoc.DocumentObjectModel.Tables;
-using MigraDoc.DocumentObjectModel.Shapes;
-using MigraDoc.Rendering;
-using PdfSharp.Fonts;
+using MigraDocCore.DocumentObjectModel;
+using MigraDocCore.DocumentObjectModel.Tables;
+using MigraDocCore.DocumentObjectModel.Shapes;
+using MigraDocCore.Rendering;
+using PdfSharpCore.Fonts;
 
 using Microsoft.Win32;
 
-using Image = MigraDoc.DocumentObjectModel.Shapes.Image;
-using Paragraph = MigraDoc.DocumentObjectModel.Paragraph;
-using Section = MigraDoc.DocumentObjectModel.Section;
-using Color = MigraDoc.DocumentObjectModel.Color;
+using Image = MigraDocCore.DocumentObjectModel.Shapes.Image;
+using Paragraph = MigraDocCore.DocumentObjectModel.Paragraph;
+using Section = MigraDocCore.DocumentObjectModel.Section;
+using Color = MigraDocCore.DocumentObjectModel.Color;
 
 namespace Selsarix
 {
@@ -239,10 +239,10 @@ namespace Selsarix
 
                 // The document default is landscape, and every section added below also sets
                 // landscape explicitly.
-                doc.DefaultPageSetup.Orientation = MigraDoc.DocumentObjectModel.Orientation.Landscape;
+                doc.DefaultPageSetup.Orientation = MigraDocCore.DocumentObjectModel.Orientation.Landscape;
 
                 Section section = doc.AddSection();
-                section.PageSetup.Orientation = MigraDoc.DocumentObjectModel.Orientation.Landscape;
+                section.PageSetup.Orientation = MigraDocCore.DocumentObjectModel.Orientation.Landscape;
 
                 // Add image to header
                 Image img = section.Headers.Primary.AddImage(DataHelper.GetAppFolder() + "//Logos//18x18white.png");
@@ -374,7 +374,7 @@ namespace Selsarix
                     // employment flag is set. If no sub-block finds data, the section holds only
                     // the heading.
                     Section secEmp = doc.AddSection();
-                    secEmp.PageSetup.Orientation = MigraDoc.DocumentObjectModel.Orientation.Landscape;
+                    secEmp.PageSetup.Orientation = MigraDocCore.DocumentObjectModel.Orientation.Landscape;
 
                     Paragraph paraEmp = secEmp.AddParagraph();
                     paraEmp.AddFormattedText("Employment Income", TextFormat.Bold).Font.Size = 14;
@@ -528,7 +528,7 @@ namespace Selsarix
                     if (dt.Rows.Count > 0)
                     {
                         Section secOE = doc.AddSection();
-                        secOE.PageSetup.Orientation = MigraDoc.DocumentObjectModel.Orientation.Landscape;
+                        secOE.PageSetup.Orientation = MigraDocCore.DocumentObjectModel.Orientation.Landscape;
 
                         Paragraph paraFEmp = secOE.AddParagraph();
                         paraFEmp.AddFormattedText("Foreign Employment Income", TextFormat.Bold).Font.Size = 14;
@@ -588,7 +588,7 @@ namespace Selsarix
                         // From here on, the variable "section" points to the newest section. Later
                         // blocks write into their own new section, not into the first one.
                         section = doc.AddSection();
-                        section.PageSetup.Orientation = MigraDoc.DocumentObjectModel.Orientation.Landscape;
+                        section.PageSetup.Orientation = MigraDocCore.DocumentObjectModel.Orientation.Landscape;
 
                         para = section.AddParagraph();
                         para.AddFormattedText("Interest Earning Assets", TextFormat.Bold).Font.Size = 14;
@@ -644,7 +644,7 @@ namespace Selsarix
                     if (dt.Rows.Count > 0)
                     {
                         section = doc.AddSection();
-                        section.PageSetup.Orientation = MigraDoc.DocumentObjectModel.Orientation.Landscape;
+                        section.PageSetup.Orientation = MigraDocCore.DocumentObjectModel.Orientation.Landscape;
 
                         para = section.AddParagraph();
                         para.AddFormattedText("Share Assets", TextFormat.Bold).Font.Size = 14;
@@ -719,7 +719,7 @@ namespace Selsarix
                     if (dt.Rows.Count > 0)
                     {
                         section = doc.AddSection();
-                        section.PageSetup.Orientation = MigraDoc.DocumentObjectModel.Orientation.Landscape;
+                        section.PageSetup.Orientation = MigraDocCore.DocumentObjectModel.Orientation.Landscape;
 
                         para = section.AddParagraph();
                         para.AddFormattedText("Property Assets", TextFormat.Bold).Font.Size = 14;
@@ -786,7 +786,7 @@ namespace Selsarix
                     if (dt.Rows.Count > 0)
                     {
                         section = doc.AddSection();
-                        section.PageSetup.Orientation = MigraDoc.DocumentObjectModel.Orientation.Landscape;
+                        section.PageSetup.Orientation = MigraDocCore.DocumentObjectModel.Orientation.Landscape;
 
                         para = section.AddParagraph();
                         para.AddFormattedText("Partnership Assets", TextFormat.Bold).Font.Size = 14;
@@ -867,7 +867,7 @@ namespace Selsarix
                     if (dt.Rows.Count > 0)
                     {
                         section = doc.AddSection();
-                        section.PageSetup.Orientation = MigraDoc.DocumentObjectModel.Orientation.Landscape;
+                        section.PageSetup.Orientation = MigraDocCore.DocumentObjectModel.Orientation.Landscape;
 
                         para = section.AddParagraph();
                         para.AddFormattedText("Managed Fund Assets", TextFormat.Bold).Font.Size = 14;
@@ -943,7 +943,7 @@ namespace Selsarix
                     if (dt.Rows.Count > 0)
                     {
                         section = doc.AddSection();
-                        section.PageSetup.Orientation = MigraDoc.DocumentObjectModel.Orientation.Landscape;
+                        section.PageSetup.Orientation = MigraDocCore.DocumentObjectModel.Orientation.Landscape;
 
                         para = section.AddParagraph();
                         para.AddFormattedText("Business Assets", TextFormat.Bold).Font.Size = 14;
@@ -1009,7 +1009,7 @@ namespace Selsarix
                     if (dt.Rows.Count > 0)
                     {
                         section = doc.AddSection();
-                        section.PageSetup.Orientation = MigraDoc.DocumentObjectModel.Orientation.Landscape;
+                        section.PageSetup.Orientation = MigraDocCore.DocumentObjectModel.Orientation.Landscape;
 
                         para = section.AddParagraph();
                         para.AddFormattedText("Other Assets", TextFormat.Bold).Font.Size = 14;
@@ -1060,7 +1060,7 @@ namespace Selsarix
                     if (dt.Rows.Count > 0)
                     {
                         section = doc.AddSection();
-                        section.PageSetup.Orientation = MigraDoc.DocumentObjectModel.Orientation.Landscape;
+                        section.PageSetup.Orientation = MigraDocCore.DocumentObjectModel.Orientation.Landscape;
 
                         para = section.AddParagraph();
                         para.AddFormattedText("Motor Vehicles", TextFormat.Bold).Font.Size = 14;
@@ -1096,7 +1096,7 @@ namespace Selsarix
                     // Unlike the asset blocks, this section is added whenever any expense flag is
                     // set. It may end up holding only its heading.
                     section = doc.AddSection();
-                    section.PageSetup.Orientation = MigraDoc.DocumentObjectModel.Orientation.Landscape;
+                    section.PageSetup.Orientation = MigraDocCore.DocumentObjectModel.Orientation.Landscape;
 
                     para = section.AddParagraph();
                     para.AddFormattedText("Other Expenses", TextFormat.Bold).Font.Size = 14;
@@ -1189,7 +1189,7 @@ namespace Selsarix
                     // Added whenever any flag in this group is set, even if no sub-block prints
                     // anything.
                     section = doc.AddSection();
-                    section.PageSetup.Orientation = MigraDoc.DocumentObjectModel.Orientation.Landscape;
+                    section.PageSetup.Orientation = MigraDocCore.DocumentObjectModel.Orientation.Landscape;
 
                     para = section.AddParagraph();
                     para.AddFormattedText("Other Information", TextFormat.Bold).Font.Size = 14;
@@ -1271,7 +1271,7 @@ namespace Selsarix
                     worker.ReportProgress(pgIncrement, progressMessage);
 
                     section = doc.AddSection();
-                    section.PageSetup.Orientation = MigraDoc.DocumentObjectModel.Orientation.Landscape;
+                    section.PageSetup.Orientation = MigraDocCore.DocumentObjectModel.Orientation.Landscape;
                     Paragraph notesPara = section.AddParagraph();
                     notesPara.AddFormattedText("Notes", TextFormat.Bold).Font.Size = 14;
                     notesPara.AddLineBreak();
@@ -1287,7 +1287,7 @@ namespace Selsarix
 
                 // The first argument (false) makes the renderer produce non-Unicode text. Font
                 // embedding uses the PDFsharp default.
-                PdfDocumentRenderer renderer = new PdfDocumentRenderer(false, PdfSharp.Pdf.PdfFontEmbedding.Default);
+                PdfDocumentRenderer renderer = new PdfDocumentRenderer(false, PdfSharpCore.Pdf.PdfFontEmbedding.Default);
                 renderer.Document = doc;
                 renderer.RenderDocument();
 

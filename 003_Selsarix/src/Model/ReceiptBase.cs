@@ -1,0 +1,8 @@
+using System;
+
+namespace Selsarix.Model
+{
+    public class ReceiptBase
+    {
+    }
+}

@@ -1,0 +1,8 @@
+using System;
+
+namespace Selsarix
+{
+    internal class PartnershipIncomeUS : ItemBase
+    {
+    }
+}

@@ -1,0 +1,8 @@
+using System;
+
+namespace Selsarix
+{
+    public class ProfileList
+    {
+    }
+}
