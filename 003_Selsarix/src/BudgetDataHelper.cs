@@ -206,22 +206,22 @@ namespace Selsarix
                     {
                         var mDB = new SQLCEDatabase();
 
-                        // The existence check and the writes use the Transaction table, while the
-                        // SELECT text reads BudgetTrans.
+                        // The existence check runs the BudgetTrans SELECT through the Transaction
+                        // helper; the writes go to BudgetTrans, where GetBudgetTransactionList reads.
                         if (TransactionDataHelper.ExistsProfileDataTransactionItem(SQL))
                         {
                             // Field<Boolean> throws on a null Del value. Rows rely on the column
                             // default of false being set.
                             if (dsUpdated.Rows[i].Field<Boolean>("Del").Equals(true))
                             {
-                                if (!mDB.Delete("[Transaction]", " ID='" + EscapeSql(dr["ID"].ToString()) + "'"))
+                                if (!mDB.Delete("[BudgetTrans]", " ID='" + EscapeSql(dr["ID"].ToString()) + "'"))
                                 {
                                     bResults = false;
                                 }
                             }
                             else
                             {
-                                if (!mDB.Update("[Transaction]", parameters, " ID='" + EscapeSql(dr["ID"].ToString()) + "'"))
+                                if (!mDB.Update("[BudgetTrans]", parameters, " ID='" + EscapeSql(dr["ID"].ToString()) + "'"))
                                 {
                                     bResults = false;
                                 }
@@ -231,7 +231,7 @@ namespace Selsarix
                         {
                             // A row marked Del that is not found in the database is inserted
                             // rather than skipped.
-                            if (!mDB.Insert("[Transaction]", parameters))
+                            if (!mDB.Insert("[BudgetTrans]", parameters))
                             {
                                 bResults = false;
                             }

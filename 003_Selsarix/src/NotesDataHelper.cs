@@ -92,9 +92,8 @@ namespace Selsarix
 					throw new TXDataException(ErrorSeverity.Severe, ex.Source, "Note save error", ex.Message);
 				}
 			}
-			// This point is reached only after every row has been written, and the method still
-			// returns false.
-			return false;
+			// This point is reached only after every row has been written.
+			return true;
 		}
 
 		/// <summary>

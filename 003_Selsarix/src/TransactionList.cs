@@ -3,6 +3,7 @@ using System;
 using System.Data;
 using System.Data.SqlClient;
 using System.Windows;
+using GalvaRo.Framework.Library;
 
 namespace Selsarix
 {

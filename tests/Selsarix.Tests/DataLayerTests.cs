@@ -1,0 +1,279 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.IO;
+using Selsarix;
+using Xunit;
+
+namespace Selsarix.Tests
+{
+    /// <summary>
+    /// The SQL database layer on a fresh database per test. The data folder follows the user's
+    /// local application data, which Mono takes from XDG_DATA_HOME, so each test points that at
+    /// a new temporary folder.
+    /// </summary>
+    [Collection("DataFolder")]
+    public class DataLayerTests : IDisposable
+    {
+        private readonly string _Root = Path.Combine(Path.GetTempPath(), "selsarix-" + Guid.NewGuid().ToString("N"));
+
+        public DataLayerTests()
+        {
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", _Root);
+        }
+
+        public void Dispose()
+        {
+            if (Directory.Exists(_Root))
+            {
+                Directory.Delete(_Root, true);
+            }
+        }
+
+        private static void InsertItem(string id, string profileID, string workpaper, string display, string parentID = "")
+        {
+            Dictionary<string, object> colFields = new Dictionary<string, object>();
+            colFields.Add("ID", id);
+            colFields.Add("ProfileID", profileID);
+            colFields.Add("ParentItemID", parentID);
+            colFields.Add("RelatedItemID", "");
+            colFields.Add("Workpaper", workpaper);
+            colFields.Add("DisplayName", display);
+            colFields.Add("Type", workpaper + " for Smith");
+            colFields.Add("XMLData", "<Workpaper />");
+            Assert.True(new SQLCEDatabase("TaxstarData").Insert("ProfileData", colFields));
+        }
+
+        [Fact]
+        public void Database_IsCreatedFromSchema_AndRowsInsertReadUpdateDelete()
+        {
+            SQLCEDatabase db = new SQLCEDatabase();
+            Assert.True(File.Exists(DataHelper.GetDataFileLocation()));
+            Assert.StartsWith(_Root, DataHelper.GetDataFolder());
+
+            InsertItem("I1", "P1", "Interest Details", "O'Neil Bank");
+            DataTable dt = db.GetDataTable("SELECT ID,DisplayName,XMLData FROM ProfileData WHERE ProfileID='P1'");
+            Assert.Equal("O'Neil Bank", dt.Rows[0]["DisplayName"]);
+
+            Assert.True(db.Update("ProfileData", new Dictionary<string, object> { { "DisplayName", "Renamed" } }, "ID='I1'"));
+            Assert.Equal("Renamed", db.GetDataTable("SELECT DisplayName FROM ProfileData WHERE ID='I1'").Rows[0][0]);
+
+            Assert.True(db.Delete("ProfileData", "ID='I1'"));
+            Assert.Equal(0, db.GetDataTable("SELECT ID FROM ProfileData").Rows.Count);
+        }
+
+        [Fact]
+        public void Insert_ReportsFalse_WhenTheDatabaseRejectsTheRow()
+        {
+            InsertItem("I1", "P1", "Interest Details", "Bank");
+            Dictionary<string, object> colFields = new Dictionary<string, object> { { "ID", "I1" }, { "ProfileID", "P2" } };
+
+            Assert.False(new SQLCEDatabase().Insert("ProfileData", colFields));
+            Assert.False(new SQLCEDatabase().Insert("NoSuchTable", colFields));
+        }
+
+        [Fact]
+        public void ProfileDataItems_AreFoundListedAndDeleted()
+        {
+            InsertItem("I2", "P1", "Interest Details", "Zeta Bank");
+            InsertItem("I1", "P1", "Interest Details", "Alpha Bank");
+            InsertItem("I3", "P1", "Share Details", "Alpha Bank");
+
+            Assert.True(ProfileDataHelper.ExistsProfileDataItem("P1", "Interest Details", "Alpha Bank"));
+            DataTable dtList = ProfileDataItemListHelper.GetProfileDataList("P1", "Interest Details");
+            Assert.Equal(new[] { "Alpha Bank", "Zeta Bank" }, new[] { dtList.Rows[0]["DisplayName"], dtList.Rows[1]["DisplayName"] });
+            ProfileDataItem item = new ProfileDataItem("P1", "Interest Details", "Alpha Bank");
+            Assert.Equal("I1", item.ID);
+            Assert.Equal("<Workpaper />", item.XMLData);
+
+            Assert.True(ProfileDataHelper.DeleteItems("P1", "Interest Details", "Alpha Bank"));
+
+            Assert.False(ProfileDataHelper.ExistsProfileDataItem("P1", "Interest Details", "Alpha Bank"));
+            Assert.True(ProfileDataHelper.ExistsProfileDataItem("P1", "Share Details", "Alpha Bank"));
+        }
+
+        [Fact]
+        public void ProfileDataItem_NotStored_IsANewItemWithItsKeys()
+        {
+            ProfileDataItem item = new ProfileDataItem("P1", "Personalisation", "Personalisation");
+
+            Assert.Equal("P1", item.ProfileID);
+            Assert.Equal("", item.XMLData);
+            Assert.True(Guid.TryParse(item.ID, out _));
+        }
+
+        [Fact]
+        public void ProfileDataList_OfAParent_HoldsOnlyItsChildren()
+        {
+            InsertItem("C1", "P1", "Insurance", "Home cover", "H1");
+            InsertItem("C2", "P1", "Insurance", "Flat cover", "H2");
+
+            DataTable dtList = ProfileDataItemListHelper.GetProfileDataList("P1", "H1", "Insurance");
+
+            Assert.Single(dtList.Rows);
+            Assert.Equal("C1", dtList.Rows[0]["ID"]);
+        }
+
+        [Fact]
+        public void ExistsProfileDataItem_WithAnEmptyKey_Throws()
+        {
+            Assert.Throws<TXDataException>(new Action(() => ProfileDataHelper.ExistsProfileDataItem("P1", "")));
+        }
+
+        [Fact]
+        public void Transaction_IsSavedAndListedWithItsTypes()
+        {
+            TransactionList tList = new TransactionList("I1");
+            tList.ProfileID = "P1";
+            tList.GetData();
+            DataRow row = tList.rmList.NewRow();
+            row.SetField("Date", "20240305");
+            row.SetField("Text1", "Fees & \"charges\"");
+            row.SetField("Value1", 12.5m);
+            row.SetField("Int1", 3);
+            tList.rmList.Rows.Add(row);
+
+            Assert.True(tList.Save());
+
+            TransactionList tLoaded = new TransactionList("I1");
+            tLoaded.GetData();
+            DataRow stored = tLoaded.rmList.Rows[0];
+            Assert.Equal("P1", stored.Field<string>("ProfileID"));
+            Assert.Equal("20240305", stored.Field<string>("Date"));
+            Assert.Equal("Fees & \"charges\"", stored.Field<string>("Text1").DecodeString());
+            Assert.Equal(12.5m, stored.Field<decimal>("Value1"));
+            Assert.Equal(3, stored.Field<int>("Int1"));
+        }
+
+        [Fact]
+        public void Transaction_MarkedDel_IsDeletedOnSave()
+        {
+            TransactionList tList = new TransactionList("I1");
+            tList.GetData();
+            tList.rmList.Rows.Add(tList.rmList.NewRow());
+            Assert.True(tList.Save());
+
+            DataTable dtStored = TransactionDataHelper.GetTransactionList("I1");
+            dtStored.Rows[0].SetField("Del", true);
+            Assert.True(TransactionDataHelper.SaveProfileDataTransaction(dtStored));
+
+            Assert.Equal(0, TransactionDataHelper.GetTransactionList("I1").Rows.Count);
+        }
+
+        [Fact]
+        public void BudgetTransaction_IsSavedAndListed()
+        {
+            TransactionList tList = new TransactionList("B1", true);
+            tList.GetData();
+            DataRow row = tList.rmList.NewRow();
+            row.SetField("Date", new DateTime(2024, 3, 5));
+            row.SetField("Text1", "Rent");
+            row.SetField("Value1", 250m);
+            tList.rmList.Rows.Add(row);
+
+            Assert.True(tList.Save());
+
+            DataTable dtStored = BudgetDataHelper.GetBudgetTransactionList("B1");
+            Assert.Single(dtStored.Rows);
+            Assert.Equal(new DateTime(2024, 3, 5), dtStored.Rows[0].Field<DateTime>("Date"));
+            Assert.Equal(250m, dtStored.Rows[0].Field<decimal>("Value1"));
+            Assert.Equal(0, TransactionDataHelper.GetTransactionList("B1").Rows.Count);
+        }
+
+        [Fact]
+        public void DeleteProfile_RemovesItsDataNotesFilesAndTransactions()
+        {
+            DataTable dtProfile = ProfileHelper.GetEmptyProfileTable();
+            dtProfile.Rows.Add("P1", "Smith", "", 1, 7, 30, 6, "2024", "", "", "", "");
+            Assert.True(ProfileHelper.SaveProfile(dtProfile, "P1"));
+            InsertItem("I1", "P1", "Interest Details", "Bank");
+            TransactionList tList = new TransactionList("I1");
+            tList.ProfileID = "P1";
+            tList.GetData();
+            tList.rmList.Rows.Add(tList.rmList.NewRow());
+            tList.Save();
+            Notes notes = new Notes("P1");
+            notes.NotesList.Rows.Add(notes.NotesList.NewRow());
+            notes.Save();
+            DataTable dtFiles = FilesDataHelper.GetEmptyFilesTable();
+            dtFiles.Rows.Add("F1", "P1", "", "/tmp/a.pdf", "Receipt", false);
+            FilesDataHelper.SaveFilesData(dtFiles, "P1");
+            FilesList files = new FilesList();
+            files.OwnerID = "P1";
+            files.GetList();
+            Assert.Single(files.rmList.Rows);
+
+            Assert.True(ProfileHelper.DeleteProfile("P1"));
+
+            Assert.False(ProfileHelper.ExistsProfile("P1"));
+            Assert.False(ProfileDataHelper.ExistsProfileDataItem("P1", "Interest Details"));
+            Assert.Equal(0, TransactionDataHelper.GetTransactionList("I1").Rows.Count);
+            Assert.Equal(0, new Notes("P1").NotesList.Rows.Count);
+            files.GetList();
+            Assert.Equal(0, files.rmList.Rows.Count);
+        }
+
+        [Fact]
+        public void Notes_KeepQuotesAmpersandsAndLineBreaks_AndDeleteFlaggedRows()
+        {
+            Notes notes = new Notes("P1");
+            DataRow row = notes.NotesList.NewRow();
+            row.SetField("NoteSubject", "Smith & Sons' \"trust\"");
+            row.SetField("NoteBody", "line 1\r\nline <2>");
+            notes.NotesList.Rows.Add(row);
+            notes.NotesList.Rows.Add(notes.NotesList.NewRow());
+            Assert.True(notes.Save());
+
+            Notes loaded = new Notes("P1");
+            DataRow stored = loaded.NotesList.Rows.Find(row["ID"]);
+            Assert.Equal("Smith & Sons' \"trust\"", stored["NoteSubject"]);
+            Assert.Equal("line 1\r\nline <2>", stored["NoteBody"]);
+
+            stored.SetField("DelRow", true);
+            Assert.True(loaded.Save());
+            Assert.Single(new Notes("P1").NotesList.Rows);
+        }
+
+        [Fact]
+        public void EncodeString_LeavesNoQuotesOrLineBreaks_AndDecodeStringGivesTheTextBack()
+        {
+            string text = "O'Neil & \"Co\" <Pty>\r\nLevel 2 &amp; up";
+
+            string encoded = DataHelper.EncodeString(text);
+
+            Assert.DoesNotContain("'", encoded);
+            Assert.DoesNotContain("\"", encoded);
+            Assert.DoesNotContain("\n", encoded);
+            Assert.Equal(text, encoded.DecodeString());
+        }
+
+        [Fact]
+        public void Codes_AreReadByCategoryInCodeOrder()
+        {
+            DataTable dtCodes = CodesHelper.GetEmptyFilesTable();
+            dtCodes.Rows.Add("1", "VIC", "StatesAU");
+            dtCodes.Rows.Add("2", "NSW", "StatesAU");
+            dtCodes.Rows.Add("3", "Street", "Address");
+            Assert.True(CodesHelper.SaveCodes(dtCodes));
+
+            DataTable dtStates = CodesHelper.GetCodes("StatesAU");
+
+            Assert.Equal(new object[] { "NSW", "VIC" }, new[] { dtStates.Rows[0]["Code"], dtStates.Rows[1]["Code"] });
+            Assert.Single(CodesHelper.GetCodesList("Address").Columns);
+            Assert.True(File.Exists(DataHelper.GetDataFileLocation("TaxstarCodes")));
+        }
+
+        [Fact]
+        public void ReportSettingsList_ListsSavedSettingsAfterRefresh()
+        {
+            ProfileReportSettingsList list = new ProfileReportSettingsList();
+            list.GetList();
+            Assert.Equal(0, list.rmList.Rows.Count);
+
+            Assert.True(ProfileReportSettingsHelper.SaveReportSettings("R1", "Full report", "<Settings />", null));
+            list.RefreshList();
+
+            Assert.Equal("Full report", list.rmList.Rows[0]["SettingsName"]);
+        }
+    }
+}
