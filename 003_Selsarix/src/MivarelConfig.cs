@@ -88,7 +88,7 @@ namespace Selsarix
             
 			// When the file is missing, the defaults are written straight away so that the next
 			// start reads them from the file.
-			if (System.IO.File.Exists(folder + "\\Mivarel.conf")) {
+			if (System.IO.File.Exists(System.IO.Path.Combine(folder, "Mivarel.conf"))) {
                 // Read Preferences
                 ReadPrefs();
 			} else {
@@ -101,7 +101,7 @@ namespace Selsarix
             // This reads the config file.
             try {
                 string folder = DataHelper.GetDataFolder();
-                System.Xml.XmlTextReader reader = new System.Xml.XmlTextReader(folder + "\\Mivarel.conf");
+                System.Xml.XmlTextReader reader = new System.Xml.XmlTextReader(System.IO.Path.Combine(folder, "Mivarel.conf"));
                 // With no resolver, the reader does not fetch external resources such as DTDs that
                 // the file refers to.
                 reader.XmlResolver = null;
@@ -204,7 +204,7 @@ namespace Selsarix
 				// Set the DataLocation variable to the data folder:
 				string folder = DataHelper.GetDataFolder();
 				// Create new XmlTextWriter object:
-				XmlTextWriter prefWriter = new XmlTextWriter(folder+"\\Mivarel.conf", null);
+				XmlTextWriter prefWriter = new XmlTextWriter(System.IO.Path.Combine(folder, "Mivarel.conf"), null);
 				prefWriter.Formatting = Formatting.Indented;
 				// The declaration is written with standalone set to "no".
 				prefWriter.WriteStartDocument(false);

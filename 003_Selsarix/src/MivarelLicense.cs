@@ -2,7 +2,11 @@ using System;
 
 namespace Selsarix
 {
-    public class MivarelLicense
+    /// <summary>
+    /// The licence as the About window reads it: the same licence, file and checks as
+    /// TaxstarLicense.
+    /// </summary>
+    public class MivarelLicense : TaxstarLicense
     {
     }
 }
