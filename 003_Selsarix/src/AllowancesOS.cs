@@ -589,19 +589,19 @@ namespace Selsarix
             empCell = empRow.Cells[0];
             empCell.AddParagraph("Date");
             empCell.Format.Font.Bold = true;
-            empCell.Format.Alignment = ParagraphAlignment.Default;
+            empCell.Format.Alignment = ParagraphAlignment.Left;
             empCell.VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Bottom;
 
             empCell = empRow.Cells[1];
             empCell.AddParagraph("Income Type");
             empCell.Format.Font.Bold = true;
-            empCell.Format.Alignment = ParagraphAlignment.Default;
+            empCell.Format.Alignment = ParagraphAlignment.Left;
             empCell.VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Bottom;
 
             empCell = empRow.Cells[2];
             empCell.AddParagraph("Description");
             empCell.Format.Font.Bold = true;
-            empCell.Format.Alignment = ParagraphAlignment.Default;
+            empCell.Format.Alignment = ParagraphAlignment.Left;
             empCell.VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Bottom;
 
             empCell = empRow.Cells[3];
@@ -653,11 +653,11 @@ namespace Selsarix
                     empCell.AddParagraph(dtDate.ToShortDateString());
 
                     empCell = empRow.Cells[1];
-                    empCell.Format.Alignment = ParagraphAlignment.Default;
+                    empCell.Format.Alignment = ParagraphAlignment.Left;
                     empCell.AddParagraph(DataHelper.DecodeString(_ItemTable.Rows[i]["IncomeType"].ToString()));
 
                     empCell = empRow.Cells[2];
-                    empCell.Format.Alignment = ParagraphAlignment.Default;
+                    empCell.Format.Alignment = ParagraphAlignment.Left;
                     empCell.AddParagraph(DataHelper.DecodeString(_ItemTable.Rows[i]["Description"].ToString()));
 
                     empCell = empRow.Cells[3];
@@ -692,13 +692,13 @@ namespace Selsarix
             empCell = empRow.Cells[0];
             empCell.Shading.Color = PDFSetStyles.TableGray;
             empCell.VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Center;
-            empCell.Format.Alignment = ParagraphAlignment.Default;           
+            empCell.Format.Alignment = ParagraphAlignment.Left;           
             empCell.AddParagraph("Total");
 
             empCell = empRow.Cells[1];
-            empCell.Format.Alignment = ParagraphAlignment.Default;
+            empCell.Format.Alignment = ParagraphAlignment.Left;
             empCell.Shading.Color = PDFSetStyles.TableGray;
-            empCell.Format.Alignment = ParagraphAlignment.Default;
+            empCell.Format.Alignment = ParagraphAlignment.Left;
 
             empCell = empRow.Cells[2];
             empCell.Shading.Color = PDFSetStyles.TableGray;

@@ -90,13 +90,10 @@ namespace Selsarix
                 case "Monthly":
                     _NoItems = 12;
                     break;
-                // These labels are "Fortnight" and "Week", but the scheduler matches "Fortnightly"
-                // and "Weekly". With those values _NoItems stays 0, and CreateBudgetEntries calls
-                // this method again.
-                case "Fortnight":
+                case "Fortnightly":
                     _NoItems = 26;
                     break;
-                case "Week":
+                case "Weekly":
                     _NoItems = 52;
                     break;
                 default: // Do nothing !

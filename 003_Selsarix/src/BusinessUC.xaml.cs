@@ -4,6 +4,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
 using Microsoft.Windows.Controls;
+using DatePicker = Microsoft.Windows.Controls.DatePicker;
 using System.Data;
 
 namespace Selsarix

@@ -1090,12 +1090,12 @@ namespace Selsarix
             row.Shading.Color = PDFSetStyles.TableBlue;
 
             row.Cells[0].AddParagraph("Date");
-            row.Cells[0].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Default;
+            row.Cells[0].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Left;
             row.Cells[0].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Bottom;
             row.Cells[0].Format.Font.Bold = true;
 
             row.Cells[1].AddParagraph("Description");
-            row.Cells[1].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Default;
+            row.Cells[1].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Left;
             row.Cells[1].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Bottom;
             row.Cells[1].Format.Font.Bold = true;
 
@@ -1166,7 +1166,7 @@ namespace Selsarix
                     row.Cells[0].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Center;
                     row.Cells[0].AddParagraph(dt.ToShortDateString());
 
-                    row.Cells[1].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Default;
+                    row.Cells[1].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Left;
                     row.Cells[1].AddParagraph(this._ItemTable.Rows[i]["Description"].ToString().DecodeString());
 
                     row.Cells[2].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Center;
@@ -1211,10 +1211,10 @@ namespace Selsarix
 
             row.Cells[0].Shading.Color = PDFSetStyles.TableGray;
             row.Cells[0].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Center;
-            row.Cells[0].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Default;
+            row.Cells[0].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Left;
             row.Cells[0].AddParagraph("Total");
 
-            row.Cells[1].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Default;
+            row.Cells[1].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Left;
             row.Cells[1].Shading.Color = PDFSetStyles.TableGray;
             row.Cells[1].AddParagraph("");
 
@@ -1253,10 +1253,10 @@ namespace Selsarix
 
             row.Cells[0].Shading.Color = PDFSetStyles.TableGray;
             row.Cells[0].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Center;
-            row.Cells[0].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Default;
+            row.Cells[0].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Left;
             row.Cells[0].AddParagraph("Share");
 
-            row.Cells[1].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Default;
+            row.Cells[1].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Left;
             row.Cells[1].Shading.Color = PDFSetStyles.TableGray;
             row.Cells[1].AddParagraph("");
 

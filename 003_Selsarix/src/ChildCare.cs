@@ -715,14 +715,14 @@ namespace Selsarix
             row.Shading.Color = PDFSetStyles.TableBlue;
 
             row.Cells[0].AddParagraph("Date");
-            row.Cells[0].Format.Alignment = ParagraphAlignment.Default;
+            row.Cells[0].Format.Alignment = ParagraphAlignment.Left;
             row.Cells[0].VerticalAlignment = VerticalAlignment.Bottom;
             row.Cells[0].Format.Font.Bold = true;
 
             if (_Profile.TaxJurisdiction == "Australia")
             {
                 row.Cells[1].AddParagraph("Description");
-                row.Cells[1].Format.Alignment = ParagraphAlignment.Default;
+                row.Cells[1].Format.Alignment = ParagraphAlignment.Left;
                 row.Cells[1].VerticalAlignment = VerticalAlignment.Bottom;
                 row.Cells[1].Format.Font.Bold = true;
 
@@ -744,12 +744,12 @@ namespace Selsarix
             else
             {
                 row.Cells[1].AddParagraph("Care provider's name");
-                row.Cells[1].Format.Alignment = ParagraphAlignment.Default;
+                row.Cells[1].Format.Alignment = ParagraphAlignment.Left;
                 row.Cells[1].VerticalAlignment = VerticalAlignment.Bottom;
                 row.Cells[1].Format.Font.Bold = true;
 
                 row.Cells[2].AddParagraph("Qualifying Person's SSN)");
-                row.Cells[2].Format.Alignment = ParagraphAlignment.Default;
+                row.Cells[2].Format.Alignment = ParagraphAlignment.Left;
                 row.Cells[2].VerticalAlignment = VerticalAlignment.Bottom;
                 row.Cells[2].Format.Font.Bold = true;
 
@@ -785,7 +785,7 @@ namespace Selsarix
                     // jurisdiction, each data row shows just the date.
                     if (_Profile.TaxJurisdiction == "Australia")
                     {
-                        row.Cells[1].Format.Alignment = ParagraphAlignment.Default;
+                        row.Cells[1].Format.Alignment = ParagraphAlignment.Left;
                         row.Cells[1].AddParagraph(DataHelper.DecodeString(_ItemTable.Rows[i]["Description"].ToString()));
 
                         row.Cells[2].Format.Alignment = ParagraphAlignment.Center;
@@ -803,7 +803,7 @@ namespace Selsarix
 
                     if (_Profile.TaxJurisdiction == "USA")
                     {
-                        row.Cells[1].Format.Alignment = ParagraphAlignment.Default;
+                        row.Cells[1].Format.Alignment = ParagraphAlignment.Left;
                         row.Cells[1].AddParagraph(DataHelper.DecodeString(_ItemTable.Rows[i]["PersonName"].ToString()));
 
                         row.Cells[2].Format.Alignment = ParagraphAlignment.Center;
@@ -825,11 +825,11 @@ namespace Selsarix
             row.Format.Font.Bold = true;
             row.TopPadding = 1.5;
             row.Cells[0].Shading.Color = PDFSetStyles.TableGray;
-            row.Cells[0].Format.Alignment = ParagraphAlignment.Default;
+            row.Cells[0].Format.Alignment = ParagraphAlignment.Left;
             row.Cells[0].VerticalAlignment = VerticalAlignment.Center;
             row.Cells[0].AddParagraph("Total");
 
-            row.Cells[1].Format.Alignment = ParagraphAlignment.Default;
+            row.Cells[1].Format.Alignment = ParagraphAlignment.Left;
             row.Cells[1].Shading.Color = PDFSetStyles.TableGray;
             row.Cells[1].AddParagraph("");
 
@@ -852,7 +852,7 @@ namespace Selsarix
             {
                 row.Cells[2].Shading.Color = PDFSetStyles.TableGray;
                 row.Cells[2].AddParagraph("");
-                row.Cells[2].Format.Alignment = ParagraphAlignment.Default;
+                row.Cells[2].Format.Alignment = ParagraphAlignment.Left;
 
                 row.Cells[3].Shading.Color = PDFSetStyles.TableGray;
                 row.Cells[3].AddParagraph(_TotalPayment.ToString("N2"));

@@ -262,10 +262,7 @@ namespace Selsarix{
 						xwriter.WriteStartElement( "Item" );
 						xwriter.WriteElementString( "ID", _ItemTable.Rows[x]["ID"].ToString());
 						xwriter.WriteElementString( "ProviderName", DataHelper.EncodeString(_ItemTable.Rows[x]["ProviderName"].ToString()) );
-						// This element is written as "providerAddress" with a lower-case p, while
-						// SetRowValues only matches "ProviderAddress", so the address is not read
-						// back through that switch.
-						xwriter.WriteElementString( "providerAddress", DataHelper.EncodeString(_ItemTable.Rows[x]["ProviderAddress"].ToString()) );
+						xwriter.WriteElementString( "ProviderAddress", DataHelper.EncodeString(_ItemTable.Rows[x]["ProviderAddress"].ToString()) );
 						xwriter.WriteElementString( "ProviderIdentifier", DataHelper.EncodeString(_ItemTable.Rows[x]["ProviderIdentifier"].ToString()) );
 						xwriter.WriteElementString( "Amount", _ItemTable.Rows[x]["Amount"].ToString() );
 						xwriter.WriteEndElement();

@@ -100,7 +100,7 @@ namespace Selsarix
         #region DataMethods ####################################################################
         /// <summary>
         /// Rebuilds _ItemTable from the stored transaction rows in tList.rmList. The generic
-        /// columns (Text1-3, Value1-3, Percent1-4) are mapped onto named worksheet columns. The
+        /// columns (Text1-3, Value1-5, Percent1-4) are mapped onto named worksheet columns. The
         /// text columns are decoded with DataHelper.DecodeString, the counterpart of the
         /// EncodeString calls used when saving.
         /// </summary>
@@ -122,8 +122,8 @@ namespace Selsarix
                     row.SetField<decimal>("AmountPaidOS", tList.rmList.Rows[j].Field<decimal>("Value1"));
                     row.SetField<decimal>("ShareAmountPersonalOS", tList.rmList.Rows[j].Field<decimal>("Value2"));
                     row.SetField<decimal>("ShareAmountEmploymentOS", tList.rmList.Rows[j].Field<decimal>("Value3"));
-                    row.SetField<decimal>("ShareAmountPersonalHome", tList.rmList.Rows[j].Field<decimal>("Value2"));
-                    row.SetField<decimal>("ShareAmountEmploymentHome", tList.rmList.Rows[j].Field<decimal>("Value3"));
+                    row.SetField<decimal>("ShareAmountPersonalHome", tList.rmList.Rows[j].Field<decimal>("Value4"));
+                    row.SetField<decimal>("ShareAmountEmploymentHome", tList.rmList.Rows[j].Field<decimal>("Value5"));
                     row.SetField<decimal>("ShareExpenses", tList.rmList.Rows[j].Field<decimal>("Percent1"));
                     row.SetField<decimal>("ShareExpensesPrivate", tList.rmList.Rows[j].Field<decimal>("Percent2"));
                     row.SetField<decimal>("ExchangeRate", tList.rmList.Rows[j].Field<decimal>("Percent3"));
@@ -296,6 +296,12 @@ namespace Selsarix
                     { row["AmountPaidHome"] = workingDecimal4; }
                     else
                     { row["AmountPaidHome"] = 0; }
+                    break;
+                case "ExchangeRate":
+                    if (decimal.TryParse(strNodeValue, out workingDecimal))
+                    { row["ExchangeRate"] = workingDecimal; }
+                    else
+                    { row["ExchangeRate"] = 0; }
                     break;
                 case "ShareAmountPersonalOS":
                     workingDecimal5 = 0;

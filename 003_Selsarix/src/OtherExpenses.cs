@@ -256,7 +256,7 @@ namespace Selsarix
             {
                 // call log file: name of screen, method, error number, description translation
                 throw new TXDataException(
-                        Global.rsdc.ErrorSource,
+                        ErrorSeverity.Critical,
                         ex.Source,
                         "OtherExpenses XML compile error",
                         ex.Message);
@@ -283,7 +283,7 @@ namespace Selsarix
             {
                 // call log file: name of screen, method, error number, description translation
                 throw new TXDataException(
-                        Global.rsdc.ErrorSource,
+                        ErrorSeverity.Critical,
                         ex.Source,
                         "OtherExpenses XML compile error",
                         ex.Message);
@@ -313,7 +313,7 @@ namespace Selsarix
             {
                 // call log file: name of screen, method, error number, description translation
                 throw new TXDataException(
-                        Global.rsdc.ErrorSource,
+                        ErrorSeverity.Critical,
                         ex.Source,
                         "OtherExpenses XML compile error",
                         ex.Message);
@@ -346,7 +346,7 @@ namespace Selsarix
             {
                 // call log file: name of screen, method, error number, description translation
                 throw new TXDataException(
-                        Global.rsdc.ErrorSource,
+                        ErrorSeverity.Critical,
                         ex.Source,
                         "OtherExpenses XML compile error",
                         ex.Message);
@@ -390,7 +390,7 @@ namespace Selsarix
                 {
                     // call log file: name of screen, method, error number, description translation
                     throw new TXDataException(
-                            Global.rsdc.ErrorSource,
+                            ErrorSeverity.Critical,
                             ex.Source,
                             "OtherExpenses changed row error",
                             ex.Message);
@@ -428,7 +428,7 @@ namespace Selsarix
             {
                 // call log file: name of screen, method, error number, description translation
                 throw new TXDataException(
-                        Global.rsdc.ErrorSource,
+                        ErrorSeverity.Critical,
                         ex.Source,
                         "OtherExpenses new row error",
                         ex.Message);
@@ -575,7 +575,7 @@ namespace Selsarix
             {
                 // call log file: name of screen, method, error number, description translation
                 throw new TXDataException(
-                        Global.rsdc.ErrorSource,
+                        ErrorSeverity.Critical,
                         ex.Source,
                         "OtherExpenses import argument null error",
                         ex.Message);

@@ -2,6 +2,7 @@ using System;
 using System.Xml;
 using System.Windows;
 using MigraDocCore.DocumentObjectModel.Tables;
+using VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment;
 
 namespace Selsarix
 {

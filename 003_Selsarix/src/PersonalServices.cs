@@ -8,6 +8,7 @@ using System.Xml;
 using GalvaRo.Framework.Library;
 using MigraDocCore.DocumentObjectModel;
 using MigraDocCore.DocumentObjectModel.Tables;
+using VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment;
 
 namespace Selsarix
 {

@@ -238,6 +238,19 @@ namespace Selsarix
 		/// </summary>
 		private void btnImport_Click(object sender, RoutedEventArgs e)
 		{
+			// The file is chosen here, on the window's thread: a file dialog cannot be shown from
+			// the worker thread that runs ImportDocument.
+			Microsoft.Win32.OpenFileDialog openFileDlg = new Microsoft.Win32.OpenFileDialog();
+
+			// Set filter options and filter index
+			openFileDlg.FileName = "TaxstarInterchange";
+			openFileDlg.DefaultExt = ".ta2";
+			openFileDlg.Filter = "Taxstar Interchange Files (.ta2)|*.ta2";
+			openFileDlg.Title = "Import Selsarix Interchange File";
+
+			// Show open file dialog box
+			bool? result = openFileDlg.ShowDialog();
+
 			ProgressDialog myDialog = new ProgressDialog();
 
 			myDialog.DialogText = "Import Taxstar Profile";
@@ -246,9 +259,8 @@ namespace Selsarix
 			myDialog.IsCancellingEnabled = true;
 			myDialog.ShowProgressBar = false;
 
-			int input = 1;
-			// The input value is passed to the worker but is not read by ImportDocument.
-			myDialog.RunWorkerThread(input, ImportDocument);
+			// The worker is given the chosen file's name, or null when none was chosen.
+			myDialog.RunWorkerThread(result == true ? openFileDlg.FileName : null, ImportDocument);
 
             // The main window is reached by walking the fixed parent chain DockPanel, Grid,
             // DockPanel. Changing the layout that hosts this control breaks these casts.
@@ -274,25 +286,15 @@ namespace Selsarix
 		/// </summary>
 		private void ImportDocument(object sender, DoWorkEventArgs e)
 		{
-			Microsoft.Win32.OpenFileDialog openFileDlg = new Microsoft.Win32.OpenFileDialog();
             Profile p = new Profile();
 
-			// Set filter options and filter index
-			openFileDlg.FileName = "TaxstarInterchange";
-			openFileDlg.DefaultExt = ".ta2";
-			openFileDlg.Filter = "Taxstar Interchange Files (.ta2)|*.ta2";
-			openFileDlg.Title = "Import Selsarix Interchange File";
-
-			// Show open file dialog box
-			bool? result = openFileDlg.ShowDialog();
-
-			//Load in the file
-			if (result == true)
+			//Load in the file chosen in btnImport_Click
+			if (e.Argument != null)
 			{
 				try
 				{
 					// Open document
-					string fileName = openFileDlg.FileName;
+					string fileName = (string)e.Argument;
                     if (File.Exists(fileName) == true)
                     {
                         //Load taxstar interchange file

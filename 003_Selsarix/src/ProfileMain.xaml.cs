@@ -67,7 +67,7 @@ namespace Selsarix
                 {
                     _Profile = new Profile(_ProfileID);
                 }
-                catch (TaxstarException.TXDataException ex)
+                catch (TXDataException ex)
                 {
                     System.Windows.MessageBox.Show(
                         "An error occurred while retrieving the profile data. Taxstar is unable to open the Profile. Message: "
@@ -81,7 +81,7 @@ namespace Selsarix
                     // catch expects.
                     GetLicense();
                 }
-                catch (TaxstarException.TXDataException ex)
+                catch (TXDataException ex)
                 {
                     System.Windows.MessageBox.Show("An error occurred while retrieving the license data. Taxstar is unable to open the Profile. Message: "
                         + ex.Message, "Error opening Profile", System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Error);
@@ -94,7 +94,7 @@ namespace Selsarix
                     // sections are visible below.
                     pers = new ProfilePersonalisation(this._ProfileID);
                 }
-                catch (TaxstarException.TXDataException ex)
+                catch (TXDataException ex)
                 {
                     System.Windows.MessageBox.Show("An error occurred while retrieving the profile personalisation data. Taxstar is unable to open the Profile. Message: "
                         + ex.Message, "Error opening Profile", System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Error);
@@ -420,17 +420,17 @@ namespace Selsarix
                     // Medium severity. Because this runs inside the Loaded handler, the exception
                     // leaves the event rather than closing the window, unlike the three load steps
                     // above.
-                    throw new TaxstarException.TXDataException(GalvaRo.Framework.Library.ErrorSeverity.Medium, iox.Source,
+                    throw new TXDataException(GalvaRo.Framework.Library.ErrorSeverity.Medium, iox.Source,
                         "ProfileImport interest error", iox.Message);
                 }
                 catch (ArgumentException aex)
                 {
-                    throw new TaxstarException.TXDataException(GalvaRo.Framework.Library.ErrorSeverity.Medium, aex.Source,
+                    throw new TXDataException(GalvaRo.Framework.Library.ErrorSeverity.Medium, aex.Source,
                             "ProfileImport interest error", aex.Message);
                 }
-                catch (TaxstarException.TXDataException iex)
+                catch (TXDataException iex)
                 {
-                    throw new TaxstarException.TXDataException(GalvaRo.Framework.Library.ErrorSeverity.Medium, iex.Source,
+                    throw new TXDataException(GalvaRo.Framework.Library.ErrorSeverity.Medium, iex.Source,
                         "ProfileImport Interest error", iex.Message);
                 }
             }
@@ -666,7 +666,7 @@ namespace Selsarix
                 ha.GetData();
                 ha.ShowDialog();
             }
-            catch (TaxstarException.TXDataException iox)
+            catch (TXDataException iox)
             {
                 System.Windows.MessageBox.Show("Taxstar is unable to display Help About. Message is: "
                     + iox.Message, "Error opening Help About", System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Error);
@@ -802,7 +802,7 @@ namespace Selsarix
                 ha.GetData();
                 ha.ShowDialog();
             }
-            catch (TaxstarException.TXDataException iox)
+            catch (TXDataException iox)
             {
                 System.Windows.MessageBox.Show("Taxstar is unable to display Help About. Message is: "
                     + iox.Message, "Error opening Help About", System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Error);
@@ -844,7 +844,7 @@ namespace Selsarix
                         this.SetPersonalisation();
                     }
                 }
-                catch (TaxstarException.TXDataException iox)
+                catch (TXDataException iox)
                 {
                     MessageBox.Show("Taxstar encountered an error in Personalisation. Message is: "
                         + iox.Message, "Error in Personalisation", System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Error);
@@ -1175,7 +1175,7 @@ namespace Selsarix
                     print.ShowDialog();
                 }
             }
-            catch (TaxstarException.TXDataException iox)
+            catch (TXDataException iox)
             {
                 MessageBox.Show("Taxstar ecnountered an error in creating the print file. Message is: "
                     + iox.Message, "Error in Print", System.Windows.MessageBoxButton.OK, MessageBoxImage.Error);
@@ -1205,9 +1205,9 @@ namespace Selsarix
             {
                 this.lic.ReadLicense();
             }
-            catch (TaxstarException.TXDataException iox)
+            catch (TXDataException iox)
             {
-                throw new TaxstarException.TXDataException(iox.Severity, iox.Source, "Retrieve license", iox.Message);
+                throw new TXDataException(iox.Severity, iox.Source, "Retrieve license", iox.Message);
             }
         }
         

@@ -5,6 +5,7 @@ using MigraDocCore.DocumentObjectModel;
 using MigraDocCore.DocumentObjectModel.IO;
 using Shapes = MigraDocCore.DocumentObjectModel.Shapes;
 using MigraDocCore.DocumentObjectModel.Tables;
+using GalvaRo.Framework.Library;
 
 namespace Selsarix
 {

@@ -1037,9 +1037,11 @@ namespace Selsarix
 				lm.GetData();
 				lm.ShowDialog();
 				// The licence is read again after the dialog closes, so any change made in the
-				// dialog shows at once.
+				// dialog shows at once. As in GetLicense, the file is read only when a validator is
+				// configured: without one ReadLicense would try to write a new file and close Taxstar.
 				lic = new TaxstarLicense();
-				lic.ReadLicense();
+				if (txc.Validator != "")
+					lic.ReadLicense();
 
                 DisplayLicenseDetails();
 
@@ -1198,8 +1200,10 @@ namespace Selsarix
 					bkup.UseZip64WhenSaving = Zip64Option.AsNecessary;
 					bkup.AddDirectory(DataHelper.GetDataFolder());
 					// TaxstarCodes.sdf is left out of the archive, so a restore never overwrites
-					// the codes database in the data folder.
-					bkup.RemoveEntry("TaxstarCodes.sdf");
+					// the codes database in the data folder. That file is made on first use, so it
+					// may not be there yet, and RemoveEntry throws for an entry the archive lacks.
+					if (bkup.ContainsEntry("TaxstarCodes.sdf"))
+						bkup.RemoveEntry("TaxstarCodes.sdf");
 					bkup.Comment = "Taxstar v2 database backup";
 					bkup.Save(txtBackupName.Text);
 				}

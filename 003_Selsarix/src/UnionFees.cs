@@ -474,7 +474,6 @@ namespace Selsarix
                     row.SetField<string>("ID", System.Guid.NewGuid().ToString());
                     row.SetField<string>("ProfileID", _ProfileID);
                     row.SetField<string>("ProfileDataID", _Item.ID);
-                    row.SetField<string>("Date", _Profile.StartDate.ToString("yyyyMMdd"));
                     tList.rmList.Rows.Add(row);
                     _isDirty = true;
                 }

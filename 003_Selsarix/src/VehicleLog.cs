@@ -574,7 +574,7 @@ namespace Selsarix
 		public void PrintToPdf(MigraDocCore.DocumentObjectModel.Section sectEmp)
 		{
 			Paragraph para;
-			Table tab;
+			MigraDocCore.DocumentObjectModel.Tables.Table tab;
 
 			para = sectEmp.AddParagraph();
 			para.AddFormattedText("Vehicle Log", TextFormat.Bold).Font.Size = 12;

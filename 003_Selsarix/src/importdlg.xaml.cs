@@ -8,6 +8,8 @@ using System.Diagnostics;
 using System.Windows;
 using System.Windows.Controls;
 using Microsoft.Win32;
+using DataClasses = Selsarix;
+using TheData = Selsarix;
 
 namespace Selsarix
 {
@@ -200,6 +202,22 @@ namespace Selsarix
 
         private void btnImport_Click(object sender, RoutedEventArgs e)
         {
+            // The file is chosen here, on the window's thread: a file dialog cannot be shown from
+            // the worker thread that runs ImportDocument.
+            Microsoft.Win32.OpenFileDialog openFile = new Microsoft.Win32.OpenFileDialog();
+
+            // Default file name
+            openFile.FileName = "TaxstarInterchange";
+            // Default file extension
+            openFile.DefaultExt = ".ta2";
+            // Filter files by extension
+            openFile.Filter = "Taxstar Interchange Files (.ta2)|*.ta2";
+            // Title of dialog window
+            openFile.Title = "Import Selsarix Interchange File";
+
+            // Show file open dialog box
+            Nullable<bool> result = openFile.ShowDialog();
+
             ProgressDialog pd = new ProgressDialog();
 
             pd.Owner = this;
@@ -209,7 +227,8 @@ namespace Selsarix
             pd.IsCancellingEnabled = true;
             pd.ShowProgressBar = false;
 
-            int arg = 1;
+            // The worker is given the chosen file's name, or null when none was chosen.
+            string arg = result == true ? openFile.FileName : null;
             try
             {
                 // ImportDocument runs through the progress dialog's worker, which is cast back
@@ -225,26 +244,14 @@ namespace Selsarix
 
         private void ImportDocument(object sender, System.ComponentModel.DoWorkEventArgs e)
         {
-            Microsoft.Win32.OpenFileDialog openFile = new Microsoft.Win32.OpenFileDialog();
             Profile prof = new Profile();
 
-            // Default file name
-            openFile.FileName = "TaxstarInterchange";
-            // Default file extension
-            openFile.DefaultExt = ".ta2";
-            // Filter files by extension
-            openFile.Filter = "Taxstar Interchange Files (.ta2)|*.ta2";
-            // Title of dialog window
-            openFile.Title = "Import Selsarix Interchange File";
-
-            // Show file open dialog box
-            Nullable<bool> result = openFile.ShowDialog();
-
-            if (result == true)
+            // The file chosen in btnImport_Click
+            if (e.Argument != null)
             {
                 // Process result
                 //import profile data
-                string importFile = openFile.FileName;
+                string importFile = (string)e.Argument;
                 if (File.Exists(importFile))
                 {
                     try

@@ -22,6 +22,7 @@ using Image = MigraDocCore.DocumentObjectModel.Shapes.Image;
 using Paragraph = MigraDocCore.DocumentObjectModel.Paragraph;
 using Section = MigraDocCore.DocumentObjectModel.Section;
 using Color = MigraDocCore.DocumentObjectModel.Color;
+using ImageSource = MigraDocCore.DocumentObjectModel.MigraDoc.DocumentObjectModel.Shapes.ImageSource;
 
 namespace Selsarix
 {
@@ -244,8 +245,13 @@ namespace Selsarix
                 Section section = doc.AddSection();
                 section.PageSetup.Orientation = MigraDocCore.DocumentObjectModel.Orientation.Landscape;
 
-                // Add image to header
-                Image img = section.Headers.Primary.AddImage(DataHelper.GetAppFolder() + "//Logos//18x18white.png");
+                // Add image to header. MigraDocCore reads image files through the image source
+                // implementation, which is set once.
+                if (ImageSource.ImageSourceImpl == null)
+                {
+                    ImageSource.ImageSourceImpl = new PdfSharpCore.Utils.ImageSharpImageSource<SixLabors.ImageSharp.PixelFormats.Rgba32>();
+                }
+                Image img = section.Headers.Primary.AddImage(ImageSource.FromFile(DataHelper.GetAppFolder() + "//Logos//18x18white.png"));
                 img.Height = "2.0cm";
                 img.LockAspectRatio = true;
                 img.RelativeVertical = RelativeVertical.Line;
@@ -1285,9 +1291,8 @@ namespace Selsarix
                 progressMessage = string.Format(statusMessage, pgIncrement);
                 worker.ReportProgress(pgIncrement, progressMessage);
 
-                // The first argument (false) makes the renderer produce non-Unicode text. Font
-                // embedding uses the PDFsharp default.
-                PdfDocumentRenderer renderer = new PdfDocumentRenderer(false, PdfSharpCore.Pdf.PdfFontEmbedding.Default);
+                // The argument (false) makes the renderer produce non-Unicode text.
+                PdfDocumentRenderer renderer = new PdfDocumentRenderer(false);
                 renderer.Document = doc;
                 renderer.RenderDocument();
 

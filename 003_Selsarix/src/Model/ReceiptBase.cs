@@ -2,6 +2,10 @@ using System;
 
 namespace Selsarix.Model
 {
+    /// <summary>
+    /// Base of the receipt model classes such as ReceiptOwner. It holds nothing of its own yet;
+    /// its subclasses are built through its parameterless constructor.
+    /// </summary>
     public class ReceiptBase
     {
     }

@@ -1,0 +1,77 @@
+using System;
+using System.Windows;
+using System.Windows.Controls;
+
+namespace Selsarix
+{
+    /// <summary>
+    /// Shows the licence that TaxstarLicense holds: licensee, customer, dates and the level of
+    /// each module. Only the licensee name can be changed, and only when a validator is configured,
+    /// because TaxstarLicense can write its file only with one. Levels and dates stay as the
+    /// licence file gives them.
+    /// </summary>
+    public partial class LicenseManagerDlg : Window
+    {
+        private TaxstarLicense lic;
+        private TaxstarConfig txc;
+
+        public LicenseManagerDlg()
+        {
+            InitializeComponent();
+        }
+
+        /// <summary>
+        /// Reads the licence the way TaxstarMain does at start: the licence file is read only when
+        /// a validator is configured; otherwise the values of a new TaxstarLicense (the trial) show.
+        /// </summary>
+        public void GetData()
+        {
+            txc = new TaxstarConfig();
+            lic = new TaxstarLicense();
+            if (txc.Validator != "")
+            {
+                lic.ReadLicense();
+            }
+
+            txtLicensedTo.Text = lic.LicensedTo;
+            txtCustomerRef.Text = lic.CustomerRef;
+            txtCustomerSince.Text = lic.CustomerSince.ToShortDateString();
+            txtLicenseFrom.Text = lic.LicenseFrom.ToShortDateString();
+            txtExpires.Text = lic.Expires.ToShortDateString();
+            txtDaysLeft.Text = lic.DaysLeft.ToString();
+            txtModule.Text = lic.LicenseModule;
+            txtPersonalLevel.Text = lic.PersonalLevel;
+            txtPropertyLevel.Text = lic.PropertyLevel;
+            txtInvestmentLevel.Text = lic.InvestmentLevel;
+            txtVehicleLevel.Text = lic.VehicleLevel;
+
+            txtLicensedTo.IsReadOnly = txc.Validator == "";
+            // Filling the name above raised TextChanged; nothing has been changed yet.
+            btnSave.IsEnabled = false;
+        }
+
+        private void txtLicensedTo_TextChanged(object sender, TextChangedEventArgs e)
+        {
+            btnSave.IsEnabled = txc != null && txc.Validator != "" && txtLicensedTo.Text != "";
+        }
+
+        private void btnSave_Click(object sender, RoutedEventArgs e)
+        {
+            try
+            {
+                lic.LicensedTo = txtLicensedTo.Text;
+                lic.Save();
+                btnSave.IsEnabled = false;
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show("Taxstar is unable to save the license. Message:\n\n" + ex.Message, "License Error", MessageBoxButton.OK, MessageBoxImage.Hand);
+            }
+        }
+
+        private void btnClose_Click(object sender, RoutedEventArgs e)
+        {
+            this.Close();
+        }
+    }
+}
