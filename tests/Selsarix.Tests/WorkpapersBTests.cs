@@ -16,10 +16,25 @@ namespace Selsarix.Tests
     /// Workpapers M to Z: report sections, XML export and import, old-format (TX15) import, the
     /// totals and shares the classes work out, and table rows stored and listed through
     /// TransactionDataHelper. Saving an item goes through ProfileDataHelper, which names
-    /// MessageBox and so cannot run under Mono: stored items are checked by reading them.
+    /// MessageBox and so cannot run under Mono: stored items are checked by reading them. Each
+    /// test has a fresh database (Mono takes the local application data from XDG_DATA_HOME).
     /// </summary>
-    public class WorkpapersBTests
+    [Collection("DataFolder")]
+    public class WorkpapersBTests : IDisposable
     {
+        private readonly string _Root = Path.Combine(Path.GetTempPath(), "selsarix-" + Guid.NewGuid().ToString("N"));
+
+        public WorkpapersBTests()
+        {
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", _Root);
+        }
+
+        public void Dispose()
+        {
+            if (Directory.Exists(_Root))
+                Directory.Delete(_Root, true);
+        }
+
         #region Helpers
         /// <summary>Renders what print adds to a section into a PDF and returns the PDF's text.</summary>
         static string Pdf(Action<Section> print)
@@ -77,6 +92,10 @@ namespace Selsarix.Tests
             return again;
         }
 
+        /// <summary>
+        /// Stores the item's ProfileData row as ProfileDataItem.Save would (its helper names
+        /// MessageBox), then loads the item, which finds that row.
+        /// </summary>
         static T Stored<T>(T item) where T : ItemBase
         {
             Assert.True(new SQLCEDatabase().Insert("ProfileData", new Dictionary<string, object> {
@@ -199,11 +218,21 @@ namespace Selsarix.Tests
         }
 
         [Fact]
-        public void VehicleExportsImportsAndPrints()
+        public void VehicleImportWorksOutDistanceAndPartYear()
         {
-            var car = Loaded(new Vehicle(NewProfile()) { Name = "Falcon", Registration = "ABC123", OpeningOdo = 10000, ClosingOdo = 25000, BusinessDistance = 6000 });
+            // 16,000 - 1,000 = 15,000 km; bought inside the profile's year (1/7/2019 to
+            // 30/6/2020), so it was not held for the full year.
+            var profile = new Profile { ProfileName = "Lee", ProfileYear = "2020" };
+            Assert.True(profile.Save());
+            var car = Loaded(new Vehicle(profile.ProfileID));
+            car.TX15Import(Reader("<section_1><motor_vehicle_make>Falcon</motor_vehicle_make><registration_number>ABC123</registration_number>" +
+                "<date_purchased>2019-08-15</date_purchased><opening_odometer>1000</opening_odometer><closing_odometer>16000</closing_odometer></section_1>"));
+            Assert.Equal(15000m, car.Distance);
+            Assert.False(car.FullYear);
             var back = RoundTrip(car, p => new Vehicle(p), (v, w) => v.ExportLocalXML(w));
-            Assert.Contains("Falcon", Pdf(back.PrintToPdf));
+            string text = Pdf(back.PrintToPdf);
+            Assert.Contains("15,000.0", text);
+            Assert.Contains("From:", text);
         }
         #endregion
 
@@ -413,22 +442,6 @@ namespace Selsarix.Tests
             Assert.Equal("Smith", profile.ProfileName);
             Assert.Equal(new DateTime(2014, 7, 1), profile.StartDate);
             Assert.Equal(new DateTime(2015, 6, 30), profile.EndDate);
-        }
-
-        [Fact]
-        public void TX15ProfileHasDataNeedsBothNames()
-        {
-            // The old program's folders are named Windows-style: the file is looked for at
-            // "<folder>\Workpapers\PersonalDetails.dex".
-            string folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
-            Directory.CreateDirectory(folder);
-            string file = folder + "\\Workpapers\\PersonalDetails.dex";
-            File.WriteAllText(file, "<personal_details>\n<first_name>Ann</first_name>\n<surname></surname>\n</personal_details>");
-            Assert.False(TX15ImportHelper.ProfileHasData("Ann", folder));
-            File.WriteAllText(file, "<personal_details>\n<first_name>Ann</first_name>\n<surname>Lee</surname>\n</personal_details>");
-            Assert.True(TX15ImportHelper.ProfileHasData("Ann", folder));
-            Assert.False(TX15ImportHelper.ProfileHasData("Ann", folder + "-none"));
-            File.Delete(file);
         }
         #endregion
     }

@@ -1,0 +1,153 @@
+using System;
+using System.Data;
+using System.IO;
+using System.Text;
+using MigraDocCore.DocumentObjectModel;
+using MigraDocCore.Rendering;
+using PdfSharpCore.Pdf;
+using PdfSharpCore.Pdf.Content;
+using PdfSharpCore.Pdf.Content.Objects;
+using PdfSharpCore.Pdf.IO;
+using Selsarix;
+using Xunit;
+
+namespace Selsarix.Tests
+{
+    /// <summary>
+    /// The data behind the profile window's tiles: the notes and budget that NotesUC and BudgetUC
+    /// save, and the report that the print dialog builds from the workpapers' sections, each on a
+    /// saved profile in a fresh data folder.
+    /// </summary>
+    [Collection("DataFolder")]
+    public class ProfileWindowTests : IDisposable
+    {
+        private readonly string _Root = Path.Combine(Path.GetTempPath(), "selsarix-" + Guid.NewGuid().ToString("N"));
+        private readonly string _ProfileID;
+
+        public ProfileWindowTests()
+        {
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", _Root);
+            Profile profile = new Profile { ProfileName = "Smith", ProfileYear = "2024" };
+            profile.SetStartAndEnd();
+            Assert.True(profile.Save());
+            _ProfileID = profile.ProfileID;
+        }
+
+        public void Dispose()
+        {
+            Directory.Delete(_Root, true);
+        }
+
+        [Fact]
+        public void Note_IsSavedReadBackChangedAndDeleted()
+        {
+            // A row added as the grid adds it: Notes gives it its ID and owner.
+            Notes notes = new Notes(_ProfileID);
+            DataRow row = notes.NotesList.NewRow();
+            row["NoteSubject"] = "O'Brien & Co";
+            row["NoteBody"] = "Call <Tuesday>\nabout the return";
+            notes.NotesList.Rows.Add(row);
+            Assert.True(notes.Save());
+
+            Notes stored = new Notes(_ProfileID);
+            Assert.Equal(1, stored.NotesList.Rows.Count);
+            Assert.Equal("O'Brien & Co", stored.NotesList.Rows[0]["NoteSubject"]);
+            Assert.Equal("Call <Tuesday>\nabout the return", stored.NotesList.Rows[0]["NoteBody"]);
+
+            stored.NotesList.Rows[0]["NoteSubject"] = "Renamed";
+            Assert.True(stored.Save());
+            Assert.Equal("Renamed", new Notes(_ProfileID).NotesList.Rows[0]["NoteSubject"]);
+
+            stored.NotesList.Rows[0]["DelRow"] = true;
+            Assert.True(stored.Save());
+            Assert.Equal(0, new Notes(_ProfileID).NotesList.Rows.Count);
+        }
+
+        [Fact]
+        public void BudgetLines_ScheduledOverTheYear_AreReadBackAndDeletedThroughTheHelper()
+        {
+            BudgetSetter budget = new BudgetSetter(_ProfileID, _ProfileID, "Budget");
+            budget.BudgetDetail = "Rent <flat>";
+            budget.BudgetType = "Expense";
+            budget.BudgetCategory = "Housing";
+            budget.BudgetAmount = 1200m;
+            budget.BudgetShare = 50m;
+            budget.BudgetStartDate = new DateTime(2023, 7, 15);
+            budget.BudgetFrequency = "Quarterly";
+            Assert.True(budget.CreateBudgetEntries());
+
+            // 1 July 2023 to 30 June 2024: July, October, January and April.
+            DataTable dt = BudgetDataHelper.GetBudgetTransactionList(_ProfileID);
+            Assert.Equal(4, dt.Rows.Count);
+            DataRow first = dt.Select("", "Date")[0];
+            Assert.Equal(new DateTime(2023, 7, 15), first["Date"]);
+            Assert.Equal("Rent <flat>", DataHelper.DecodeString(first["Text1"].ToString()));
+            Assert.Equal(600m, first["Value5"]);
+
+            // As BudgetUC loads the rows (text decoded, Del cleared) and saves one ticked Del.
+            foreach (DataRow dr in dt.Rows)
+            {
+                dr["Text1"] = DataHelper.DecodeString(dr["Text1"].ToString());
+                dr["Del"] = false;
+            }
+            first["Del"] = true;
+            Assert.True(BudgetDataHelper.SaveProfileDataBudgetTransaction(dt));
+
+            DataTable after = BudgetDataHelper.GetBudgetTransactionList(_ProfileID);
+            Assert.Equal(3, after.Rows.Count);
+            Assert.Equal("Rent <flat>", DataHelper.DecodeString(after.Rows[0]["Text1"].ToString()));
+        }
+
+        [Fact]
+        public void Report_OfSeveralWorkpapers_IsAPdfThatOpensWithTheirValues()
+        {
+            // The sections as PrintPDF's DoPrint adds them. The workpapers are filled in memory
+            // (reading stored workpaper XML names a WPF type in ItemBase); the notes are stored.
+            Notes notes = new Notes(_ProfileID);
+            DataRow note = notes.NotesList.NewRow();
+            note["NoteSubject"] = "Receipts";
+            notes.NotesList.Rows.Add(note);
+            Assert.True(notes.Save());
+
+            Document doc = new Document();
+            Section secEmp = doc.AddSection();
+            secEmp.AddParagraph("Employment Income");
+            Allowances oALL = new Allowances(_ProfileID);
+            oALL.GetData();
+            DataRow row = oALL.ItemTable.NewRow();
+            row["Description"] = "Tool allowance";
+            row["Amount"] = 10.50m;
+            oALL.ItemTable.Rows.Add(row);
+            oALL.PrintToPdf(secEmp);
+            Section secOther = doc.AddSection();
+            StudentLoan oSL = new StudentLoan(_ProfileID, "Student Loan");
+            oSL.GetData();
+            oSL.HELP = 12345.60m;
+            oSL.PrintToPdf(secOther);
+            Section secNotes = doc.AddSection();
+            new Notes(_ProfileID).PrintToPdf(secNotes);
+
+            PdfDocumentRenderer renderer = new PdfDocumentRenderer(false) { Document = doc };
+            renderer.RenderDocument();
+            string strFile = Path.Combine(_Root, "Selsarix - Smith.pdf");
+            renderer.PdfDocument.Save(strFile);
+
+            StringBuilder text = new StringBuilder();
+            foreach (PdfPage page in PdfReader.Open(strFile, PdfDocumentOpenMode.ReadOnly).Pages)
+            {
+                Collect(ContentReader.ReadContent(page), text);
+            }
+            Assert.Contains("Tool allowance", text.ToString());
+            Assert.Contains("10.50", text.ToString());
+            Assert.Contains("12,345.60", text.ToString());
+            Assert.Contains("Receipts", text.ToString());
+        }
+
+        private static void Collect(CObject obj, StringBuilder text)
+        {
+            if (obj is CString s) text.Append(s.Value).Append(' ');
+            else if (obj is CSequence seq) foreach (CObject o in seq) Collect(o, text);
+            else if (obj is COperator op) foreach (CObject o in op.Operands) Collect(o, text);
+        }
+    }
+}
