@@ -91,8 +91,7 @@ namespace Selsarix
                 {
                     // The Del column is added only to tables read from the database. Save later
                     // reads it to decide between delete and update.
-                    dt.Columns.Add("Del", typeof(Boolean));
-                    dt.Columns["Del"].DefaultValue = false;
+                    dt.Columns.Add(new DataColumn("Del", typeof(Boolean)) { DefaultValue = false });
                 }
                 return dt;
             }
@@ -121,8 +120,7 @@ namespace Selsarix
                 }
                 else
                 {
-                    dt.Columns.Add("Del", typeof(Boolean));
-                    dt.Columns["Del"].DefaultValue = false;
+                    dt.Columns.Add(new DataColumn("Del", typeof(Boolean)) { DefaultValue = false });
                 }
                 return dt;
             }

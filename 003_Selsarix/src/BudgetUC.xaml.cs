@@ -76,8 +76,8 @@ namespace Selsarix
         }
 
         /// <summary>
-        /// Loads the budget rows with their text decoded and Del cleared, as unchanged rows, since
-        /// the save helper encodes the text again and reads Del on every row.
+        /// Loads the budget rows with their text decoded, as unchanged rows, since the save helper
+        /// encodes the text again.
         /// </summary>
         private void GetData()
         {
@@ -92,7 +92,6 @@ namespace Selsarix
                     dr["Text3"] = DataHelper.DecodeString(dr["Text3"].ToString());
                     dr["Text4"] = DataHelper.DecodeString(dr["Text4"].ToString());
                     dr["Text5"] = DataHelper.DecodeString(dr["Text5"].ToString());
-                    dr["Del"] = false;
                 }
                 dtBudget.AcceptChanges();
                 dtBudget.DefaultView.Sort = "Date";

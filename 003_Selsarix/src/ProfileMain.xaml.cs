@@ -7,6 +7,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media.Animation;
 using PdfSharpCore;
+using TaxstarException = Selsarix;
 
 namespace Selsarix
 { 
@@ -67,7 +68,7 @@ namespace Selsarix
                 {
                     _Profile = new Profile(_ProfileID);
                 }
-                catch (TXDataException ex)
+                catch (TaxstarException.TXDataException ex)
                 {
                     System.Windows.MessageBox.Show(
                         "An error occurred while retrieving the profile data. Taxstar is unable to open the Profile. Message: "
@@ -81,7 +82,7 @@ namespace Selsarix
                     // catch expects.
                     GetLicense();
                 }
-                catch (TXDataException ex)
+                catch (TaxstarException.TXDataException ex)
                 {
                     System.Windows.MessageBox.Show("An error occurred while retrieving the license data. Taxstar is unable to open the Profile. Message: "
                         + ex.Message, "Error opening Profile", System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Error);
@@ -94,7 +95,7 @@ namespace Selsarix
                     // sections are visible below.
                     pers = new ProfilePersonalisation(this._ProfileID);
                 }
-                catch (TXDataException ex)
+                catch (TaxstarException.TXDataException ex)
                 {
                     System.Windows.MessageBox.Show("An error occurred while retrieving the profile personalisation data. Taxstar is unable to open the Profile. Message: "
                         + ex.Message, "Error opening Profile", System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Error);
@@ -420,17 +421,17 @@ namespace Selsarix
                     // Medium severity. Because this runs inside the Loaded handler, the exception
                     // leaves the event rather than closing the window, unlike the three load steps
                     // above.
-                    throw new TXDataException(GalvaRo.Framework.Library.ErrorSeverity.Medium, iox.Source,
+                    throw new TaxstarException.TXDataException(GalvaRo.Framework.Library.ErrorSeverity.Medium, iox.Source,
                         "ProfileImport interest error", iox.Message);
                 }
                 catch (ArgumentException aex)
                 {
-                    throw new TXDataException(GalvaRo.Framework.Library.ErrorSeverity.Medium, aex.Source,
+                    throw new TaxstarException.TXDataException(GalvaRo.Framework.Library.ErrorSeverity.Medium, aex.Source,
                             "ProfileImport interest error", aex.Message);
                 }
-                catch (TXDataException iex)
+                catch (TaxstarException.TXDataException iex)
                 {
-                    throw new TXDataException(GalvaRo.Framework.Library.ErrorSeverity.Medium, iex.Source,
+                    throw new TaxstarException.TXDataException(GalvaRo.Framework.Library.ErrorSeverity.Medium, iex.Source,
                         "ProfileImport Interest error", iex.Message);
                 }
             }
@@ -666,7 +667,7 @@ namespace Selsarix
                 ha.GetData();
                 ha.ShowDialog();
             }
-            catch (TXDataException iox)
+            catch (TaxstarException.TXDataException iox)
             {
                 System.Windows.MessageBox.Show("Taxstar is unable to display Help About. Message is: "
                     + iox.Message, "Error opening Help About", System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Error);
@@ -802,7 +803,7 @@ namespace Selsarix
                 ha.GetData();
                 ha.ShowDialog();
             }
-            catch (TXDataException iox)
+            catch (TaxstarException.TXDataException iox)
             {
                 System.Windows.MessageBox.Show("Taxstar is unable to display Help About. Message is: "
                     + iox.Message, "Error opening Help About", System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Error);
@@ -844,7 +845,7 @@ namespace Selsarix
                         this.SetPersonalisation();
                     }
                 }
-                catch (TXDataException iox)
+                catch (TaxstarException.TXDataException iox)
                 {
                     MessageBox.Show("Taxstar encountered an error in Personalisation. Message is: "
                         + iox.Message, "Error in Personalisation", System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Error);
@@ -1175,7 +1176,7 @@ namespace Selsarix
                     print.ShowDialog();
                 }
             }
-            catch (TXDataException iox)
+            catch (TaxstarException.TXDataException iox)
             {
                 MessageBox.Show("Taxstar ecnountered an error in creating the print file. Message is: "
                     + iox.Message, "Error in Print", System.Windows.MessageBoxButton.OK, MessageBoxImage.Error);
@@ -1205,9 +1206,9 @@ namespace Selsarix
             {
                 this.lic.ReadLicense();
             }
-            catch (TXDataException iox)
+            catch (TaxstarException.TXDataException iox)
             {
-                throw new TXDataException(iox.Severity, iox.Source, "Retrieve license", iox.Message);
+                throw new TaxstarException.TXDataException(iox.Severity, iox.Source, "Retrieve license", iox.Message);
             }
         }
         

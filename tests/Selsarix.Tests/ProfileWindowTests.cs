@@ -84,11 +84,10 @@ namespace Selsarix.Tests
             Assert.Equal("Rent <flat>", DataHelper.DecodeString(first["Text1"].ToString()));
             Assert.Equal(600m, first["Value5"]);
 
-            // As BudgetUC loads the rows (text decoded, Del cleared) and saves one ticked Del.
+            // As BudgetUC loads the rows (text decoded) and saves one ticked Del.
             foreach (DataRow dr in dt.Rows)
             {
                 dr["Text1"] = DataHelper.DecodeString(dr["Text1"].ToString());
-                dr["Del"] = false;
             }
             first["Del"] = true;
             Assert.True(BudgetDataHelper.SaveProfileDataBudgetTransaction(dt));

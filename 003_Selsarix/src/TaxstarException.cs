@@ -1,8 +1,0 @@
-using System;
-
-namespace Selsarix
-{
-    public class TaxstarException : Exception
-    {
-    }
-}
