@@ -238,19 +238,6 @@ namespace Selsarix
 		/// </summary>
 		private void btnImport_Click(object sender, RoutedEventArgs e)
 		{
-			// The file is chosen here, on the window's thread: a file dialog cannot be shown from
-			// the worker thread that runs ImportDocument.
-			Microsoft.Win32.OpenFileDialog openFileDlg = new Microsoft.Win32.OpenFileDialog();
-
-			// Set filter options and filter index
-			openFileDlg.FileName = "TaxstarInterchange";
-			openFileDlg.DefaultExt = ".ta2";
-			openFileDlg.Filter = "Taxstar Interchange Files (.ta2)|*.ta2";
-			openFileDlg.Title = "Import Selsarix Interchange File";
-
-			// Show open file dialog box
-			bool? result = openFileDlg.ShowDialog();
-
 			ProgressDialog myDialog = new ProgressDialog();
 
 			myDialog.DialogText = "Import Taxstar Profile";
@@ -259,8 +246,9 @@ namespace Selsarix
 			myDialog.IsCancellingEnabled = true;
 			myDialog.ShowProgressBar = false;
 
-			// The worker is given the chosen file's name, or null when none was chosen.
-			myDialog.RunWorkerThread(result == true ? openFileDlg.FileName : null, ImportDocument);
+			int input = 1;
+			// The input value is passed to the worker but is not read by ImportDocument.
+			myDialog.RunWorkerThread(input, ImportDocument);
 
             // The main window is reached by walking the fixed parent chain DockPanel, Grid,
             // DockPanel. Changing the layout that hosts this control breaks these casts.
@@ -286,15 +274,25 @@ namespace Selsarix
 		/// </summary>
 		private void ImportDocument(object sender, DoWorkEventArgs e)
 		{
+			Microsoft.Win32.OpenFileDialog openFileDlg = new Microsoft.Win32.OpenFileDialog();
             Profile p = new Profile();
 
-			//Load in the file chosen in btnImport_Click
-			if (e.Argument != null)
+			// Set filter options and filter index
+			openFileDlg.FileName = "TaxstarInterchange";
+			openFileDlg.DefaultExt = ".ta2";
+			openFileDlg.Filter = "Taxstar Interchange Files (.ta2)|*.ta2";
+			openFileDlg.Title = "Import Selsarix Interchange File";
+
+			// Show open file dialog box
+			bool? result = openFileDlg.ShowDialog();
+
+			//Load in the file
+			if (result == true)
 			{
 				try
 				{
 					// Open document
-					string fileName = (string)e.Argument;
+					string fileName = openFileDlg.FileName;
                     if (File.Exists(fileName) == true)
                     {
                         //Load taxstar interchange file

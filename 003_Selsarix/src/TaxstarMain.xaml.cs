@@ -1037,11 +1037,9 @@ namespace Selsarix
 				lm.GetData();
 				lm.ShowDialog();
 				// The licence is read again after the dialog closes, so any change made in the
-				// dialog shows at once. As in GetLicense, the file is read only when a validator is
-				// configured: without one ReadLicense would try to write a new file and close Taxstar.
+				// dialog shows at once.
 				lic = new TaxstarLicense();
-				if (txc.Validator != "")
-					lic.ReadLicense();
+				lic.ReadLicense();
 
                 DisplayLicenseDetails();
 

@@ -202,22 +202,6 @@ namespace Selsarix
 
         private void btnImport_Click(object sender, RoutedEventArgs e)
         {
-            // The file is chosen here, on the window's thread: a file dialog cannot be shown from
-            // the worker thread that runs ImportDocument.
-            Microsoft.Win32.OpenFileDialog openFile = new Microsoft.Win32.OpenFileDialog();
-
-            // Default file name
-            openFile.FileName = "TaxstarInterchange";
-            // Default file extension
-            openFile.DefaultExt = ".ta2";
-            // Filter files by extension
-            openFile.Filter = "Taxstar Interchange Files (.ta2)|*.ta2";
-            // Title of dialog window
-            openFile.Title = "Import Selsarix Interchange File";
-
-            // Show file open dialog box
-            Nullable<bool> result = openFile.ShowDialog();
-
             ProgressDialog pd = new ProgressDialog();
 
             pd.Owner = this;
@@ -227,8 +211,7 @@ namespace Selsarix
             pd.IsCancellingEnabled = true;
             pd.ShowProgressBar = false;
 
-            // The worker is given the chosen file's name, or null when none was chosen.
-            string arg = result == true ? openFile.FileName : null;
+            int arg = 1;
             try
             {
                 // ImportDocument runs through the progress dialog's worker, which is cast back
@@ -244,14 +227,26 @@ namespace Selsarix
 
         private void ImportDocument(object sender, System.ComponentModel.DoWorkEventArgs e)
         {
+            Microsoft.Win32.OpenFileDialog openFile = new Microsoft.Win32.OpenFileDialog();
             Profile prof = new Profile();
 
-            // The file chosen in btnImport_Click
-            if (e.Argument != null)
+            // Default file name
+            openFile.FileName = "TaxstarInterchange";
+            // Default file extension
+            openFile.DefaultExt = ".ta2";
+            // Filter files by extension
+            openFile.Filter = "Taxstar Interchange Files (.ta2)|*.ta2";
+            // Title of dialog window
+            openFile.Title = "Import Selsarix Interchange File";
+
+            // Show file open dialog box
+            Nullable<bool> result = openFile.ShowDialog();
+
+            if (result == true)
             {
                 // Process result
                 //import profile data
-                string importFile = (string)e.Argument;
+                string importFile = openFile.FileName;
                 if (File.Exists(importFile))
                 {
                     try
