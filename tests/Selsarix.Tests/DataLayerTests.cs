@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.IO;
-using Selsarix;
 using Xunit;
 
 namespace Selsarix.Tests
@@ -13,22 +12,8 @@ namespace Selsarix.Tests
     /// a new temporary folder.
     /// </summary>
     [Collection("DataFolder")]
-    public class DataLayerTests : IDisposable
+    public class DataLayerTests : DataFolderTest
     {
-        private readonly string _Root = Path.Combine(Path.GetTempPath(), "selsarix-" + Guid.NewGuid().ToString("N"));
-
-        public DataLayerTests()
-        {
-            Environment.SetEnvironmentVariable("XDG_DATA_HOME", _Root);
-        }
-
-        public void Dispose()
-        {
-            if (Directory.Exists(_Root))
-            {
-                Directory.Delete(_Root, true);
-            }
-        }
 
         private static void InsertItem(string id, string profileID, string workpaper, string display, string parentID = "")
         {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Data;
 using System.IO;
 using System.Xml;
-using Selsarix;
 using Xunit;
 
 namespace Selsarix.Tests
@@ -13,22 +12,8 @@ namespace Selsarix.Tests
     /// takes the local application data from XDG_DATA_HOME).
     /// </summary>
     [Collection("DataFolder")]
-    public class ProfileTests : IDisposable
+    public class ProfileTests : DataFolderTest
     {
-        private readonly string _Root = Path.Combine(Path.GetTempPath(), "selsarix-" + Guid.NewGuid().ToString("N"));
-
-        public ProfileTests()
-        {
-            Environment.SetEnvironmentVariable("XDG_DATA_HOME", _Root);
-        }
-
-        public void Dispose()
-        {
-            if (Directory.Exists(_Root))
-            {
-                Directory.Delete(_Root, true);
-            }
-        }
 
         private static Profile SaveNewProfile(string name, string jurisdiction, string year)
         {

@@ -6,9 +6,7 @@ using MigraDocCore.DocumentObjectModel;
 using MigraDocCore.Rendering;
 using PdfSharpCore.Pdf;
 using PdfSharpCore.Pdf.Content;
-using PdfSharpCore.Pdf.Content.Objects;
 using PdfSharpCore.Pdf.IO;
-using Selsarix;
 using Xunit;
 
 namespace Selsarix.Tests
@@ -19,23 +17,16 @@ namespace Selsarix.Tests
     /// saved profile in a fresh data folder.
     /// </summary>
     [Collection("DataFolder")]
-    public class ProfileWindowTests : IDisposable
+    public class ProfileWindowTests : DataFolderTest
     {
-        private readonly string _Root = Path.Combine(Path.GetTempPath(), "selsarix-" + Guid.NewGuid().ToString("N"));
         private readonly string _ProfileID;
 
         public ProfileWindowTests()
         {
-            Environment.SetEnvironmentVariable("XDG_DATA_HOME", _Root);
             Profile profile = new Profile { ProfileName = "Smith", ProfileYear = "2024" };
             profile.SetStartAndEnd();
             Assert.True(profile.Save());
             _ProfileID = profile.ProfileID;
-        }
-
-        public void Dispose()
-        {
-            Directory.Delete(_Root, true);
         }
 
         [Fact]
@@ -140,13 +131,6 @@ namespace Selsarix.Tests
             Assert.Contains("10.50", text.ToString());
             Assert.Contains("12,345.60", text.ToString());
             Assert.Contains("Receipts", text.ToString());
-        }
-
-        private static void Collect(CObject obj, StringBuilder text)
-        {
-            if (obj is CString s) text.Append(s.Value).Append(' ');
-            else if (obj is CSequence seq) foreach (CObject o in seq) Collect(o, text);
-            else if (obj is COperator op) foreach (CObject o in op.Operands) Collect(o, text);
         }
     }
 }

@@ -1,6 +1,3 @@
-using System;
-using System.IO;
-using Selsarix;
 using Xunit;
 
 namespace Selsarix.Tests
@@ -13,22 +10,8 @@ namespace Selsarix.Tests
     /// names MessageBox; so the import helper is tried on the paths that save nothing.
     /// </summary>
     [Collection("DataFolder")]
-    public class StartAndTransferTests : IDisposable
+    public class StartAndTransferTests : DataFolderTest
     {
-        private readonly string _Root = Path.Combine(Path.GetTempPath(), "selsarix-" + Guid.NewGuid().ToString("N"));
-
-        public StartAndTransferTests()
-        {
-            Environment.SetEnvironmentVariable("XDG_DATA_HOME", _Root);
-        }
-
-        public void Dispose()
-        {
-            if (Directory.Exists(_Root))
-            {
-                Directory.Delete(_Root, true);
-            }
-        }
 
         [Fact]
         public void ImportInterest_DropsRecordsBeforeTheirAccount_AndReportsBadXml()

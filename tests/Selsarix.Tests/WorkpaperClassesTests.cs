@@ -1,14 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Data;
-using System.IO;
-using System.Text;
-using System.Xml;
-using MigraDocCore.DocumentObjectModel;
-using MigraDocCore.Rendering;
-using PdfSharpCore.Pdf.Content;
-using PdfSharpCore.Pdf.Content.Objects;
-using Selsarix;
 using Xunit;
 
 namespace Selsarix.Tests
@@ -20,82 +11,18 @@ namespace Selsarix.Tests
     /// report section and its XML.
     /// </summary>
     [Collection("DataFolder")]
-    public class WorkpaperClassesTests : IDisposable
+    public class WorkpaperClassesTests : DataFolderTest
     {
-        private readonly string _Root = Path.Combine(Path.GetTempPath(), "selsarix-" + Guid.NewGuid().ToString("N"));
         private readonly string _ProfileID;
 
         public WorkpaperClassesTests()
         {
-            Environment.SetEnvironmentVariable("XDG_DATA_HOME", _Root);
             Profile profile = new Profile { ProfileName = "Smith", ProfileYear = "2024" };
             Assert.True(profile.Save());
             _ProfileID = profile.ProfileID;
         }
 
-        public void Dispose()
-        {
-            Directory.Delete(_Root, true);
-        }
-
         #region Helpers
-        private static T Load<T>(T wp) where T : ItemBase
-        {
-            wp.GetData();
-            return wp;
-        }
-
-        private static void Add(TableItemBase wp, params object[] nameValues)
-        {
-            DataRow row = wp.ItemTable.NewRow();
-            for (int i = 0; i < nameValues.Length; i += 2)
-                row[(string)nameValues[i]] = nameValues[i + 1];
-            wp.ItemTable.Rows.Add(row);
-        }
-
-        private static string Pdf(Action<Section> print)
-        {
-            Document doc = new Document();
-            print(doc.AddSection());
-            PdfDocumentRenderer renderer = new PdfDocumentRenderer(false) { Document = doc };
-            renderer.RenderDocument();
-            StringBuilder text = new StringBuilder();
-            foreach (var page in renderer.PdfDocument.Pages)
-                Collect(ContentReader.ReadContent(page), text);
-            return text.ToString();
-        }
-
-        private static void Collect(CObject obj, StringBuilder text)
-        {
-            if (obj is CString s) text.Append(s.Value).Append(' ');
-            else if (obj is CSequence seq) foreach (CObject o in seq) Collect(o, text);
-            else if (obj is COperator op) foreach (CObject o in op.Operands) Collect(o, text);
-        }
-
-        private static string Xml(Action<XmlTextWriter> export)
-        {
-            StringWriter sw = new StringWriter();
-            using (XmlTextWriter xw = new XmlTextWriter(sw))
-            {
-                xw.WriteStartElement("Export");
-                export(xw);
-                xw.WriteEndElement();
-            }
-            return sw.ToString();
-        }
-
-        private static string Part(string xml, string element)
-        {
-            XmlDocument doc = new XmlDocument();
-            doc.LoadXml(xml);
-            return doc.DocumentElement[element].OuterXml;
-        }
-
-        private static XmlReader Tx15(string xml)
-        {
-            return XmlReader.Create(new StringReader(xml));
-        }
-
         internal class CompilingSales : CapitalSalesBase
         {
             public CompilingSales(string strProfileID) : base(strProfileID, "Acme", "Share Capital Sales") { }

@@ -1,13 +1,5 @@
 using System;
 using System.Data;
-using System.IO;
-using System.Text;
-using System.Xml;
-using MigraDocCore.DocumentObjectModel;
-using MigraDocCore.Rendering;
-using PdfSharpCore.Pdf.Content;
-using PdfSharpCore.Pdf.Content.Objects;
-using Selsarix;
 using Xunit;
 
 namespace Selsarix.Tests
@@ -19,85 +11,18 @@ namespace Selsarix.Tests
     /// written by the transaction path and checked by reading them back.
     /// </summary>
     [Collection("DataFolder")]
-    public class WorkpapersATests : IDisposable
+    public class WorkpapersATests : DataFolderTest
     {
-        private readonly string _Root = Path.Combine(Path.GetTempPath(), "selsarix-" + Guid.NewGuid().ToString("N"));
         private readonly string _ProfileID;
 
         public WorkpapersATests()
         {
-            Environment.SetEnvironmentVariable("XDG_DATA_HOME", _Root);
             Profile profile = new Profile { ProfileName = "Smith", ProfileYear = "2024" };
             Assert.True(profile.Save());
             _ProfileID = profile.ProfileID;
         }
 
-        public void Dispose()
-        {
-            Directory.Delete(_Root, true);
-        }
-
         #region Helpers
-        private static T Load<T>(T wp) where T : ItemBase
-        {
-            wp.GetData();
-            return wp;
-        }
-
-        /// <summary>Adds a row the way the grid does: NewRow (defaults), values, Rows.Add.</summary>
-        private static void Add(TableItemBase wp, params object[] nameValues)
-        {
-            DataRow row = wp.ItemTable.NewRow();
-            for (int i = 0; i < nameValues.Length; i += 2)
-                row[(string)nameValues[i]] = nameValues[i + 1];
-            wp.ItemTable.Rows.Add(row);
-        }
-
-        private static string Pdf(Action<Section> print)
-        {
-            Document doc = new Document();
-            doc.DefaultPageSetup.Orientation = Orientation.Landscape;
-            print(doc.AddSection());
-            PdfDocumentRenderer renderer = new PdfDocumentRenderer(false) { Document = doc };
-            renderer.RenderDocument();
-            StringBuilder text = new StringBuilder();
-            foreach (var page in renderer.PdfDocument.Pages)
-                Collect(ContentReader.ReadContent(page), text);
-            return text.ToString();
-        }
-
-        private static void Collect(CObject obj, StringBuilder text)
-        {
-            if (obj is CString s) text.Append(s.Value).Append(' ');
-            else if (obj is CSequence seq) foreach (CObject o in seq) Collect(o, text);
-            else if (obj is COperator op) foreach (CObject o in op.Operands) Collect(o, text);
-        }
-
-        private static string Xml(Action<XmlTextWriter> export)
-        {
-            StringWriter sw = new StringWriter();
-            using (XmlTextWriter xw = new XmlTextWriter(sw))
-            {
-                xw.WriteStartElement("Export");
-                export(xw);
-                xw.WriteEndElement();
-            }
-            return sw.ToString();
-        }
-
-        /// <summary>The inner part of an export element, as the profile import hands it on.</summary>
-        private static string Part(string xml, string element)
-        {
-            XmlDocument doc = new XmlDocument();
-            doc.LoadXml(xml);
-            return doc.DocumentElement[element].OuterXml;
-        }
-
-        private static XmlReader Tx15(string xml)
-        {
-            return XmlReader.Create(new StringReader(xml));
-        }
-
         /// <summary>PostSave is the part of Save after the ProfileData row: rows to transactions and back.</summary>
         internal class SavingChildCare : ChildCare
         {

@@ -2,12 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.IO;
-using System.Text;
-using System.Text.RegularExpressions;
 using System.Xml;
-using MigraDocCore.DocumentObjectModel;
-using MigraDocCore.Rendering;
-using PdfSharpCore.Pdf;
 using Xunit;
 
 namespace Selsarix.Tests
@@ -20,42 +15,12 @@ namespace Selsarix.Tests
     /// test has a fresh database (Mono takes the local application data from XDG_DATA_HOME).
     /// </summary>
     [Collection("DataFolder")]
-    public class WorkpapersBTests : IDisposable
+    public class WorkpapersBTests : DataFolderTest
     {
-        private readonly string _Root = Path.Combine(Path.GetTempPath(), "selsarix-" + Guid.NewGuid().ToString("N"));
-
-        public WorkpapersBTests()
-        {
-            Environment.SetEnvironmentVariable("XDG_DATA_HOME", _Root);
-        }
-
-        public void Dispose()
-        {
-            if (Directory.Exists(_Root))
-                Directory.Delete(_Root, true);
-        }
 
         #region Helpers
-        /// <summary>Renders what print adds to a section into a PDF and returns the PDF's text.</summary>
-        static string Pdf(Action<Section> print)
-        {
-            var doc = new Document();
-            doc.Styles["Normal"].Font.Name = "DejaVu Sans";
-            doc.Styles.AddStyle("Table", "Normal");
-            print(doc.AddSection());
-            var renderer = new PdfDocumentRenderer(false) { Document = doc, PdfDocument = new PdfDocument() };
-            renderer.PdfDocument.Options.CompressContentStreams = false;
-            renderer.RenderDocument();
-            var ms = new MemoryStream();
-            renderer.PdfDocument.Save(ms, false);
-            string raw = Encoding.GetEncoding(1252).GetString(ms.ToArray());
-            var text = new StringBuilder();
-            foreach (Match m in Regex.Matches(raw, @"\(((?:\\.|[^\\)])*)\)\s*Tj"))
-                text.Append(Regex.Replace(m.Groups[1].Value, @"\\(.)", "$1")).Append(' ');
-            return text.ToString();
-        }
-
-        static string Xml(Action<XmlTextWriter> export)
+        /// <summary>The export as it is written, with no enclosing element, as ImportItem takes it.</summary>
+        new static string Xml(Action<XmlTextWriter> export)
         {
             var sw = new StringWriter();
             var xw = new XmlTextWriter(sw);
@@ -66,12 +31,6 @@ namespace Selsarix.Tests
 
         /// <summary>Old-format files hold one element a line, which the TX15 readers rely on.</summary>
         static XmlReader Reader(string xml) => XmlReader.Create(new StringReader(xml.Replace("><", ">\n<")));
-
-        static T Loaded<T>(T item) where T : ItemBase
-        {
-            item.GetData();
-            return item;
-        }
 
         /// <summary>
         /// Stores the workpaper's ProfileData row, imports one old-format row into it, stores its
@@ -85,7 +44,7 @@ namespace Selsarix.Tests
             T first = Stored(make(p));
             tx15(first, Reader("<row>" + row + "</row>"));
             Assert.True(TransactionDataHelper.SaveProfileDataTransaction(first.TranList.rmList));
-            T again = Loaded(make(p));
+            T again = Load(make(p));
             Assert.Equal(first.ItemID, again.ItemID);
             Assert.Equal(1, TransactionDataHelper.GetTransactionList(again.ItemID).Rows.Count);
             RoundTrip(again, make, export);
@@ -102,7 +61,7 @@ namespace Selsarix.Tests
                 { "ID", Guid.NewGuid().ToString() }, { "ProfileID", item.ProfileID }, { "ParentItemID", "" },
                 { "RelatedItemID", "" }, { "Workpaper", item.WorkpaperType }, { "DisplayName", item.DisplayName },
                 { "Type", "" }, { "XMLData", "" } }));
-            return Loaded(item);
+            return Load(item);
         }
 
         /// <summary>
@@ -112,7 +71,7 @@ namespace Selsarix.Tests
         static T RoundTrip<T>(T item, Func<string, T> make, Action<T, XmlTextWriter> export) where T : ItemBase
         {
             string xml = Xml(w => export(item, w));
-            T back = Loaded(make(NewProfile()));
+            T back = Load(make(NewProfile()));
             Assert.True(back.ImportItem(xml, false));
             Assert.Equal(xml, Xml(w => export(back, w)));
             return back;
@@ -125,7 +84,7 @@ namespace Selsarix.Tests
         [Fact]
         public void ManagedFundExportsImportsAndPrints()
         {
-            var fund = Loaded(new ManagedFund(NewProfile()) { Name = "Growth & Income", Code = "GRF01", Number = "N-77", Ownership = 33.33333m });
+            var fund = Load(new ManagedFund(NewProfile()) { Name = "Growth & Income", Code = "GRF01", Number = "N-77", Ownership = 33.33333m });
             var back = RoundTrip(fund, p => new ManagedFund(p), (f, w) => f.ExportLocalXML(w));
             Assert.Equal("Growth & Income", back.Name);
             string text = Pdf(back.PrintToPdf);
@@ -138,7 +97,7 @@ namespace Selsarix.Tests
         {
             // Indexed 1,000 + discount 500 + other 250 = 1,750; at 40% the shares are 400, 200,
             // 100 and 700, and a net gain of 900 gives 360.
-            var gain = Loaded(new ManagedFundCapitalGain(NewProfile()) { Ownership = 40 });
+            var gain = Load(new ManagedFundCapitalGain(NewProfile()) { Ownership = 40 });
             gain.TX15Import(Reader("<section_3><gross_indexed>1000</gross_indexed><gross_discount>500</gross_discount>" +
                 "<gross_other>250</gross_other><net_capital_gain>900</net_capital_gain></section_3>"));
             Assert.Equal(1750m, gain.GrossTotal);
@@ -153,7 +112,7 @@ namespace Selsarix.Tests
         [Fact]
         public void OtherAssetExportsImportsAndPrints()
         {
-            var asset = Loaded(new OtherAsset(NewProfile()) { Name = "Painting", Description = "Oil", Ownership = 50 });
+            var asset = Load(new OtherAsset(NewProfile()) { Name = "Painting", Description = "Oil", Ownership = 50 });
             var back = RoundTrip(asset, p => new OtherAsset(p), (a, w) => a.ExportLocalXML(w));
             Assert.Contains("Painting", Pdf(back.PrintToPdf));
         }
@@ -161,7 +120,7 @@ namespace Selsarix.Tests
         [Fact]
         public void PartnershipExportsImportsAndPrints()
         {
-            var firm = Loaded(new Partnership(NewProfile()) { Name = "Smithco", Description = "Farming", Ownership = 25 });
+            var firm = Load(new Partnership(NewProfile()) { Name = "Smithco", Description = "Farming", Ownership = 25 });
             var back = RoundTrip(firm, p => new Partnership(p), (f, w) => f.ExportLocalXML(w, false));
             string text = Pdf(s => back.PrintToPdf(s, false));
             Assert.Contains("Farming", text);
@@ -172,7 +131,7 @@ namespace Selsarix.Tests
         public void PartnershipIncomeSharesFollowOwnership()
         {
             // Primary 1,250.00 at 40% is 500.00; non-primary -300.00 is -120.00.
-            var income = Loaded(new PartnershipIncome(NewProfile()) { Primary = 1250, NonPrimary = -300 });
+            var income = Load(new PartnershipIncome(NewProfile()) { Primary = 1250, NonPrimary = -300 });
             income.Ownership = 40;
             Assert.Equal(500m, income.SharePrimary);
             Assert.Equal(-120m, income.ShareNonPrimary);
@@ -184,7 +143,7 @@ namespace Selsarix.Tests
         [Fact]
         public void PaymentSummaryExportsImportsAndPrints()
         {
-            var summary = Loaded(new PaymentSummary(NewProfile()) { Employer = "Acme", GrossPayments = 52000.5, TaxWithheld = 9800 });
+            var summary = Load(new PaymentSummary(NewProfile()) { Employer = "Acme", GrossPayments = 52000.5, TaxWithheld = 9800 });
             var back = RoundTrip(summary, p => new PaymentSummary(p), (s, w) => s.ExportLocalXML(w));
             string text = Pdf(back.PrintToPdf);
             Assert.Contains("52,000.50", text);
@@ -194,7 +153,7 @@ namespace Selsarix.Tests
         [Fact]
         public void PropertyExportsImportsAndPrints()
         {
-            var house = Loaded(new Property(NewProfile()) { PurchasePrice = 450000 });
+            var house = Load(new Property(NewProfile()) { PurchasePrice = 450000 });
             house.PropertyAddress.AddressStreet = "12 High St";
             var back = RoundTrip(house, p => new Property(p), (h, w) => h.ExportLocalXML(w));
             Assert.Equal("12 High St", back.Address);
@@ -204,7 +163,7 @@ namespace Selsarix.Tests
         [Fact]
         public void PropertyInsuranceExportsImportsAndPrints()
         {
-            var policy = Loaded(new PropertyInsurance(NewProfile(), "Cover", "") { Insurer = "Safeco", PremiumAmount = 1234.5m });
+            var policy = Load(new PropertyInsurance(NewProfile(), "Cover", "") { Insurer = "Safeco", PremiumAmount = 1234.5m });
             var back = RoundTrip(policy, p => new PropertyInsurance(p, "Cover", ""), (i, w) => i.ExportLocalXML(w));
             Assert.Contains("1234.50", Pdf(back.PrintToPdf));
         }
@@ -212,7 +171,7 @@ namespace Selsarix.Tests
         [Fact]
         public void ShareExportsImportsAndPrints()
         {
-            var share = Loaded(new Share(NewProfile()) { Name = "BHP", SRN = "X123", Ownership = 60 });
+            var share = Load(new Share(NewProfile()) { Name = "BHP", SRN = "X123", Ownership = 60 });
             var back = RoundTrip(share, p => new Share(p), (s, w) => s.ExportLocalXML(w));
             Assert.Contains("60.0000", Pdf(back.PrintToPdf));
         }
@@ -224,7 +183,7 @@ namespace Selsarix.Tests
             // 30/6/2020), so it was not held for the full year.
             var profile = new Profile { ProfileName = "Lee", ProfileYear = "2020" };
             Assert.True(profile.Save());
-            var car = Loaded(new Vehicle(profile.ProfileID));
+            var car = Load(new Vehicle(profile.ProfileID));
             car.TX15Import(Reader("<section_1><motor_vehicle_make>Falcon</motor_vehicle_make><registration_number>ABC123</registration_number>" +
                 "<date_purchased>2019-08-15</date_purchased><opening_odometer>1000</opening_odometer><closing_odometer>16000</closing_odometer></section_1>"));
             Assert.Equal(15000m, car.Distance);
@@ -250,7 +209,7 @@ namespace Selsarix.Tests
         [Fact]
         public void MiscIncomeUSAImportedRowsTotalAndPrint()
         {
-            var misc = Loaded(new MiscIncomeUSA(NewProfile(), "Misc"));
+            var misc = Load(new MiscIncomeUSA(NewProfile(), "Misc"));
             Assert.True(misc.ImportItem("<MiscIncomeUS><Item><ID>m1</ID><PayerName>Acme</PayerName><AmountPaid>700</AmountPaid>" +
                 "<FederalTax>70</FederalTax><StateTax>7</StateTax></Item><Item><ID>m2</ID><PayerName>Beta</PayerName>" +
                 "<AmountPaid>300</AmountPaid><FederalTax>30</FederalTax><StateTax>3</StateTax></Item></MiscIncomeUS>", false));
@@ -273,7 +232,7 @@ namespace Selsarix.Tests
         [Fact]
         public void OtherCreditsImportedRowsTotalAndPrint()
         {
-            var credits = Loaded(new OtherCredits(NewProfile(), "Credits"));
+            var credits = Load(new OtherCredits(NewProfile(), "Credits"));
             Assert.True(credits.ImportItem("<OtherCredits><Item><ID>c1</ID><CreditType>Zone</CreditType><Amount>150</Amount>" +
                 "<AmountSpouse>50</AmountSpouse></Item><Item><ID>c2</ID><CreditType>Senior</CreditType><Amount>250</Amount>" +
                 "<AmountSpouse>0</AmountSpouse></Item></OtherCredits>", false));
@@ -404,7 +363,7 @@ namespace Selsarix.Tests
         public void VehicleLogDistanceFromOdometer()
         {
             // 10,250 - 10,000 = 250 km; an end reading below the start is raised to it.
-            var log = Loaded(new VehicleLog(NewProfile(), "Falcon - ABC123"));
+            var log = Load(new VehicleLog(NewProfile(), "Falcon - ABC123"));
             DataRow trip = log.ItemTable.NewRow();
             trip["Purpose"] = "Client";
             trip["From"] = trip["To"] = new DateTime(2019, 8, 1);
