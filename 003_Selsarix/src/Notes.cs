@@ -24,9 +24,6 @@ namespace Selsarix
             get { return dtList; }
         }
 
-        public Notes()
-        {
-        }
         public Notes(string strOwnerID)
         {
             _Owner = strOwnerID;
