@@ -4,7 +4,9 @@
 // Window, DockPanel/Menu/TabControl, TabItem, GroupBox, Button, MenuItem and RoutedUICommand.
 // A RibbonCommand is a routed command: a control that carries one binds it on itself, so the
 // command's own Executed handlers run when it has any, and otherwise it routes on to the window's
-// CommandBindings.
+// CommandBindings. A button or menu item holds its command back until it is Loaded: WPF asks a
+// command's CanExecute as soon as a Command is set, and while the window is still being built its
+// CanExecute handlers would read fields that are not set yet.
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
@@ -27,6 +29,24 @@ namespace Microsoft.Windows.Controls.Ribbon
         public string ToolTipTitle { get; set; }
 
         public event ExecutedRoutedEventHandler Executed;
+
+        private static readonly DependencyProperty IsHandedOnProperty =
+            DependencyProperty.RegisterAttached("IsHandedOn", typeof(bool), typeof(RibbonCommand));
+
+        // The ribbon controls' Command takes effect only once the control has been Loaded.
+        internal static object CoerceCommand(DependencyObject d, object value)
+        {
+            return (bool)d.GetValue(IsHandedOnProperty) ? value : null;
+        }
+
+        internal static void HandOnWhenLoaded(FrameworkElement element, DependencyProperty commandProperty)
+        {
+            element.Loaded += (sender, e) =>
+            {
+                element.SetValue(IsHandedOnProperty, true);
+                element.CoerceValue(commandProperty);
+            };
+        }
 
         // Called by the ribbon controls when their Command changes.
         internal static void Attach(FrameworkElement element, object command)
@@ -116,7 +136,12 @@ namespace Microsoft.Windows.Controls.Ribbon
     {
         static RibbonButton()
         {
-            CommandProperty.OverrideMetadata(typeof(RibbonButton), new FrameworkPropertyMetadata(OnCommandChanged));
+            CommandProperty.OverrideMetadata(typeof(RibbonButton), new FrameworkPropertyMetadata(OnCommandChanged, RibbonCommand.CoerceCommand));
+        }
+
+        public RibbonButton()
+        {
+            RibbonCommand.HandOnWhenLoaded(this, CommandProperty);
         }
 
         private static void OnCommandChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -133,7 +158,12 @@ namespace Microsoft.Windows.Controls.Ribbon
     {
         static RibbonApplicationMenuItem()
         {
-            CommandProperty.OverrideMetadata(typeof(RibbonApplicationMenuItem), new FrameworkPropertyMetadata(OnCommandChanged));
+            CommandProperty.OverrideMetadata(typeof(RibbonApplicationMenuItem), new FrameworkPropertyMetadata(OnCommandChanged, RibbonCommand.CoerceCommand));
+        }
+
+        public RibbonApplicationMenuItem()
+        {
+            RibbonCommand.HandOnWhenLoaded(this, CommandProperty);
         }
 
         private static void OnCommandChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -149,7 +179,12 @@ namespace Microsoft.Windows.Controls.Ribbon
 
         static RibbonApplicationMenu()
         {
-            CommandProperty.OverrideMetadata(typeof(RibbonApplicationMenu), new FrameworkPropertyMetadata(OnCommandChanged));
+            CommandProperty.OverrideMetadata(typeof(RibbonApplicationMenu), new FrameworkPropertyMetadata(OnCommandChanged, RibbonCommand.CoerceCommand));
+        }
+
+        public RibbonApplicationMenu()
+        {
+            RibbonCommand.HandOnWhenLoaded(this, CommandProperty);
         }
 
         private static void OnCommandChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)

@@ -3,6 +3,8 @@
 // Like SQL Server Compact, a select gives columns of the types declared in the schema.
 using System.Collections.Generic;
 using System.Globalization;
+using System.IO;
+using System.Runtime.InteropServices;
 using Microsoft.Data.Sqlite;
 
 namespace System.Data.SqlServerCe
@@ -34,10 +36,24 @@ namespace System.Data.SqlServerCe
     {
         internal readonly SqliteConnection Inner;
 
+        // On Windows, SQLite is the e_sqlite3 build shipped in the output's runtimes folder, loaded
+        // for the process's bitness; elsewhere (Mono, where the tests run) the system's sqlite3.
         static SqlCeConnection()
         {
-            SQLitePCL.Batteries_V2.Init();
+            if (Environment.OSVersion.Platform == PlatformID.Win32NT)
+            {
+                string folder = Path.GetDirectoryName(typeof(SqlCeConnection).Assembly.Location);
+                LoadLibrary(Path.Combine(folder, "runtimes", Environment.Is64BitProcess ? "win-x64" : "win-x86", "native", "e_sqlite3.dll"));
+                SQLitePCL.raw.SetProvider(new SQLitePCL.SQLite3Provider_e_sqlite3());
+            }
+            else
+            {
+                SQLitePCL.raw.SetProvider(new SQLitePCL.SQLite3Provider_sqlite3());
+            }
         }
+
+        [DllImport("kernel32", CharSet = CharSet.Unicode, SetLastError = true)]
+        private static extern IntPtr LoadLibrary(string path);
 
         public SqlCeConnection(string connectionString)
         {
