@@ -201,12 +201,12 @@ namespace Selsarix
             {
                 throw new TXDataException(ErrorSeverity.Fatal, e.Source, "License read error", e.Message);
             }
-            if (File.Exists(strComAppData + @"\Taxstar\Taxstar.lix"))
+            if (File.Exists(Path.Combine(strComAppData, "Taxstar", "Taxstar.lix")))
             {
                 try
                 {
                     // create a reader and open the file
-                    XmlTextReader xtr = new XmlTextReader(strComAppData + @"\Taxstar\Taxstar.lix");
+                    XmlTextReader xtr = new XmlTextReader(Path.Combine(strComAppData, "Taxstar", "Taxstar.lix"));
                     xtr.DtdProcessing = DtdProcessing.Prohibit;
                     // Parse the file and read each of the nodes.
                     while (xtr.Read())
@@ -412,7 +412,9 @@ namespace Selsarix
                 try
                 {
                     string strComAppData = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData).ToString();
-                    XmlTextWriter stwr = new XmlTextWriter(strComAppData + @"\Taxstar\Taxstar.lix", null);
+                    // Made when missing, as GetDataFolder makes the data folder.
+                    Directory.CreateDirectory(Path.Combine(strComAppData, "Taxstar"));
+                    XmlTextWriter stwr = new XmlTextWriter(Path.Combine(strComAppData, "Taxstar", "Taxstar.lix"), null);
                     stwr.Formatting = System.Xml.Formatting.Indented;
                     stwr.WriteStartDocument(false);
                     stwr.WriteComment("Taxstar license file");
@@ -561,9 +563,18 @@ namespace Selsarix
             }
             else
             {
-                MessageBox.Show("Taxstar encountered an error writing the license file and will close.", "License Error", MessageBoxButton.OK, MessageBoxImage.Error);
-                Application.Current.Shutdown();
+                _CloseOnWriteError();
             }
+        }
+
+        /// <summary>
+        /// Without a validator no licence can be written, and Taxstar closes. Kept apart so that
+        /// _SaveLicense names no WPF type and also runs where WPF does not.
+        /// </summary>
+        private void _CloseOnWriteError()
+        {
+            MessageBox.Show("Taxstar encountered an error writing the license file and will close.", "License Error", MessageBoxButton.OK, MessageBoxImage.Error);
+            Application.Current.Shutdown();
         }
 
         /// <summary>
