@@ -194,6 +194,20 @@ namespace Selsarix
             // The whole file is rewritten with the current values each time.
             _SavePrefs();
         }
+
+        /// <summary>
+        /// The first start's unique key for this install: HasKey set and a new random Validator,
+        /// base64 text as ReadPrefs reads it (32 characters, enough for the 16 TaxstarCrypto
+        /// takes from it), saved at once.
+        /// </summary>
+        public void WriteKey()
+        {
+            _hasKey = true;
+            byte[] key = new byte[24];
+            System.Security.Cryptography.RandomNumberGenerator.Create().GetBytes(key);
+            _validator = System.Convert.ToBase64String(key);
+            _SavePrefs();
+        }
 		
 		/// <summary>
 		/// Compiles the configuration into XML and saves it.

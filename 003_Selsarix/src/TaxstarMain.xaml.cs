@@ -61,6 +61,13 @@ namespace Selsarix
 				{
 					ShowWizard();
 				}
+				// The first start, with no key of any kind yet, writes the install's key and saves the
+				// trial licence with it, so later starts read the trial's dates from the licence file.
+				if (txc.Validator == "" & !txc.HasKey)
+				{
+					txc.WriteKey();
+					WriteLicense();
+				}
 				// A key marked as present with an empty validator means the key was never written,
 				// so startup stops here.
 				if (txc.Validator == "" & txc.HasKey)

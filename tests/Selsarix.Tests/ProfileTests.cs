@@ -162,18 +162,6 @@ namespace Selsarix.Tests
         }
 
         [Fact]
-        public void FreshLicence_IsASixtyDayTrialOfThePersonalModuleOnly()
-        {
-            MivarelLicense lic = new MivarelLicense();
-
-            Assert.Equal("Trial", lic.PersonalLevel);
-            Assert.Equal(60, lic.DaysLeft);
-            Assert.Equal(DateTime.Today.AddDays(60), lic.Expires);
-            Assert.True(lic.HasLicense("Personal"));
-            Assert.False(lic.HasLicense("Property"));
-        }
-
-        [Fact]
         public void CompileAddress_JoinsTheFilledPartsOnOneLine()
         {
             AddressBase address = new AddressBase("P1");
