@@ -6,9 +6,7 @@ namespace Selsarix
 {
     /// <summary>
     /// Shows the licence that TaxstarLicense holds: licensee, customer, dates and the level of
-    /// each module. Only the licensee name can be changed, and only when a validator is configured,
-    /// because TaxstarLicense can write its file only with one. Levels and dates stay as the
-    /// licence file gives them.
+    /// each module, as the licence file gives them. Nothing here changes the licence.
     /// </summary>
     public partial class LicenseManagerDlg : Window
     {
@@ -44,29 +42,6 @@ namespace Selsarix
             txtPropertyLevel.Text = lic.PropertyLevel;
             txtInvestmentLevel.Text = lic.InvestmentLevel;
             txtVehicleLevel.Text = lic.VehicleLevel;
-
-            txtLicensedTo.IsReadOnly = txc.Validator == "";
-            // Filling the name above raised TextChanged; nothing has been changed yet.
-            btnSave.IsEnabled = false;
-        }
-
-        private void txtLicensedTo_TextChanged(object sender, TextChangedEventArgs e)
-        {
-            btnSave.IsEnabled = txc != null && txc.Validator != "" && txtLicensedTo.Text != "";
-        }
-
-        private void btnSave_Click(object sender, RoutedEventArgs e)
-        {
-            try
-            {
-                lic.LicensedTo = txtLicensedTo.Text;
-                lic.Save();
-                btnSave.IsEnabled = false;
-            }
-            catch (Exception ex)
-            {
-                MessageBox.Show("Taxstar is unable to save the license. Message:\n\n" + ex.Message, "License Error", MessageBoxButton.OK, MessageBoxImage.Hand);
-            }
         }
 
         private void btnClose_Click(object sender, RoutedEventArgs e)

@@ -1043,8 +1043,7 @@ namespace Selsarix
 				LicenseManagerDlg lm = new LicenseManagerDlg();
 				lm.GetData();
 				lm.ShowDialog();
-				// The licence is read again after the dialog closes, so any change made in the
-				// dialog shows at once.
+				// The licence is read again after the dialog closes.
 				lic = new TaxstarLicense();
 				lic.ReadLicense();
 
