@@ -61,6 +61,13 @@ namespace Selsarix
 				{
 					ShowWizard();
 				}
+				// The first start, with no key of any kind yet, writes the install's key and saves the
+				// trial licence with it, so later starts read the trial's dates from the licence file.
+				if (txc.Validator == "" & !txc.HasKey)
+				{
+					txc.WriteKey();
+					WriteLicense();
+				}
 				// A key marked as present with an empty validator means the key was never written,
 				// so startup stops here.
 				if (txc.Validator == "" & txc.HasKey)
@@ -1036,8 +1043,7 @@ namespace Selsarix
 				LicenseManagerDlg lm = new LicenseManagerDlg();
 				lm.GetData();
 				lm.ShowDialog();
-				// The licence is read again after the dialog closes, so any change made in the
-				// dialog shows at once.
+				// The licence is read again after the dialog closes.
 				lic = new TaxstarLicense();
 				lic.ReadLicense();
 
