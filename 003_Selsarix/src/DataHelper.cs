@@ -9,10 +9,11 @@ namespace Selsarix
     public static class DataHelper
     {
         /// <summary>
-        /// Encodes text for storing inside XMLData and the Text columns: each ampersand (first),
-        /// quote, angle bracket and line break becomes its XML character entity, so line breaks
-        /// survive the XML round trip. DecodeString gives back the original text; null and empty
-        /// text pass through unchanged.
+        /// Encodes text for storing inside XMLData and the Text columns: each quote, angle bracket
+        /// and line break becomes its XML character entity, so line breaks survive the XML round
+        /// trip. Ampersands are left alone, so encoding encoded text changes nothing and text
+        /// encoded twice on its way to the database still decodes once to what was given. Null and
+        /// empty text pass through unchanged.
         /// </summary>
         public static string EncodeString(this string strValue)
         {
@@ -20,13 +21,13 @@ namespace Selsarix
             {
                 return strValue;
             }
-            return strValue.Replace("&", "&amp;").Replace("'", "&apos;").Replace("\"", "&quot;")
+            return strValue.Replace("'", "&apos;").Replace("\"", "&quot;")
                 .Replace("<", "&lt;").Replace(">", "&gt;").Replace("\r", "&#13;").Replace("\n", "&#10;");
         }
 
         /// <summary>
-        /// Reverses EncodeString. The ampersand entity is restored last, so text that itself
-        /// looked like an entity before encoding comes back as it was given.
+        /// Reverses EncodeString. An ampersand entity, as text from other writers may hold, is
+        /// restored last.
         /// </summary>
         public static string DecodeString(this string strValue)
         {

@@ -11,8 +11,9 @@ namespace Selsarix
         private string _OwnerID = "";
 
         /// <summary>
-        /// Replaced on every GetList. Rows carry the stored values and a DelRow column (DBNull on
-        /// loaded rows, false on new ones) that the attachment list uses to mark deletions.
+        /// Replaced on every GetList. Rows carry the stored values, the description decoded, and a
+        /// DelRow column (DBNull on loaded rows, false on new ones) that the attachment list uses
+        /// to mark deletions.
         /// </summary>
         public DataTable rmList = FilesDataHelper.GetEmptyFilesTable();
 
@@ -28,6 +29,10 @@ namespace Selsarix
             rmList = database.GetDataTable(FilesDataHelper.FilesOwnerListSelect(_OwnerID));
             rmList.Columns.Add("DelRow", typeof(bool));
             rmList.Columns["DelRow"].DefaultValue = false;
+            foreach (DataRow row in rmList.Rows)
+            {
+                row["FileDescription"] = DataHelper.DecodeString(row["FileDescription"].ToString());
+            }
         }
     }
 }

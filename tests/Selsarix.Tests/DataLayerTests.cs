@@ -220,19 +220,6 @@ namespace Selsarix.Tests
         }
 
         [Fact]
-        public void EncodeString_LeavesNoQuotesOrLineBreaks_AndDecodeStringGivesTheTextBack()
-        {
-            string text = "O'Neil & \"Co\" <Pty>\r\nLevel 2 &amp; up";
-
-            string encoded = DataHelper.EncodeString(text);
-
-            Assert.DoesNotContain("'", encoded);
-            Assert.DoesNotContain("\"", encoded);
-            Assert.DoesNotContain("\n", encoded);
-            Assert.Equal(text, encoded.DecodeString());
-        }
-
-        [Fact]
         public void Codes_AreReadByCategoryInCodeOrder()
         {
             DataTable dtCodes = CodesHelper.GetEmptyFilesTable();

@@ -30,6 +30,12 @@ namespace Selsarix.Tests
             public void SaveRows() { PostSave(); }
         }
 
+        internal class SavingAllowances : Allowances
+        {
+            public SavingAllowances(string strProfileID) : base(strProfileID) { }
+            public void SaveRows() { PostSave(); }
+        }
+
         internal class SavingEmploymentRelatedExpensesOS : EmploymentRelatedExpensesOS
         {
             public SavingEmploymentRelatedExpensesOS(string strProfileID) : base(strProfileID) { }
@@ -50,6 +56,18 @@ namespace Selsarix.Tests
             Assert.Contains("Tool allowance", text);
             Assert.Contains("14.75", text);
             Assert.Contains("<Description>Uniform</Description>", Xml(wp.ExportLocalXML));
+        }
+
+        [Fact]
+        public void Allowances_TextSavedTwice_IsReadBackAsGiven()
+        {
+            SavingAllowances wp = Load(new SavingAllowances(_ProfileID));
+            Add(wp, "Description", "Tool's & \"kit\"\nbag", "Amount", 1m);
+            wp.SaveRows();
+            wp.SaveRows();
+
+            // Each save reloads the table from the stored transactions.
+            Assert.Equal("Tool's & \"kit\"\nbag", wp.ItemTable.Rows[0]["Description"]);
         }
 
         [Fact]
@@ -150,7 +168,7 @@ namespace Selsarix.Tests
             Assert.Contains("Globex & Co", Pdf(wp.PrintToPdf));
             string xml = Xml(wp.ExportLocalXML);
             Assert.Contains("<OSFrom>20230901</OSFrom>", xml);
-            Assert.Contains("Globex &amp;amp; Co", xml);
+            Assert.Contains("Globex &amp; Co", xml);
         }
         #endregion
 
