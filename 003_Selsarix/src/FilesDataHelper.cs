@@ -96,6 +96,18 @@ namespace Selsarix
 
                 dir = new Dictionary<string, object>();
 
+                // A row deleted from the list removes its stored record, found by the ID it was
+                // loaded with; a deleted row's values can only be read in that version.
+                if (dtUpdated.Rows[intRow].RowState == DataRowState.Deleted)
+                {
+                    dir.Add("@ID", dtUpdated.Rows[intRow]["ID", DataRowVersion.Original]);
+                    if (!(new SQLCEDatabase().Delete("FilesData", "ID=@ID", dir)))
+                    {
+                        return false;
+                    }
+                    continue;
+                }
+
                 dir.Add("ID", dtUpdated.Rows[intRow]["ID"].ToString());
                 dir.Add("OwnerItem", dtUpdated.Rows[intRow]["OwnerItem"].ToString());
                 dir.Add("SubOwnerItem", dtUpdated.Rows[intRow]["SubOwnerItem"].ToString());

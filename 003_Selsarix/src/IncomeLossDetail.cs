@@ -187,9 +187,9 @@ namespace Selsarix
                     {
                         if (_ItemTable.Rows[i].Field<bool>("Del") == true)
                         {
-                            // Delete marks the stored transaction for removal, and the table row's
-                            // other fields are not copied into it.
-                            tList.rmList.Rows[t].Delete();
+                            // Del marks the stored transaction for removal on saving, and the table
+                            // row's other fields are not copied into it.
+                            tList.rmList.Rows[t].SetField<bool>("Del", true);
                         }
                         else
                         {

@@ -119,7 +119,7 @@ namespace Selsarix
                     {
                         if (_ItemTable.Rows[j].Field<bool>("Del"))
                         {
-                            tList.rmList.Rows[i].Delete();
+                            tList.rmList.Rows[i].SetField<bool>("Del", true);
                         }
                         else
                         {

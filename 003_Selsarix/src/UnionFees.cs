@@ -142,7 +142,7 @@ namespace Selsarix
                         // no match still reaches the add branch below with Del copied as true.
                         if (_ItemTable.Rows[j].Field<bool>("Del"))
                         {
-                            tList.rmList.Rows[i].Delete();
+                            tList.rmList.Rows[i].SetField<bool>("Del", true);
                         }
                         else
                         {

@@ -376,6 +376,25 @@ namespace Selsarix.Tests
         }
 
         [Fact]
+        public void FileAttachments_RowTickedDeleteIsGoneAfterSaving_AndTheOtherReadsBackDecoded()
+        {
+            FileAttachments files = new FileAttachments("OWNER1");
+            files.FilesList.Rows.Add(files.FilesList.NewRow());
+            DataRow row = files.FilesList.NewRow();
+            row["FileDescription"] = "Dentist's & \"scan\"";
+            files.FilesList.Rows.Add(row);
+            Assert.True(files.Save());
+
+            FileAttachments stored = new FileAttachments("OWNER1");
+            stored.FilesList.Rows[0]["DelRow"] = true;
+            Assert.True(stored.Save());
+
+            DataTable after = new FileAttachments("OWNER1").FilesList;
+            Assert.Equal(1, after.Rows.Count);
+            Assert.Equal("Dentist's & \"scan\"", after.Rows[0]["FileDescription"]);
+        }
+
+        [Fact]
         public void BudgetSetter_MonthlyEntriesFillTheProfileYear()
         {
             BudgetSetter budget = new BudgetSetter(_ProfileID, "BUDGET1", "Rent") { BudgetFrequency = "Monthly", BudgetType = "Income", BudgetAmount = 250m, BudgetShare = 40m, BudgetStartDate = new DateTime(2023, 1, 15) };

@@ -78,6 +78,13 @@ namespace Selsarix.Tests
         }
 
         static string NewProfile() => Guid.NewGuid().ToString();
+
+        /// <summary>PostSave is the part of Save after the ProfileData row: rows to transactions and back.</summary>
+        internal class SavingUnionFees : UnionFees
+        {
+            public SavingUnionFees(string strProfileID) : base(strProfileID) { }
+            public void SaveRows() { PostSave(); }
+        }
         #endregion
 
         #region Item workpapers
@@ -348,6 +355,22 @@ namespace Selsarix.Tests
             Assert.Equal(new DateTime(2019, 9, 15), fees.ItemTable.Rows[0].Field<DateTime>("Date"));
             Assert.Equal(480m, fees.TotalAmount);
             Assert.Contains("480.00", Pdf(fees.PrintToPdf));
+        }
+
+        [Fact]
+        public void UnionFeesRowTickedDelIsGoneAfterSaving()
+        {
+            var fees = Load(new SavingUnionFees(NewProfile()));
+            Add(fees, "PayeeName", "Union", "Amount", 480m);
+            Add(fees, "PayeeName", "Guild", "Amount", 120m);
+            fees.SaveRows();
+            object kept = fees.ItemTable.Rows[1]["PayeeName"];
+            fees.ItemTable.Rows[0]["Del"] = true;
+            fees.SaveRows();
+
+            DataTable stored = TransactionDataHelper.GetTransactionList(fees.ItemID);
+            Assert.Equal(1, stored.Rows.Count);
+            Assert.Equal(kept, stored.Rows[0]["Text1"]);
         }
 
         [Fact]
