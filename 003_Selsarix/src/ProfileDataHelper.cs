@@ -374,13 +374,16 @@ namespace Selsarix
                                 string strBudgetSQL = BudgetDataHelper.ProfileDataBudgetTransactionListSelect(_SourceProfileID);
                                 DataTable dtBudgetTrans = sqlData.GetDataTable(strBudgetSQL);
 
-                                if (dtBudgetTrans.Rows.Count > 0)
+                                // The budget belongs to the profile, not to an item: it is copied
+                                // once, with the first item copied, under the new profile's ID,
+                                // where the Budget tile reads it.
+                                if (colIDs.Count == 1 && dtBudgetTrans.Rows.Count > 0)
                                 {
                                     for (int iT = 0; iT < dtBudgetTrans.Rows.Count; iT++)
                                     {
                                         Dictionary<string, object> colTransFields = new Dictionary<string, object>();
                                         colTransFields.Add("[ID]", Guid.NewGuid().ToString());
-                                        colTransFields.Add("[ProfileDataID]", strNew);
+                                        colTransFields.Add("[ProfileDataID]", _newProfileID);
                                         colTransFields.Add("[ProfileID]", _newProfileID);
                                         // Budget dates are read as DateTime and written back as
                                         // yyyyMMdd text. A row with a null Date throws, and the

@@ -103,6 +103,22 @@ namespace Selsarix.Tests
         }
 
         [Fact]
+        public void CloneProfileData_CopiesEachBudgetLineOnce_WhereTheBudgetTileReadsIt()
+        {
+            Profile source = SaveNewProfile("Smith", "Australia", "2013");
+            InsertItem("one", source.ProfileID, "");
+            InsertItem("two", source.ProfileID, "");
+            BudgetSetter budget = new BudgetSetter(source.ProfileID, source.ProfileID, "Budget") { BudgetDetail = "Rent", BudgetType = "Expense", BudgetAmount = 100m, BudgetStartDate = new DateTime(2012, 7, 15), BudgetFrequency = "Quarterly" };
+            Assert.True(budget.CreateBudgetEntries());
+
+            Assert.True(ProfileDataHelper.CloneProfileData(source.ProfileID, "P2", "Copy"));
+
+            DataTable dt = BudgetDataHelper.GetBudgetTransactionList("P2");
+            Assert.Equal(4, dt.Rows.Count);
+            Assert.Equal(new DateTime(2012, 7, 15), dt.Select("", "Date")[0]["Date"]);
+        }
+
+        [Fact]
         public void ExportedProfile_ImportsWithItsValues_AndAnExistingProfileKeepsItsName()
         {
             Profile p = SaveNewProfile("O'Brien & Co", "USA", "2014");
