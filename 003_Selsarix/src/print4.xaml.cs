@@ -1423,7 +1423,7 @@ namespace Selsarix
 
                     if (_isNew)
                     {
-                        if (ProfileReportSettingsHelper.ExistsProfileReportSettingsItem(txtSettingsName.Text))
+                        if (ProfileReportSettingsHelper.ExistsSettingsName(txtSettingsName.Text))
                         {
                             MessageBox.Show("The selected name is already used. Please choose a different name.", "Unable to Save Settings", MessageBoxButton.OK, MessageBoxImage.Warning);
                             return;
