@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.IO;
+using System.Linq;
 using Xunit;
 
 namespace Selsarix.Tests
@@ -233,18 +234,15 @@ namespace Selsarix.Tests
         }
 
         [Fact]
-        public void Codes_AreReadByCategoryInCodeOrder()
+        public void Codes_OfANewDatabase_ListTheStatesAndAddressTypes()
         {
-            DataTable dtCodes = CodesHelper.GetEmptyFilesTable();
-            dtCodes.Rows.Add("1", "VIC", "StatesAU");
-            dtCodes.Rows.Add("2", "NSW", "StatesAU");
-            dtCodes.Rows.Add("3", "Street", "Address");
-            Assert.True(CodesHelper.SaveCodes(dtCodes));
+            DataTable dtStates = CodesHelper.GetCodesList("StatesAU");
+            DataTable dtAddress = CodesHelper.GetCodes("Address");
 
-            DataTable dtStates = CodesHelper.GetCodes("StatesAU");
-
-            Assert.Equal(new object[] { "NSW", "VIC" }, new[] { dtStates.Rows[0]["Code"], dtStates.Rows[1]["Code"] });
-            Assert.Single(CodesHelper.GetCodesList("Address").Columns);
+            Assert.Equal(new[] { "ACT", "NSW", "NT", "QLD", "SA", "TAS", "VIC", "WA" }, dtStates.AsEnumerable().Select(r => r.Field<string>("Code")));
+            Assert.Single(dtStates.Columns);
+            Assert.Contains(dtAddress.AsEnumerable(), r => r.Field<string>("Code") == "Street");
+            Assert.Contains(dtAddress.AsEnumerable(), r => r.Field<string>("Code") == "Postal");
             Assert.True(File.Exists(DataHelper.GetDataFileLocation("TaxstarCodes")));
         }
 
