@@ -5,6 +5,7 @@ using System.Windows;
 
 namespace Selsarix
 {
+    using MigraDoc = MigraDocCore;
     using System;
     using System.Xml;
     using MigraDocCore.DocumentObjectModel;
@@ -576,8 +577,8 @@ namespace Selsarix
             column1.Format.Alignment = ParagraphAlignment.Right;
 
             // Create the header of the table
-           MigraDocCore.DocumentObjectModel.Tables.Row row = tableEmp.AddRow();
-            MigraDocCore.DocumentObjectModel.Tables.Row headerRow = row;
+           MigraDoc.DocumentObjectModel.Tables.Row row = tableEmp.AddRow();
+            MigraDoc.DocumentObjectModel.Tables.Row headerRow = row;
             // HeadingFormat makes the header row repeat when the table spans pages.
             row.HeadingFormat = true;
             row.Format.Alignment = ParagraphAlignment.Center;

@@ -9,6 +9,7 @@ using GalvaRo.Framework.Library;
 
 namespace Selsarix
 {
+    using MigraDoc = MigraDocCore;
     class Allowances : TableItemBase
     {
         private decimal _TotalAmount;
@@ -447,58 +448,58 @@ namespace Selsarix
         /// This adds a heading, a three-column table (date, description, amount) and a total row to
         /// the given section.
         /// </summary>
-        public void PrintToPdf(MigraDocCore.DocumentObjectModel.Section sectEmp)
+        public void PrintToPdf(MigraDoc.DocumentObjectModel.Section sectEmp)
         {
             var _p = sectEmp.AddParagraph();
-            _p.AddFormattedText("Allowances", MigraDocCore.DocumentObjectModel.TextFormat.Bold).Font.Size = 12;
+            _p.AddFormattedText("Allowances", MigraDoc.DocumentObjectModel.TextFormat.Bold).Font.Size = 12;
             _p.AddLineBreak();
 
             // table
-            MigraDocCore.DocumentObjectModel.Tables.Table tableMisc = sectEmp.AddTable();
+            MigraDoc.DocumentObjectModel.Tables.Table tableMisc = sectEmp.AddTable();
             tableMisc.Style = "Table";
             tableMisc.Borders.Color = PDFSetStyles.TableBorder;
-            tableMisc.Borders.Width = MigraDocCore.DocumentObjectModel.Unit.FromPoint(0.25);
-            tableMisc.Borders.Left.Width = MigraDocCore.DocumentObjectModel.Unit.FromPoint(0.5);
-            tableMisc.Borders.Right.Width = MigraDocCore.DocumentObjectModel.Unit.FromPoint(0.5);
-            tableMisc.Rows.LeftIndent = MigraDocCore.DocumentObjectModel.Unit.FromPoint(0);
+            tableMisc.Borders.Width = MigraDoc.DocumentObjectModel.Unit.FromPoint(0.25);
+            tableMisc.Borders.Left.Width = MigraDoc.DocumentObjectModel.Unit.FromPoint(0.5);
+            tableMisc.Borders.Right.Width = MigraDoc.DocumentObjectModel.Unit.FromPoint(0.5);
+            tableMisc.Rows.LeftIndent = MigraDoc.DocumentObjectModel.Unit.FromPoint(0);
 
             // The column widths add up to 18cm, so the page body must be at least that wide for
             // the table to fit.
-            MigraDocCore.DocumentObjectModel.Tables.Column column = tableMisc.AddColumn("2.5cm");
-            column.Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Right;
+            MigraDoc.DocumentObjectModel.Tables.Column column = tableMisc.AddColumn("2.5cm");
+            column.Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Right;
 
             column = tableMisc.AddColumn("12cm");
-            column.Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Right;
+            column.Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Right;
 
             column = tableMisc.AddColumn("3.5cm");
-            column.Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Right;
+            column.Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Right;
 
-            MigraDocCore.DocumentObjectModel.Tables.Row row = tableMisc.AddRow();
+            MigraDoc.DocumentObjectModel.Tables.Row row = tableMisc.AddRow();
             // A heading row is repeated at the top of each page when the table breaks across
             // pages.
             row.HeadingFormat = true;
-            row.Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Center;
+            row.Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Center;
             row.Format.Font.Bold = true;
             row.Shading.Color = PDFSetStyles.TableBlue;
 
             row.Cells[0].AddParagraph("Date");
             row.Cells[0].Format.Font.Bold = true;
-            row.Cells[0].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Left;
-            row.Cells[0].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Bottom;
+            row.Cells[0].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Left;
+            row.Cells[0].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Bottom;
 
             row.Cells[1].AddParagraph("Description");
             row.Cells[1].Format.Font.Bold = true;
-            row.Cells[1].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Left;
-            row.Cells[1].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Bottom;
+            row.Cells[1].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Left;
+            row.Cells[1].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Bottom;
 
             row.Cells[2].AddParagraph("Amount");
             row.Cells[2].Format.Font.Bold = true;
-            row.Cells[2].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Right;
-            row.Cells[2].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Bottom;
+            row.Cells[2].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Right;
+            row.Cells[2].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Bottom;
 
             // This boxes the header cells from column 0 to column 2 in row 0 with a 0.75 point
             // single border.
-            tableMisc.SetEdge(0, 0, 2, 0, MigraDocCore.DocumentObjectModel.Tables.Edge.Box, MigraDocCore.DocumentObjectModel.BorderStyle.Single, 0.75, MigraDocCore.DocumentObjectModel.Color.Empty);
+            tableMisc.SetEdge(0, 0, 2, 0, MigraDoc.DocumentObjectModel.Tables.Edge.Box, MigraDoc.DocumentObjectModel.BorderStyle.Single, 0.75, MigraDoc.DocumentObjectModel.Color.Empty);
 
             if (_ItemTable.Rows.Count > 0)
             {
@@ -511,10 +512,10 @@ namespace Selsarix
                     row.TopPadding = 1.5;
 
                     row.Cells[0].Shading.Color = PDFSetStyles.TableGray;
-                    row.Cells[0].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Center;
+                    row.Cells[0].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Center;
                     row.Cells[0].AddParagraph(recDate.ToShortDateString());
 
-                    row.Cells[1].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Left;
+                    row.Cells[1].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Left;
                     row.Cells[1].AddParagraph(DataHelper.DecodeString(_ItemTable.Rows[i]["Description"].ToString()));
 
                     row.Cells[2].Shading.Color = PDFSetStyles.TableGray;
@@ -528,11 +529,11 @@ namespace Selsarix
             row.TopPadding = 1.5;
             row.Format.Font.Bold = true;
             row.Cells[0].Shading.Color = PDFSetStyles.TableGray;
-            row.Cells[0].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Center;
-            row.Cells[0].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Left;
+            row.Cells[0].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Center;
+            row.Cells[0].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Left;
             row.Cells[0].AddParagraph("Total");
 
-            row.Cells[1].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Left;
+            row.Cells[1].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Left;
             row.Cells[1].Shading.Color = PDFSetStyles.TableGray;
             row.Cells[1].AddParagraph("");
 

@@ -12,6 +12,7 @@ using GalvaRo.Framework.Library;
 
 namespace Selsarix
 {
+    using MigraDoc = MigraDocCore;
     // represents the transaction data for allowances received overseas
     // extends the TableItemBase
     class AllowancesOS : TableItemBase
@@ -590,43 +591,43 @@ namespace Selsarix
             empCell.AddParagraph("Date");
             empCell.Format.Font.Bold = true;
             empCell.Format.Alignment = ParagraphAlignment.Left;
-            empCell.VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Bottom;
+            empCell.VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Bottom;
 
             empCell = empRow.Cells[1];
             empCell.AddParagraph("Income Type");
             empCell.Format.Font.Bold = true;
             empCell.Format.Alignment = ParagraphAlignment.Left;
-            empCell.VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Bottom;
+            empCell.VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Bottom;
 
             empCell = empRow.Cells[2];
             empCell.AddParagraph("Description");
             empCell.Format.Font.Bold = true;
             empCell.Format.Alignment = ParagraphAlignment.Left;
-            empCell.VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Bottom;
+            empCell.VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Bottom;
 
             empCell = empRow.Cells[3];
             empCell.AddParagraph("Amount (Foreign)");
             empCell.Format.Font.Bold = true;
             empCell.Format.Alignment = ParagraphAlignment.Center;
-            empCell.VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Bottom;
+            empCell.VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Bottom;
 
             empCell = empRow.Cells[4];
             empCell.AddParagraph("Exchange Rate");
             empCell.Format.Font.Bold = true;
             empCell.Format.Alignment = ParagraphAlignment.Center;
-            empCell.VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Bottom;
+            empCell.VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Bottom;
 
             empCell = empRow.Cells[5];
             empCell.AddParagraph("Currency");
             empCell.Format.Font.Bold = true;
             empCell.Format.Alignment = ParagraphAlignment.Center;
-            empCell.VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Bottom;
+            empCell.VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Bottom;
 
             empCell = empRow.Cells[6];
             empCell.AddParagraph("Amount ");
             empCell.Format.Font.Bold = true;
             empCell.Format.Alignment = ParagraphAlignment.Center;
-            empCell.VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Bottom;
+            empCell.VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Bottom;
 
             // This draws a heavier box around the header row across the first three columns.
             emptbl.SetEdge(0, 0, 2, 0, Edge.Box, BorderStyle.Single, 0.75);
@@ -649,7 +650,7 @@ namespace Selsarix
 
                     empCell = empRow.Cells[0];
                     empCell.Shading.Color = PDFSetStyles.TableGray;
-                    empCell.VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Center;
+                    empCell.VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Center;
                     empCell.AddParagraph(dtDate.ToShortDateString());
 
                     empCell = empRow.Cells[1];
@@ -691,7 +692,7 @@ namespace Selsarix
 
             empCell = empRow.Cells[0];
             empCell.Shading.Color = PDFSetStyles.TableGray;
-            empCell.VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Center;
+            empCell.VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Center;
             empCell.Format.Alignment = ParagraphAlignment.Left;           
             empCell.AddParagraph("Total");
 

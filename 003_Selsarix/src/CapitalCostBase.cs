@@ -7,6 +7,7 @@ using GalvaRo.Framework.Library;
 
 namespace Selsarix
 {
+    using MigraDoc = MigraDocCore;
     /// <summary>
     /// Worksheet item for capital cost base. Each row holds opening, addition, reduction and
     /// closing quantity and cost. The class also keeps column totals and the owner's percentage
@@ -1035,12 +1036,12 @@ namespace Selsarix
         /// Appends a titled table to the section: a heading row, one row per item, then a Total row
         /// and a Share row. The ten columns must line up with cell indices 0–9 in every row.
         /// </summary>
-        public void PrintToPdf(MigraDocCore.DocumentObjectModel.Section sectEmp)
+        public void PrintToPdf(MigraDoc.DocumentObjectModel.Section sectEmp)
         {
-            MigraDocCore.DocumentObjectModel.Tables.Table tbl;
+            MigraDoc.DocumentObjectModel.Tables.Table tbl;
 
-            MigraDocCore.DocumentObjectModel.Paragraph para = sectEmp.AddParagraph();
-            para.AddFormattedText("Capital Cost Base", MigraDocCore.DocumentObjectModel.TextFormat.Bold).Font.Size = 12;
+            MigraDoc.DocumentObjectModel.Paragraph para = sectEmp.AddParagraph();
+            para.AddFormattedText("Capital Cost Base", MigraDoc.DocumentObjectModel.TextFormat.Bold).Font.Size = 12;
             para.AddLineBreak();
 
             tbl = sectEmp.AddTable();
@@ -1051,95 +1052,95 @@ namespace Selsarix
             tbl.Borders.Right.Width = 0.5;
             tbl.Rows.LeftIndent = 0;
 
-            MigraDocCore.DocumentObjectModel.Tables.Column column = tbl.AddColumn("2.5cm");
-            column.Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Center;
+            MigraDoc.DocumentObjectModel.Tables.Column column = tbl.AddColumn("2.5cm");
+            column.Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Center;
 
             column = tbl.AddColumn("4cm");
-            column.Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Center;
+            column.Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Center;
 
             column = tbl.AddColumn("2cm");
-            column.Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Center;
+            column.Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Center;
 
             column = tbl.AddColumn("3.0cm");
-            column.Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Center;
+            column.Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Center;
 
             column = tbl.AddColumn("2cm");
-            column.Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Center;
+            column.Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Center;
 
             column = tbl.AddColumn("3.0cm");
-            column.Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Center;
+            column.Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Center;
 
             column = tbl.AddColumn("2cm");
-            column.Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Center;
+            column.Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Center;
 
             column = tbl.AddColumn("3.0cm");
-            column.Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Center;
+            column.Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Center;
 
             column = tbl.AddColumn("2cm");
-            column.Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Center;
+            column.Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Center;
 
             column = tbl.AddColumn("3.0cm");
-            column.Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Center;
+            column.Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Center;
 
-            MigraDocCore.DocumentObjectModel.Tables.Row row = tbl.AddRow();
+            MigraDoc.DocumentObjectModel.Tables.Row row = tbl.AddRow();
             // HeadingFormat repeats this row at the top of every page when the table spans pages.
             row.HeadingFormat = true;
-            row.Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Left;
+            row.Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Left;
             row.Format.Font.Bold = true;
             row.Format.Font.Size = 10;
             row.Shading.Color = PDFSetStyles.TableBlue;
 
             row.Cells[0].AddParagraph("Date");
-            row.Cells[0].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Left;
-            row.Cells[0].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Bottom;
+            row.Cells[0].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Left;
+            row.Cells[0].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Bottom;
             row.Cells[0].Format.Font.Bold = true;
 
             row.Cells[1].AddParagraph("Description");
-            row.Cells[1].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Left;
-            row.Cells[1].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Bottom;
+            row.Cells[1].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Left;
+            row.Cells[1].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Bottom;
             row.Cells[1].Format.Font.Bold = true;
 
             row.Cells[2].AddParagraph("Opening Qty");
-            row.Cells[2].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Center;
-            row.Cells[2].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Bottom;
+            row.Cells[2].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Center;
+            row.Cells[2].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Bottom;
             row.Cells[2].Format.Font.Bold = true;
 
             row.Cells[3].AddParagraph("Opening Cost");
-            row.Cells[3].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Center;
-            row.Cells[3].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Bottom;
+            row.Cells[3].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Center;
+            row.Cells[3].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Bottom;
             row.Cells[3].Format.Font.Bold = true;
 
             row.Cells[4].AddParagraph("Addition Qty");
-            row.Cells[4].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Center;
-            row.Cells[4].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Bottom;
+            row.Cells[4].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Center;
+            row.Cells[4].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Bottom;
             row.Cells[4].Format.Font.Bold = true;
 
             row.Cells[5].AddParagraph("Addition Cost");
-            row.Cells[5].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Center;
-            row.Cells[5].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Bottom;
+            row.Cells[5].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Center;
+            row.Cells[5].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Bottom;
             row.Cells[5].Format.Font.Bold = true;
 
             row.Cells[6].AddParagraph("Reduction Qty");
-            row.Cells[6].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Center;
-            row.Cells[6].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Bottom;
+            row.Cells[6].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Center;
+            row.Cells[6].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Bottom;
             row.Cells[6].Format.Font.Bold = true;
 
             row.Cells[7].AddParagraph("Reduction Cost");
-            row.Cells[7].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Center;
-            row.Cells[7].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Bottom;
+            row.Cells[7].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Center;
+            row.Cells[7].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Bottom;
             row.Cells[7].Format.Font.Bold = true;
 
             row.Cells[8].AddParagraph("Closing Qty");
-            row.Cells[8].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Center;
-            row.Cells[8].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Bottom;
+            row.Cells[8].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Center;
+            row.Cells[8].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Bottom;
             row.Cells[8].Format.Font.Bold = true;
 
             row.Cells[9].AddParagraph("Closing Cost");
-            row.Cells[9].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Center;
-            row.Cells[9].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Bottom;
+            row.Cells[9].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Center;
+            row.Cells[9].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Bottom;
             row.Cells[9].Format.Font.Bold = true;
 
-            tbl.SetEdge(0, 0, 2, 0, MigraDocCore.DocumentObjectModel.Tables.Edge.Box, MigraDocCore.DocumentObjectModel.BorderStyle.Single, 0.75, MigraDocCore.DocumentObjectModel.Color.Empty);
+            tbl.SetEdge(0, 0, 2, 0, MigraDoc.DocumentObjectModel.Tables.Edge.Box, MigraDoc.DocumentObjectModel.BorderStyle.Single, 0.75, MigraDoc.DocumentObjectModel.Color.Empty);
 
             // Every row is printed, including rows flagged Del. Typed Field access throws if a
             // numeric cell or DateCreated is DBNull.
@@ -1163,41 +1164,41 @@ namespace Selsarix
                     row.TopPadding = 1.5;
 
                     row.Cells[0].Shading.Color = PDFSetStyles.TableGray;
-                    row.Cells[0].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Center;
+                    row.Cells[0].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Center;
                     row.Cells[0].AddParagraph(dt.ToShortDateString());
 
-                    row.Cells[1].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Left;
+                    row.Cells[1].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Left;
                     row.Cells[1].AddParagraph(this._ItemTable.Rows[i]["Description"].ToString().DecodeString());
 
-                    row.Cells[2].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Center;
+                    row.Cells[2].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Center;
                     row.Cells[2].Shading.Color = PDFSetStyles.TableGray;
                     row.Cells[2].AddParagraph(intOpenQty.ToString("N0"));
 
-                    row.Cells[3].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Center;
+                    row.Cells[3].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Center;
                     row.Cells[3].Shading.Color = PDFSetStyles.TableGray;
                     row.Cells[3].AddParagraph(decOpenCost.ToString("N2"));
 
-                    row.Cells[4].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Center;
+                    row.Cells[4].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Center;
                     row.Cells[4].Shading.Color = PDFSetStyles.TableGray;
                     row.Cells[4].AddParagraph(intAddQty.ToString("N0"));
 
-                    row.Cells[5].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Center;
+                    row.Cells[5].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Center;
                     row.Cells[5].Shading.Color = PDFSetStyles.TableGray;
                     row.Cells[5].AddParagraph(decAddCost.ToString("N2"));
 
-                    row.Cells[6].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Center;
+                    row.Cells[6].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Center;
                     row.Cells[6].Shading.Color = PDFSetStyles.TableGray;
                     row.Cells[6].AddParagraph(intRedQty.ToString("N0"));
 
-                    row.Cells[7].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Center;
+                    row.Cells[7].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Center;
                     row.Cells[7].Shading.Color = PDFSetStyles.TableGray;
                     row.Cells[7].AddParagraph(decRedCost.ToString("N2"));
 
-                    row.Cells[8].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Center;
+                    row.Cells[8].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Center;
                     row.Cells[8].Shading.Color = PDFSetStyles.TableGray;
                     row.Cells[8].AddParagraph(intCloseQty.ToString("N0"));
 
-                    row.Cells[9].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Center;
+                    row.Cells[9].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Center;
                     row.Cells[9].Shading.Color = PDFSetStyles.TableGray;
                     row.Cells[9].AddParagraph(decCloseCost.ToString("N2"));
                 }
@@ -1210,41 +1211,41 @@ namespace Selsarix
             row.Format.Font.Bold = true;
 
             row.Cells[0].Shading.Color = PDFSetStyles.TableGray;
-            row.Cells[0].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Center;
-            row.Cells[0].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Left;
+            row.Cells[0].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Center;
+            row.Cells[0].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Left;
             row.Cells[0].AddParagraph("Total");
 
-            row.Cells[1].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Left;
+            row.Cells[1].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Left;
             row.Cells[1].Shading.Color = PDFSetStyles.TableGray;
             row.Cells[1].AddParagraph("");
 
             row.Cells[2].Shading.Color = PDFSetStyles.TableGray;
             row.Cells[2].AddParagraph(this._TotalOpeningQty.ToString("N0"));
-            row.Cells[2].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Center;
+            row.Cells[2].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Center;
             row.Cells[3].Shading.Color = PDFSetStyles.TableGray;
             row.Cells[3].AddParagraph(this._TotalOpeningCost.ToString("N2"));
-            row.Cells[3].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Center;
+            row.Cells[3].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Center;
 
             row.Cells[4].Shading.Color = PDFSetStyles.TableGray;
             row.Cells[4].AddParagraph(this._TotalAdditionQty.ToString("N0"));
-            row.Cells[4].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Center;
+            row.Cells[4].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Center;
             row.Cells[5].Shading.Color = PDFSetStyles.TableGray;
             row.Cells[5].AddParagraph(this._TotalAdditionCost.ToString("N2"));
-            row.Cells[5].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Center;
+            row.Cells[5].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Center;
 
             row.Cells[6].Shading.Color = PDFSetStyles.TableGray;
             row.Cells[6].AddParagraph(this._TotalReductionQty.ToString("N0"));
-            row.Cells[6].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Center;
+            row.Cells[6].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Center;
             row.Cells[7].Shading.Color = PDFSetStyles.TableGray;
             row.Cells[7].AddParagraph(this._TotalReductionCost.ToString("N2"));
-            row.Cells[7].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Center;
+            row.Cells[7].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Center;
 
             row.Cells[8].Shading.Color = PDFSetStyles.TableGray;
             row.Cells[8].AddParagraph(this._TotalClosingQty.ToString("N0"));
-            row.Cells[8].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Center;
+            row.Cells[8].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Center;
             row.Cells[9].Shading.Color = PDFSetStyles.TableGray;
             row.Cells[9].AddParagraph(this._TotalClosingCost.ToString("N2"));
-            row.Cells[9].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Center;
+            row.Cells[9].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Center;
 
             row = tbl.AddRow();
             row.TopPadding = 1.5;
@@ -1252,41 +1253,41 @@ namespace Selsarix
             row.Format.Font.Bold = true;
 
             row.Cells[0].Shading.Color = PDFSetStyles.TableGray;
-            row.Cells[0].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Center;
-            row.Cells[0].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Left;
+            row.Cells[0].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Center;
+            row.Cells[0].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Left;
             row.Cells[0].AddParagraph("Share");
 
-            row.Cells[1].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Left;
+            row.Cells[1].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Left;
             row.Cells[1].Shading.Color = PDFSetStyles.TableGray;
             row.Cells[1].AddParagraph("");
 
             row.Cells[2].Shading.Color = PDFSetStyles.TableGray;
             row.Cells[2].AddParagraph(this._ShareOpeningQty.ToString("N0"));
-            row.Cells[2].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Center;
+            row.Cells[2].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Center;
             row.Cells[3].Shading.Color = PDFSetStyles.TableGray;
             row.Cells[3].AddParagraph(this._ShareOpeningCost.ToString("N2"));
-            row.Cells[3].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Center;
+            row.Cells[3].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Center;
 
             row.Cells[4].Shading.Color = PDFSetStyles.TableGray;
             row.Cells[4].AddParagraph(this._ShareAdditionQty.ToString("N0"));
-            row.Cells[4].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Center;
+            row.Cells[4].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Center;
             row.Cells[5].Shading.Color = PDFSetStyles.TableGray;
             row.Cells[5].AddParagraph(this._ShareAdditionCost.ToString("N2"));
-            row.Cells[5].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Center;
+            row.Cells[5].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Center;
 
             row.Cells[6].Shading.Color = PDFSetStyles.TableGray;
             row.Cells[6].AddParagraph(this._ShareReductionQty.ToString("N0"));
-            row.Cells[6].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Center;
+            row.Cells[6].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Center;
             row.Cells[7].Shading.Color = PDFSetStyles.TableGray;
             row.Cells[7].AddParagraph(this._ShareReductionCost.ToString("N2"));
-            row.Cells[7].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Center;
+            row.Cells[7].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Center;
 
             row.Cells[8].Shading.Color = PDFSetStyles.TableGray;
             row.Cells[8].AddParagraph(this._ShareClosingQty.ToString("N0"));
-            row.Cells[8].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Center;
+            row.Cells[8].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Center;
             row.Cells[9].Shading.Color = PDFSetStyles.TableGray;
             row.Cells[9].AddParagraph(this._ShareClosingCost.ToString("N2"));
-            row.Cells[9].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Center;
+            row.Cells[9].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Center;
 
             // The empty paragraph adds space after the table.
             para = sectEmp.AddParagraph("");

@@ -5,6 +5,7 @@ using GalvaRo.Framework.Library;
 
 namespace Selsarix
 {
+    using MigraDoc = MigraDocCore;
     /// <summary>
     /// One pension or retirement distribution statement for one taxpayer, stored as a workpaper
     /// item with its own XML load, save, export and PDF print.
@@ -823,9 +824,9 @@ namespace Selsarix
         /// Adds a two-column table to the given section, labels on the left and values on the
         /// right, one row per statement box.
         /// </summary>
-        public void PrintToPdf(MigraDocCore.DocumentObjectModel.Section sectEmp)
+        public void PrintToPdf(MigraDoc.DocumentObjectModel.Section sectEmp)
         {
-            MigraDocCore.DocumentObjectModel.Tables.Table table1 = sectEmp.AddTable();
+            MigraDoc.DocumentObjectModel.Tables.Table table1 = sectEmp.AddTable();
             table1.Style = "Table";
             table1.Borders.Color = PDFSetStyles.TableBorder;
             table1.Borders.Width = 0.25;
@@ -834,19 +835,19 @@ namespace Selsarix
             table1.Rows.LeftIndent = 0;
             // Column widths are 15 cm for labels and 7 cm for values, 22 cm in all; the page or
             // section must be wide enough or the table runs past the margin.
-            MigraDocCore.DocumentObjectModel.Tables.Column colEmp1 = table1.AddColumn("15cm");
-            colEmp1.Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Right;
+            MigraDoc.DocumentObjectModel.Tables.Column colEmp1 = table1.AddColumn("15cm");
+            colEmp1.Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Right;
             colEmp1 = table1.AddColumn("7cm");
-            colEmp1.Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Right;
-            MigraDocCore.DocumentObjectModel.Tables.Row PayerBlock = table1.AddRow();
+            colEmp1.Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Right;
+            MigraDoc.DocumentObjectModel.Tables.Row PayerBlock = table1.AddRow();
             PayerBlock.TopPadding = 1.5;
             PayerBlock.Format.Font.Size = 10;
             PayerBlock.Format.Font.Bold = false;
             PayerBlock.Cells[0].Shading.Color = PDFSetStyles.TableGray;
-            PayerBlock.Cells[0].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Center;
-            PayerBlock.Cells[0].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Left;
+            PayerBlock.Cells[0].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Center;
+            PayerBlock.Cells[0].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Left;
             PayerBlock.Cells[0].AddParagraph("Payer's name:");
-            PayerBlock.Cells[1].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Left;
+            PayerBlock.Cells[1].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Left;
             PayerBlock.Cells[1].Shading.Color = PDFSetStyles.TableGray;
             PayerBlock.Cells[1].AddParagraph(_PayerName);
 
@@ -855,10 +856,10 @@ namespace Selsarix
             PayerBlock.Format.Font.Size = 10;
             PayerBlock.Format.Font.Bold = false;
             PayerBlock.Cells[0].Shading.Color = PDFSetStyles.TableGray;
-            PayerBlock.Cells[0].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Center;
-            PayerBlock.Cells[0].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Left;
+            PayerBlock.Cells[0].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Center;
+            PayerBlock.Cells[0].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Left;
             PayerBlock.Cells[0].AddParagraph("Payer's address:");
-            PayerBlock.Cells[1].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Left;
+            PayerBlock.Cells[1].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Left;
             PayerBlock.Cells[1].Shading.Color = PDFSetStyles.TableGray;
             PayerBlock.Cells[1].AddParagraph(_PayerAddressString);
 
@@ -867,10 +868,10 @@ namespace Selsarix
             PayerBlock.Format.Font.Size = 10;
             PayerBlock.Format.Font.Bold = false;
             PayerBlock.Cells[0].Shading.Color = PDFSetStyles.TableGray;
-            PayerBlock.Cells[0].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Center;
-            PayerBlock.Cells[0].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Left;
+            PayerBlock.Cells[0].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Center;
+            PayerBlock.Cells[0].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Left;
             PayerBlock.Cells[0].AddParagraph("Payer's federal identification number:");
-            PayerBlock.Cells[1].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Right;
+            PayerBlock.Cells[1].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Right;
             PayerBlock.Cells[1].Shading.Color = PDFSetStyles.TableGray;
             PayerBlock.Cells[1].AddParagraph(_PayerID);
 
@@ -879,10 +880,10 @@ namespace Selsarix
             PayerBlock.Format.Font.Size = 10;
             PayerBlock.Format.Font.Bold = false;
             PayerBlock.Cells[0].Shading.Color = PDFSetStyles.TableGray;
-            PayerBlock.Cells[0].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Center;
-            PayerBlock.Cells[0].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Left;
+            PayerBlock.Cells[0].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Center;
+            PayerBlock.Cells[0].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Left;
             PayerBlock.Cells[0].AddParagraph("Recipient's identification number:");
-            PayerBlock.Cells[1].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Right;
+            PayerBlock.Cells[1].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Right;
             PayerBlock.Cells[1].Shading.Color = PDFSetStyles.TableGray;
             PayerBlock.Cells[1].AddParagraph(_RecipientID);
 
@@ -891,10 +892,10 @@ namespace Selsarix
             PayerBlock.Format.Font.Size = 10;
             PayerBlock.Format.Font.Bold = false;
             PayerBlock.Cells[0].Shading.Color = PDFSetStyles.TableGray;
-            PayerBlock.Cells[0].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Center;
-            PayerBlock.Cells[0].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Left;
+            PayerBlock.Cells[0].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Center;
+            PayerBlock.Cells[0].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Left;
             PayerBlock.Cells[0].AddParagraph("Account Number");
-            PayerBlock.Cells[1].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Right;
+            PayerBlock.Cells[1].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Right;
             PayerBlock.Cells[1].Shading.Color = PDFSetStyles.TableGray;
             // The account number is printed as held in memory, so the PDF shows it in full
             // whenever it was loaded or entered.
@@ -905,10 +906,10 @@ namespace Selsarix
             PayerBlock.Format.Font.Size = 10;
             PayerBlock.Format.Font.Bold = false;
             PayerBlock.Cells[0].Shading.Color = PDFSetStyles.TableGray;
-            PayerBlock.Cells[0].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Center;
-            PayerBlock.Cells[0].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Left;
+            PayerBlock.Cells[0].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Center;
+            PayerBlock.Cells[0].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Left;
             PayerBlock.Cells[0].AddParagraph("1 Gross distribution:");
-            PayerBlock.Cells[1].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Right;
+            PayerBlock.Cells[1].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Right;
             PayerBlock.Cells[1].Shading.Color = PDFSetStyles.TableGray;
             // Money amounts use the N2 format, which follows the current culture for grouping and
             // decimal separators; for example 1234.5 prints as 1,234.50 under an English culture.
@@ -919,10 +920,10 @@ namespace Selsarix
             PayerBlock.Format.Font.Size = 10;
             PayerBlock.Format.Font.Bold = false;
             PayerBlock.Cells[0].Shading.Color = PDFSetStyles.TableGray;
-            PayerBlock.Cells[0].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Center;
-            PayerBlock.Cells[0].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Left;
+            PayerBlock.Cells[0].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Center;
+            PayerBlock.Cells[0].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Left;
             PayerBlock.Cells[0].AddParagraph("2a Taxable amount:");
-            PayerBlock.Cells[1].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Right;
+            PayerBlock.Cells[1].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Right;
             PayerBlock.Cells[1].Shading.Color = PDFSetStyles.TableGray;
             PayerBlock.Cells[1].AddParagraph(_TaxableAmount.ToString("N2"));
 
@@ -931,10 +932,10 @@ namespace Selsarix
             PayerBlock.Format.Font.Size = 10;
             PayerBlock.Format.Font.Bold = false;
             PayerBlock.Cells[0].Shading.Color = PDFSetStyles.TableGray;
-            PayerBlock.Cells[0].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Center;
-            PayerBlock.Cells[0].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Left;
+            PayerBlock.Cells[0].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Center;
+            PayerBlock.Cells[0].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Left;
             PayerBlock.Cells[0].AddParagraph("2b Taxable amount not determined:");
-            PayerBlock.Cells[1].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Right;
+            PayerBlock.Cells[1].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Right;
             PayerBlock.Cells[1].Shading.Color = PDFSetStyles.TableGray;
             if (_isNotDetermined)
             {
@@ -950,12 +951,12 @@ namespace Selsarix
             PayerBlock.Format.Font.Size = 10;
             PayerBlock.Format.Font.Bold = false;
             PayerBlock.Cells[0].Shading.Color = PDFSetStyles.TableGray;
-            PayerBlock.Cells[0].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Center;
-            PayerBlock.Cells[0].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Left;
+            PayerBlock.Cells[0].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Center;
+            PayerBlock.Cells[0].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Left;
             // This row shows the total distribution flag, not the not-determined flag printed just
             // above it.
             PayerBlock.Cells[0].AddParagraph("2b Total distribution:");
-            PayerBlock.Cells[1].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Right;
+            PayerBlock.Cells[1].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Right;
             PayerBlock.Cells[1].Shading.Color = PDFSetStyles.TableGray;
             if (_isTotalDistribution)
             {
@@ -971,10 +972,10 @@ namespace Selsarix
             PayerBlock.Format.Font.Size = 10;
             PayerBlock.Format.Font.Bold = false;
             PayerBlock.Cells[0].Shading.Color = PDFSetStyles.TableGray;
-            PayerBlock.Cells[0].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Center;
-            PayerBlock.Cells[0].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Left;
+            PayerBlock.Cells[0].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Center;
+            PayerBlock.Cells[0].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Left;
             PayerBlock.Cells[0].AddParagraph("3 Capital gain (included in 2a):");
-            PayerBlock.Cells[1].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Right;
+            PayerBlock.Cells[1].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Right;
             PayerBlock.Cells[1].Shading.Color = PDFSetStyles.TableGray;
             PayerBlock.Cells[1].AddParagraph(_CapitalGain.ToString("N2"));
 
@@ -983,10 +984,10 @@ namespace Selsarix
             PayerBlock.Format.Font.Size = 10;
             PayerBlock.Format.Font.Bold = false;
             PayerBlock.Cells[0].Shading.Color = PDFSetStyles.TableGray;
-            PayerBlock.Cells[0].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Center;
-            PayerBlock.Cells[0].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Left;
+            PayerBlock.Cells[0].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Center;
+            PayerBlock.Cells[0].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Left;
             PayerBlock.Cells[0].AddParagraph("4 Federal income tax withheld:");
-            PayerBlock.Cells[1].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Right;
+            PayerBlock.Cells[1].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Right;
             PayerBlock.Cells[1].Shading.Color = PDFSetStyles.TableGray;
             PayerBlock.Cells[1].AddParagraph(_FederalTax.ToString("N2"));
 
@@ -995,10 +996,10 @@ namespace Selsarix
             PayerBlock.Format.Font.Size = 10;
             PayerBlock.Format.Font.Bold = false;
             PayerBlock.Cells[0].Shading.Color = PDFSetStyles.TableGray;
-            PayerBlock.Cells[0].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Center;
-            PayerBlock.Cells[0].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Left;
+            PayerBlock.Cells[0].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Center;
+            PayerBlock.Cells[0].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Left;
             PayerBlock.Cells[0].AddParagraph("5 Employee contributions/Designated ROTH contributions or insurance premiums:");
-            PayerBlock.Cells[1].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Right;
+            PayerBlock.Cells[1].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Right;
             PayerBlock.Cells[1].Shading.Color = PDFSetStyles.TableGray;
             PayerBlock.Cells[1].AddParagraph(_EmployeeContributions.ToString("N2"));
 
@@ -1007,10 +1008,10 @@ namespace Selsarix
             PayerBlock.Format.Font.Size = 10;
             PayerBlock.Format.Font.Bold = false;
             PayerBlock.Cells[0].Shading.Color = PDFSetStyles.TableGray;
-            PayerBlock.Cells[0].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Center;
-            PayerBlock.Cells[0].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Left;
+            PayerBlock.Cells[0].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Center;
+            PayerBlock.Cells[0].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Left;
             PayerBlock.Cells[0].AddParagraph("6 Net unrealized appreciation in employer's securities:");
-            PayerBlock.Cells[1].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Right;
+            PayerBlock.Cells[1].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Right;
             PayerBlock.Cells[1].Shading.Color = PDFSetStyles.TableGray;
             PayerBlock.Cells[1].AddParagraph(_NetUnrealised.ToString("N2"));
 
@@ -1019,10 +1020,10 @@ namespace Selsarix
             PayerBlock.Format.Font.Size = 10;
             PayerBlock.Format.Font.Bold = false;
             PayerBlock.Cells[0].Shading.Color = PDFSetStyles.TableGray;
-            PayerBlock.Cells[0].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Center;
-            PayerBlock.Cells[0].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Left;
+            PayerBlock.Cells[0].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Center;
+            PayerBlock.Cells[0].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Left;
             PayerBlock.Cells[0].AddParagraph("7 Distribution codes:");
-            PayerBlock.Cells[1].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Right;
+            PayerBlock.Cells[1].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Right;
             PayerBlock.Cells[1].Shading.Color = PDFSetStyles.TableGray;
             PayerBlock.Cells[1].AddParagraph(_DistributionCodes);
 
@@ -1031,10 +1032,10 @@ namespace Selsarix
             PayerBlock.Format.Font.Size = 10;
             PayerBlock.Format.Font.Bold = false;
             PayerBlock.Cells[0].Shading.Color = PDFSetStyles.TableGray;
-            PayerBlock.Cells[0].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Center;
-            PayerBlock.Cells[0].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Left;
+            PayerBlock.Cells[0].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Center;
+            PayerBlock.Cells[0].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Left;
             PayerBlock.Cells[0].AddParagraph("IRA/SEP/SIMPLE:");
-            PayerBlock.Cells[1].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Right;
+            PayerBlock.Cells[1].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Right;
             PayerBlock.Cells[1].Shading.Color = PDFSetStyles.TableGray;
             if (_isIRSSepSimple)
             {
@@ -1050,10 +1051,10 @@ namespace Selsarix
             PayerBlock.Format.Font.Size = 10;
             PayerBlock.Format.Font.Bold = false;
             PayerBlock.Cells[0].Shading.Color = PDFSetStyles.TableGray;
-            PayerBlock.Cells[0].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Center;
-            PayerBlock.Cells[0].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Left;
+            PayerBlock.Cells[0].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Center;
+            PayerBlock.Cells[0].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Left;
             PayerBlock.Cells[0].AddParagraph("8 Other (amount):");
-            PayerBlock.Cells[1].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Right;
+            PayerBlock.Cells[1].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Right;
             PayerBlock.Cells[1].Shading.Color = PDFSetStyles.TableGray;
             PayerBlock.Cells[1].AddParagraph(_OtherAmount.ToString("N2"));
 
@@ -1062,10 +1063,10 @@ namespace Selsarix
             PayerBlock.Format.Font.Size = 10;
             PayerBlock.Format.Font.Bold = false;
             PayerBlock.Cells[0].Shading.Color = PDFSetStyles.TableGray;
-            PayerBlock.Cells[0].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Center;
-            PayerBlock.Cells[0].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Left;
+            PayerBlock.Cells[0].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Center;
+            PayerBlock.Cells[0].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Left;
             PayerBlock.Cells[0].AddParagraph("8 Other (percent):");
-            PayerBlock.Cells[1].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Right;
+            PayerBlock.Cells[1].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Right;
             PayerBlock.Cells[1].Shading.Color = PDFSetStyles.TableGray;
             // Percentages are printed with four decimals, so 12.5 prints as 12.5000.
             PayerBlock.Cells[1].AddParagraph(_OtherPercent.ToString("N4"));
@@ -1075,10 +1076,10 @@ namespace Selsarix
             PayerBlock.Format.Font.Size = 10;
             PayerBlock.Format.Font.Bold = false;
             PayerBlock.Cells[0].Shading.Color = PDFSetStyles.TableGray;
-            PayerBlock.Cells[0].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Center;
-            PayerBlock.Cells[0].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Left;
+            PayerBlock.Cells[0].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Center;
+            PayerBlock.Cells[0].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Left;
             PayerBlock.Cells[0].AddParagraph("9a Your percentage of total distribution:");
-            PayerBlock.Cells[1].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Right;
+            PayerBlock.Cells[1].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Right;
             PayerBlock.Cells[1].Shading.Color = PDFSetStyles.TableGray;
             PayerBlock.Cells[1].AddParagraph(_PercentTotal.ToString("N4"));
 
@@ -1087,10 +1088,10 @@ namespace Selsarix
             PayerBlock.Format.Font.Size = 10;
             PayerBlock.Format.Font.Bold = false;
             PayerBlock.Cells[0].Shading.Color = PDFSetStyles.TableGray;
-            PayerBlock.Cells[0].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Center;
-            PayerBlock.Cells[0].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Left;
+            PayerBlock.Cells[0].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Center;
+            PayerBlock.Cells[0].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Left;
             PayerBlock.Cells[0].AddParagraph("9b Total employee contributions:");
-            PayerBlock.Cells[1].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Right;
+            PayerBlock.Cells[1].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Right;
             PayerBlock.Cells[1].Shading.Color = PDFSetStyles.TableGray;
             PayerBlock.Cells[1].AddParagraph(_TotalEmployeeContributions.ToString("N2"));
 
@@ -1099,10 +1100,10 @@ namespace Selsarix
             PayerBlock.Format.Font.Size = 10;
             PayerBlock.Format.Font.Bold = false;
             PayerBlock.Cells[0].Shading.Color = PDFSetStyles.TableGray;
-            PayerBlock.Cells[0].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Center;
-            PayerBlock.Cells[0].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Left;
+            PayerBlock.Cells[0].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Center;
+            PayerBlock.Cells[0].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Left;
             PayerBlock.Cells[0].AddParagraph("10 Amount allocable to IRR within 5 years:");
-            PayerBlock.Cells[1].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Right;
+            PayerBlock.Cells[1].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Right;
             PayerBlock.Cells[1].Shading.Color = PDFSetStyles.TableGray;
             PayerBlock.Cells[1].AddParagraph(_AmountIRR.ToString("N2"));
 
@@ -1111,10 +1112,10 @@ namespace Selsarix
             PayerBlock.Format.Font.Size = 10;
             PayerBlock.Format.Font.Bold = false;
             PayerBlock.Cells[0].Shading.Color = PDFSetStyles.TableGray;
-            PayerBlock.Cells[0].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Center;
-            PayerBlock.Cells[0].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Left;
+            PayerBlock.Cells[0].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Center;
+            PayerBlock.Cells[0].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Left;
             PayerBlock.Cells[0].AddParagraph("11 1st year of desig. Roth contrib.:");
-            PayerBlock.Cells[1].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Right;
+            PayerBlock.Cells[1].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Right;
             PayerBlock.Cells[1].Shading.Color = PDFSetStyles.TableGray;
             PayerBlock.Cells[1].AddParagraph(_FirstYear);
 
@@ -1127,12 +1128,12 @@ namespace Selsarix
             PayerBlock.Format.Font.Size = 10;
             PayerBlock.Format.Font.Bold = true;
             PayerBlock.Cells[0].Shading.Color = PDFSetStyles.TableGray;
-            PayerBlock.Cells[0].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Center;
-            PayerBlock.Cells[0].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Left;
+            PayerBlock.Cells[0].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Center;
+            PayerBlock.Cells[0].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Left;
             // The State and Local rows are bold headings with empty values; the state and local
             // totals and lists are not printed.
             PayerBlock.Cells[0].AddParagraph("State");
-            PayerBlock.Cells[1].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Right;
+            PayerBlock.Cells[1].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Right;
             PayerBlock.Cells[1].Shading.Color = PDFSetStyles.TableGray;
             PayerBlock.Cells[1].AddParagraph("");
 
@@ -1141,10 +1142,10 @@ namespace Selsarix
             PayerBlock.Format.Font.Size = 10;
             PayerBlock.Format.Font.Bold = true;
             PayerBlock.Cells[0].Shading.Color = PDFSetStyles.TableGray;
-            PayerBlock.Cells[0].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Center;
-            PayerBlock.Cells[0].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Left;
+            PayerBlock.Cells[0].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Center;
+            PayerBlock.Cells[0].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Left;
             PayerBlock.Cells[0].AddParagraph("Local");
-            PayerBlock.Cells[1].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Right;
+            PayerBlock.Cells[1].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Right;
             PayerBlock.Cells[1].Shading.Color = PDFSetStyles.TableGray;
             PayerBlock.Cells[1].AddParagraph("");
         }

@@ -11,6 +11,7 @@ using GalvaRo.Framework.Library;
 
 namespace Selsarix
 {
+    using MigraDoc = MigraDocCore;
     class ETP : TableItemBase
     {
         private decimal _TotalAmount;
@@ -556,23 +557,23 @@ namespace Selsarix
             row.Shading.Color = PDFSetStyles.TableBlue;
             row.Cells[0].AddParagraph("Date");
             row.Cells[0].Format.Alignment = ParagraphAlignment.Left;
-            row.Cells[0].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Bottom;
+            row.Cells[0].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Bottom;
             row.Cells[0].Format.Font.Bold = true;
             row.Cells[1].AddParagraph("Payer Name");
             row.Cells[1].Format.Alignment = ParagraphAlignment.Left;
-            row.Cells[1].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Bottom;
+            row.Cells[1].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Bottom;
             row.Cells[1].Format.Font.Bold = true;
             row.Cells[2].AddParagraph("Payer Type");
             row.Cells[2].Format.Alignment = ParagraphAlignment.Left;
-            row.Cells[2].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Bottom;
+            row.Cells[2].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Bottom;
             row.Cells[2].Format.Font.Bold = true;
             row.Cells[3].AddParagraph("Amount");
             row.Cells[3].Format.Alignment = ParagraphAlignment.Right;
-            row.Cells[3].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Bottom;
+            row.Cells[3].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Bottom;
             row.Cells[3].Format.Font.Bold = true;
             row.Cells[4].AddParagraph("Tax");
             row.Cells[4].Format.Alignment = ParagraphAlignment.Right;
-            row.Cells[4].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Bottom;
+            row.Cells[4].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Bottom;
             row.Cells[4].Format.Font.Bold = true;
 
             LanderTable.SetEdge(0, 0, 2, 0, Edge.Box, BorderStyle.Single, 0.75, Color.Empty);
@@ -590,7 +591,7 @@ namespace Selsarix
                     row.Format.Font.Bold = false;
                     row1.TopPadding = 1.5;
                     row1.Cells[0].Shading.Color = PDFSetStyles.TableGray;
-                    row1.Cells[0].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Center;
+                    row1.Cells[0].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Center;
                     row1.Cells[0].AddParagraph(dteDate.ToShortDateString());
                     row1.Cells[1].Format.Alignment = ParagraphAlignment.Left;
                     row1.Cells[1].AddParagraph(DataHelper.DecodeString(_ItemTable.Rows[i]["PayerName"].ToString()));
@@ -612,7 +613,7 @@ namespace Selsarix
             row1.Format.Font.Bold = true;
             row1.Cells[0].Shading.Color = PDFSetStyles.TableGray;
             row1.Cells[0].Format.Alignment = ParagraphAlignment.Left;
-            row1.Cells[0].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Center;
+            row1.Cells[0].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Center;
             row1.Cells[0].AddParagraph("Total");
             row1.Cells[1].Format.Alignment = ParagraphAlignment.Left;
             row1.Cells[1].Shading.Color = PDFSetStyles.TableGray;

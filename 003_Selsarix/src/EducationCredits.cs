@@ -8,6 +8,7 @@ using MigraDocCore.DocumentObjectModel.Tables;
 
 namespace Selsarix
 {
+	using MigraDoc = MigraDocCore;
 	/// <summary>
 	/// Item that contains a Table collection
 	/// </summary>
@@ -372,19 +373,19 @@ namespace Selsarix
 			Cell dscCell = theRow.Cells[0];
 			dscCell.AddParagraph("Type");
 			dscCell.Format.Alignment = ParagraphAlignment.Left;
-			dscCell.VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Bottom;
+			dscCell.VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Bottom;
 			dscCell.Format.Font.Bold = true;
 
 			Cell rscCell = theRow.Cells[1];
 			rscCell.AddParagraph("Student's Name");
 			rscCell.Format.Alignment = ParagraphAlignment.Left;
-			rscCell.VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Bottom;
+			rscCell.VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Bottom;
 			rscCell.Format.Font.Bold = true;
 
 			Cell paidCell = theRow.Cells[2];
 			paidCell.AddParagraph("Student's SSN");
 			paidCell.Format.Alignment = ParagraphAlignment.Left;
-			paidCell.VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Bottom;
+			paidCell.VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Bottom;
 			paidCell.Format.Font.Bold = true;
 
 			// The fourth heading cell is labeled only for the USA jurisdiction, but amount cells
@@ -408,7 +409,7 @@ namespace Selsarix
 					row.TopPadding = 1.5;
 					row.Cells[0].Shading.Color = PDFSetStyles.TableGray;
 					row.Cells[0].Format.Alignment = ParagraphAlignment.Left;
-					row.Cells[0].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Center;
+					row.Cells[0].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Center;
 					row.Cells[0].AddParagraph(DataHelper.DecodeString(_ItemTable.Rows[i]["Type"].ToString()));
 
 					row.Cells[1].Format.Alignment = ParagraphAlignment.Left;
@@ -433,7 +434,7 @@ namespace Selsarix
 			rowTotal.Format.Font.Bold = true;
 
 			rowTotal.Cells[0].Shading.Color = PDFSetStyles.TableGray;
-			rowTotal.Cells[0].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Center;
+			rowTotal.Cells[0].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Center;
 			rowTotal.Cells[0].Format.Alignment = ParagraphAlignment.Left;
 			rowTotal.Cells[0].AddParagraph("Total");
 			rowTotal.Cells[1].Format.Alignment = ParagraphAlignment.Left;

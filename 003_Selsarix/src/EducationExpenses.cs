@@ -8,6 +8,7 @@ using GalvaRo.Framework.Library;
 
 namespace Selsarix
 {
+    using MigraDoc = MigraDocCore;
     class EducationExpenses : TableItemBase
     {
         private decimal _TotalAmount;
@@ -538,7 +539,7 @@ namespace Selsarix
                 row3.Cells[4].Format.Font.Bold = true;
             }
             // The box edge covers columns 0 to 2 of the header row only.
-            tbl.SetEdge(0, 0, 2, 0, Edge.Box, BorderStyle.Single, 0.75, MigraDocCore.DocumentObjectModel.Color.Empty);
+            tbl.SetEdge(0, 0, 2, 0, Edge.Box, BorderStyle.Single, 0.75, MigraDoc.DocumentObjectModel.Color.Empty);
             if (_ItemTable.Rows.Count > 0)
             {
                 for (int i = 0; i < _ItemTable.Rows.Count; i++)

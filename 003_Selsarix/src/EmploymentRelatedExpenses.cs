@@ -11,6 +11,7 @@ using MFL = GalvaRo.Framework.Library;
 
 namespace Selsarix
 {
+    using MigraDoc = MigraDocCore;
     class EmploymentRelatedExpenses: TableItemBase
     {
         private decimal _TotalAmountPaid;
@@ -728,7 +729,7 @@ namespace Selsarix
             paraHeader.AddFormattedText("Employment Related Expenses", TextFormat.Bold).Font.Size = 12;
             paraHeader.AddLineBreak();
 
-            MigraDocCore.DocumentObjectModel.Tables.Table tableTable = sectEmp.AddTable();
+            MigraDoc.DocumentObjectModel.Tables.Table tableTable = sectEmp.AddTable();
 
             tableTable.Style = "Table";
             tableTable.Borders.Color = PDFSetStyles.TableBorder;
@@ -738,7 +739,7 @@ namespace Selsarix
             tableTable.Rows.LeftIndent = 0;
 
             // Before you can add a row, you must define the columns
-            MigraDocCore.DocumentObjectModel.Tables.Column column = tableTable.AddColumn("2.5cm");
+            MigraDoc.DocumentObjectModel.Tables.Column column = tableTable.AddColumn("2.5cm");
             column.Format.Alignment = ParagraphAlignment.Right;
             column = tableTable.AddColumn("4cm");
             column.Format.Alignment = ParagraphAlignment.Right;
@@ -756,7 +757,7 @@ namespace Selsarix
             column.Format.Alignment = ParagraphAlignment.Right;
 
             // Create the header of the table
-            MigraDocCore.DocumentObjectModel.Tables.Row row = tableTable.AddRow();
+            MigraDoc.DocumentObjectModel.Tables.Row row = tableTable.AddRow();
             row.HeadingFormat = true;
             row.Format.Alignment = ParagraphAlignment.Center;
             row.Format.Font.Bold = true;
@@ -764,40 +765,40 @@ namespace Selsarix
             row.Shading.Color = PDFSetStyles.TableBlue;
             row.Cells[0].AddParagraph("Date");
             row.Cells[0].Format.Alignment = ParagraphAlignment.Left;
-            row.Cells[0].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Bottom;
+            row.Cells[0].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Bottom;
             row.Cells[0].Format.Font.Bold = true;
             row.Cells[1].AddParagraph("Description");
             row.Cells[1].Format.Alignment = ParagraphAlignment.Left;
-            row.Cells[1].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Bottom;
+            row.Cells[1].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Bottom;
             row.Cells[1].Format.Font.Bold = true;
             row.Cells[2].AddParagraph("Deduction Type");
             row.Cells[2].Format.Alignment = ParagraphAlignment.Left;
-            row.Cells[2].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Bottom;
+            row.Cells[2].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Bottom;
             row.Cells[2].Format.Font.Bold = true;
             row.Cells[3].AddParagraph("Share Expenses");
             row.Cells[3].Format.Alignment = ParagraphAlignment.Left;
-            row.Cells[3].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Bottom;
+            row.Cells[3].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Bottom;
             row.Cells[3].Format.Font.Bold = true;
             row.Cells[4].AddParagraph("Share Expenses (Private)");
             row.Cells[4].Format.Alignment = ParagraphAlignment.Right;
-            row.Cells[4].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Bottom;
+            row.Cells[4].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Bottom;
             row.Cells[4].Format.Font.Bold = true;
             row.Cells[5].AddParagraph("Amount");
             row.Cells[5].Format.Alignment = ParagraphAlignment.Right;
-            row.Cells[5].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Bottom;
+            row.Cells[5].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Bottom;
             row.Cells[5].Format.Font.Bold = true;
             row.Cells[6].AddParagraph("Amount Share (Private)");
             row.Cells[6].Format.Alignment = ParagraphAlignment.Right;
-            row.Cells[6].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Bottom;
+            row.Cells[6].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Bottom;
             row.Cells[6].Format.Font.Bold = true;
             row.Cells[7].AddParagraph("Amount Share (Employment)");
             row.Cells[7].Format.Alignment = ParagraphAlignment.Right;
-            row.Cells[7].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Bottom;
+            row.Cells[7].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Bottom;
             row.Cells[7].Format.Font.Bold = true;
             // Draws a box around the first three cells of the header row only.
             tableTable.SetEdge(0, 0, 2, 0, Edge.Box, BorderStyle.Single, 0.75, Color.Empty);
 
-            MigraDocCore.DocumentObjectModel.Tables.Row rowData;
+            MigraDoc.DocumentObjectModel.Tables.Row rowData;
 
             // Create the item table
             if (_ItemTable.Rows.Count > 0)
@@ -818,7 +819,7 @@ namespace Selsarix
                     rowData.Format.Font.Bold = false;
                     rowData.TopPadding = 1.5;
                     rowData.Cells[0].Shading.Color = PDFSetStyles.TableGray;
-                    rowData.Cells[0].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Center;
+                    rowData.Cells[0].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Center;
                     rowData.Cells[0].AddParagraph(dtDate.ToShortDateString());
                     rowData.Cells[1].Format.Alignment = ParagraphAlignment.Left;
                     rowData.Cells[1].AddParagraph(DataHelper.DecodeString(_ItemTable.Rows[i]["Description"].ToString()));
@@ -851,7 +852,7 @@ namespace Selsarix
             rowData.Format.Font.Bold = true;
             rowData.Cells[0].Shading.Color = PDFSetStyles.TableGray;
             rowData.Cells[0].Format.Alignment = ParagraphAlignment.Left;
-            rowData.Cells[0].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Center;
+            rowData.Cells[0].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Center;
             rowData.Cells[0].AddParagraph("Total");
             rowData.Cells[1].Format.Alignment = ParagraphAlignment.Left;
             rowData.Cells[1].Shading.Color = PDFSetStyles.TableGray;

@@ -9,6 +9,7 @@ using MigraDocCore.DocumentObjectModel.Tables;
 
 namespace Selsarix
 {
+    using MigraDoc = MigraDocCore;
     /// <summary>
     /// Holds the list of files attached to one owner, tracks edits through DataTable events, and
     /// handles saving, XML export and import, and a PDF listing.
@@ -237,7 +238,7 @@ namespace Selsarix
             coldol.Format.Alignment = ParagraphAlignment.Right;
 
             // Create the header of the table
-            MigraDocCore.DocumentObjectModel.Tables.Row row = tblGridAssets.AddRow();
+            MigraDoc.DocumentObjectModel.Tables.Row row = tblGridAssets.AddRow();
             row.HeadingFormat = true;
             row.Format.Alignment = ParagraphAlignment.Center;
             row.Format.Font.Bold = true;

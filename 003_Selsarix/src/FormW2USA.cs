@@ -14,6 +14,7 @@ using GalvaRo.Framework.Library;
 namespace Selsarix
 
 {
+    using MigraDoc = MigraDocCore;
     /// <summary>
     /// One W-2 statement stored as a profile item. The header boxes are kept in fields and saved as
     /// XML elements, while the state and local rows live in _dtTaxes and are saved separately as
@@ -1138,14 +1139,14 @@ namespace Selsarix
         /// <summary>
         /// This appends to a section the caller supplies, so several items can share one document.
         /// </summary>
-        public void PrintToPdf(MigraDocCore.DocumentObjectModel.Section sect)
+        public void PrintToPdf(MigraDoc.DocumentObjectModel.Section sect)
         {
-            MigraDocCore.DocumentObjectModel.Paragraph para = sect.AddParagraph();
+            MigraDoc.DocumentObjectModel.Paragraph para = sect.AddParagraph();
             #region Part A
-            para.AddFormattedText("Form W2", MigraDocCore.DocumentObjectModel.TextFormat.Bold).Font.Size = MigraDocCore.DocumentObjectModel.Unit.FromPoint(12);
+            para.AddFormattedText("Form W2", MigraDoc.DocumentObjectModel.TextFormat.Bold).Font.Size = MigraDoc.DocumentObjectModel.Unit.FromPoint(12);
             para.AddLineBreak();
 
-            para.AddFormattedText("Employer: ", MigraDocCore.DocumentObjectModel.TextFormat.Italic).Font.Size = MigraDocCore.DocumentObjectModel.Unit.FromPoint(10);
+            para.AddFormattedText("Employer: ", MigraDoc.DocumentObjectModel.TextFormat.Italic).Font.Size = MigraDoc.DocumentObjectModel.Unit.FromPoint(10);
             para.AddTab(); para.AddTab();
             // Every part below, including the state and local table, is printed only when an
             // employer name is set. Without one, only the heading and the "Employer:" label
@@ -1153,44 +1154,44 @@ namespace Selsarix
             if (_EmployerName != "")
             {
                 #region employer details
-                para.AddFormattedText(_EmployerName, MigraDocCore.DocumentObjectModel.TextFormat.Italic).Font.Size = MigraDocCore.DocumentObjectModel.Unit.FromPoint(10);
+                para.AddFormattedText(_EmployerName, MigraDoc.DocumentObjectModel.TextFormat.Italic).Font.Size = MigraDoc.DocumentObjectModel.Unit.FromPoint(10);
                 para.AddLineBreak();
 
-                para.AddFormattedText("Description: ", MigraDocCore.DocumentObjectModel.TextFormat.Italic).Font.Size = MigraDocCore.DocumentObjectModel.Unit.FromPoint(10);
+                para.AddFormattedText("Description: ", MigraDoc.DocumentObjectModel.TextFormat.Italic).Font.Size = MigraDoc.DocumentObjectModel.Unit.FromPoint(10);
                 para.AddTab(); para.AddTab();
-                para.AddFormattedText(_Description, MigraDocCore.DocumentObjectModel.TextFormat.Italic).Font.Size = MigraDocCore.DocumentObjectModel.Unit.FromPoint(10);
+                para.AddFormattedText(_Description, MigraDoc.DocumentObjectModel.TextFormat.Italic).Font.Size = MigraDoc.DocumentObjectModel.Unit.FromPoint(10);
                 para.AddLineBreak();
 
-                para.AddFormattedText("Employer EIN: ", MigraDocCore.DocumentObjectModel.TextFormat.Italic).Font.Size = MigraDocCore.DocumentObjectModel.Unit.FromPoint(10);
+                para.AddFormattedText("Employer EIN: ", MigraDoc.DocumentObjectModel.TextFormat.Italic).Font.Size = MigraDoc.DocumentObjectModel.Unit.FromPoint(10);
                 para.AddTab();
                 // Empty EIN and control number fields print a bracketed placeholder instead of a
                 // blank.
                 if (_EmployerEIN != "")
                 {
-                    para.AddFormattedText(_EmployerEIN, MigraDocCore.DocumentObjectModel.TextFormat.Italic).Font.Size = MigraDocCore.DocumentObjectModel.Unit.FromPoint(10);
+                    para.AddFormattedText(_EmployerEIN, MigraDoc.DocumentObjectModel.TextFormat.Italic).Font.Size = MigraDoc.DocumentObjectModel.Unit.FromPoint(10);
                 }
                 else
                 {
-                    para.AddFormattedText("[No EIN]", MigraDocCore.DocumentObjectModel.TextFormat.Italic).Font.Size = MigraDocCore.DocumentObjectModel.Unit.FromPoint(10);
+                    para.AddFormattedText("[No EIN]", MigraDoc.DocumentObjectModel.TextFormat.Italic).Font.Size = MigraDoc.DocumentObjectModel.Unit.FromPoint(10);
                 }
                 para.AddLineBreak();
 
-                para.AddFormattedText("Employer Address: ", MigraDocCore.DocumentObjectModel.TextFormat.Italic).Font.Size = MigraDocCore.DocumentObjectModel.Unit.FromPoint(10);
+                para.AddFormattedText("Employer Address: ", MigraDoc.DocumentObjectModel.TextFormat.Italic).Font.Size = MigraDoc.DocumentObjectModel.Unit.FromPoint(10);
                 para.AddTab();
                 // The address line comes from AddressString on AddressBase.
-                para.AddFormattedText(_EmployerAddress.AddressString, MigraDocCore.DocumentObjectModel.TextFormat.Italic).Font.Size = MigraDocCore.DocumentObjectModel.Unit.FromPoint(10);
+                para.AddFormattedText(_EmployerAddress.AddressString, MigraDoc.DocumentObjectModel.TextFormat.Italic).Font.Size = MigraDoc.DocumentObjectModel.Unit.FromPoint(10);
                 para.AddLineBreak();
 
 
-                para.AddFormattedText("Control Number: ", MigraDocCore.DocumentObjectModel.TextFormat.Italic).Font.Size = MigraDocCore.DocumentObjectModel.Unit.FromPoint(10);
+                para.AddFormattedText("Control Number: ", MigraDoc.DocumentObjectModel.TextFormat.Italic).Font.Size = MigraDoc.DocumentObjectModel.Unit.FromPoint(10);
                 para.AddTab();
                 if (_ControlNumber != "")
                 {
-                    para.AddFormattedText(_ControlNumber, MigraDocCore.DocumentObjectModel.TextFormat.Italic).Font.Size = MigraDocCore.DocumentObjectModel.Unit.FromPoint(10);
+                    para.AddFormattedText(_ControlNumber, MigraDoc.DocumentObjectModel.TextFormat.Italic).Font.Size = MigraDoc.DocumentObjectModel.Unit.FromPoint(10);
                 }
                 else
                 {
-                    para.AddFormattedText("[No control number]", MigraDocCore.DocumentObjectModel.TextFormat.Italic).Font.Size = MigraDocCore.DocumentObjectModel.Unit.FromPoint(10);
+                    para.AddFormattedText("[No control number]", MigraDoc.DocumentObjectModel.TextFormat.Italic).Font.Size = MigraDoc.DocumentObjectModel.Unit.FromPoint(10);
                 }
                 para.AddLineBreak();
                 para.AddLineBreak();
@@ -1199,230 +1200,230 @@ namespace Selsarix
                 #region Wages details
                 // The payments table is added to the section after this paragraph, so everything
                 // added to para later still shows above the table in the output.
-                para.AddFormattedText("Payments ", MigraDocCore.DocumentObjectModel.TextFormat.Bold).Font.Size = MigraDocCore.DocumentObjectModel.Unit.FromPoint(10);
+                para.AddFormattedText("Payments ", MigraDoc.DocumentObjectModel.TextFormat.Bold).Font.Size = MigraDoc.DocumentObjectModel.Unit.FromPoint(10);
                 para.AddLineBreak();
 
-                MigraDocCore.DocumentObjectModel.Tables.Table table;
+                MigraDoc.DocumentObjectModel.Tables.Table table;
                 table = sect.AddTable();
                 table.Style = "Table";
                 table.Borders.Color = PDFSetStyles.TableBorder;
-                table.Borders.Width = MigraDocCore.DocumentObjectModel.Unit.FromPoint(0.25);
-                table.Borders.Left.Width = MigraDocCore.DocumentObjectModel.Unit.FromPoint(0.5);
-                table.Borders.Right.Width = MigraDocCore.DocumentObjectModel.Unit.FromPoint(0.5);
-                table.Rows.LeftIndent = MigraDocCore.DocumentObjectModel.Unit.FromPoint(0);
+                table.Borders.Width = MigraDoc.DocumentObjectModel.Unit.FromPoint(0.25);
+                table.Borders.Left.Width = MigraDoc.DocumentObjectModel.Unit.FromPoint(0.5);
+                table.Borders.Right.Width = MigraDoc.DocumentObjectModel.Unit.FromPoint(0.5);
+                table.Rows.LeftIndent = MigraDoc.DocumentObjectModel.Unit.FromPoint(0);
 
-                MigraDocCore.DocumentObjectModel.Tables.Column columnTable;
+                MigraDoc.DocumentObjectModel.Tables.Column columnTable;
                 // The columns are label, amount, label, amount: 8 + 2.5 + 8 + 2.5 = 21 cm in
                 // total.
                 columnTable = table.AddColumn("8cm");
-                columnTable.Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Left;
+                columnTable.Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Left;
 
                 columnTable = table.AddColumn("2.5cm");
-                columnTable.Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Right;
+                columnTable.Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Right;
 
                 columnTable = table.AddColumn("8cm");
-                columnTable.Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Left;
+                columnTable.Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Left;
 
                 columnTable = table.AddColumn("2.5cm");
-                columnTable.Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Right;
+                columnTable.Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Right;
 
-                MigraDocCore.DocumentObjectModel.Tables.Row row;
+                MigraDoc.DocumentObjectModel.Tables.Row row;
                 row = table.AddRow();
-                row.Format.Font.Size = MigraDocCore.DocumentObjectModel.Unit.FromPoint(10);
+                row.Format.Font.Size = MigraDoc.DocumentObjectModel.Unit.FromPoint(10);
                 row.Format.Font.Bold = false;
-                row.TopPadding = MigraDocCore.DocumentObjectModel.Unit.FromPoint(1.5);
+                row.TopPadding = MigraDoc.DocumentObjectModel.Unit.FromPoint(1.5);
 
                 row.Cells[0].Shading.Color = PDFSetStyles.TableGray;
-                row.Cells[0].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Left;
-                row.Cells[0].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Center;
+                row.Cells[0].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Left;
+                row.Cells[0].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Center;
                 row.Cells[0].AddParagraph("Wages, tips, other compensation");
 
-                row.Cells[1].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Right;
+                row.Cells[1].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Right;
                 // Amounts are shown with two decimals and group separators. For example, 52000
                 // prints as "52,000.00" under a US culture.
                 row.Cells[1].AddParagraph(_Wages.ToString("N2"));
 
                 row.Cells[2].Shading.Color = PDFSetStyles.TableGray;
-                row.Cells[2].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Left;
-                row.Cells[2].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Center;
+                row.Cells[2].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Left;
+                row.Cells[2].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Center;
                 row.Cells[2].AddParagraph("Federal income tax withheld");
-                row.Cells[3].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Right;
+                row.Cells[3].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Right;
                 row.Cells[3].AddParagraph(_FederalIncomeTaxWithheld.ToString("N2"));
 
                 row = table.AddRow();
-                row.Format.Font.Size = MigraDocCore.DocumentObjectModel.Unit.FromPoint(10);
+                row.Format.Font.Size = MigraDoc.DocumentObjectModel.Unit.FromPoint(10);
                 row.Format.Font.Bold = false;
-                row.TopPadding = MigraDocCore.DocumentObjectModel.Unit.FromPoint(1.5);
+                row.TopPadding = MigraDoc.DocumentObjectModel.Unit.FromPoint(1.5);
 
                 row.Cells[0].Shading.Color = PDFSetStyles.TableGray;
-                row.Cells[0].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Left;
-                row.Cells[0].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Center;
+                row.Cells[0].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Left;
+                row.Cells[0].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Center;
                 row.Cells[0].AddParagraph("Social security wages");
 
-                row.Cells[1].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Right;
+                row.Cells[1].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Right;
                 row.Cells[1].AddParagraph(_SocialSecurityWages.ToString("N2"));
 
                 row.Cells[2].Shading.Color = PDFSetStyles.TableGray;
-                row.Cells[2].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Left;
-                row.Cells[2].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Center;
+                row.Cells[2].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Left;
+                row.Cells[2].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Center;
                 row.Cells[2].AddParagraph("Social security tax withheld");
 
-                row.Cells[3].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Right;
+                row.Cells[3].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Right;
                 row.Cells[3].AddParagraph(_SocialSecurityTaxWithheld.ToString("N2"));
 
                 row = table.AddRow();
-                row.Format.Font.Size = MigraDocCore.DocumentObjectModel.Unit.FromPoint(10);
+                row.Format.Font.Size = MigraDoc.DocumentObjectModel.Unit.FromPoint(10);
                 row.Format.Font.Bold = false;
-                row.TopPadding = MigraDocCore.DocumentObjectModel.Unit.FromPoint(1.5);
+                row.TopPadding = MigraDoc.DocumentObjectModel.Unit.FromPoint(1.5);
 
                 row.Cells[0].Shading.Color = PDFSetStyles.TableGray;
-                row.Cells[0].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Left;
-                row.Cells[0].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Center;
+                row.Cells[0].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Left;
+                row.Cells[0].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Center;
                 row.Cells[0].AddParagraph("Medicare wages and tips");
 
-                row.Cells[1].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Right;
+                row.Cells[1].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Right;
                 row.Cells[1].AddParagraph(_MedicareWages.ToString("N2"));
 
                 row.Cells[2].Shading.Color = PDFSetStyles.TableGray;
-                row.Cells[2].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Left;
-                row.Cells[2].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Center;
+                row.Cells[2].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Left;
+                row.Cells[2].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Center;
                 row.Cells[2].AddParagraph("Medicare tax withheld");
 
-                row.Cells[3].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Right;
+                row.Cells[3].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Right;
                 row.Cells[3].AddParagraph(_MedicareTaxWithheld.ToString("N2"));
 
                 row = table.AddRow();
-                row.Format.Font.Size = MigraDocCore.DocumentObjectModel.Unit.FromPoint(10);
+                row.Format.Font.Size = MigraDoc.DocumentObjectModel.Unit.FromPoint(10);
                 row.Format.Font.Bold = false;
-                row.TopPadding = MigraDocCore.DocumentObjectModel.Unit.FromPoint(1.5);
+                row.TopPadding = MigraDoc.DocumentObjectModel.Unit.FromPoint(1.5);
 
                 row.Cells[0].Shading.Color = PDFSetStyles.TableGray;
-                row.Cells[0].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Left;
-                row.Cells[0].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Center;
+                row.Cells[0].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Left;
+                row.Cells[0].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Center;
                 row.Cells[0].AddParagraph("Social security tips");
 
-                row.Cells[1].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Right;
+                row.Cells[1].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Right;
                 row.Cells[1].AddParagraph(_SocialSecurityTips.ToString("N2"));
 
                 row.Cells[2].Shading.Color = PDFSetStyles.TableGray;
-                row.Cells[2].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Left;
-                row.Cells[2].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Center;
+                row.Cells[2].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Left;
+                row.Cells[2].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Center;
                 row.Cells[2].AddParagraph("Allocated tips");
 
-                row.Cells[3].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Right;
+                row.Cells[3].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Right;
                 row.Cells[3].AddParagraph(_AllocatedTips.ToString("N2"));
 
                 row = table.AddRow();
-                row.Format.Font.Size = MigraDocCore.DocumentObjectModel.Unit.FromPoint(10);
+                row.Format.Font.Size = MigraDoc.DocumentObjectModel.Unit.FromPoint(10);
                 row.Format.Font.Bold = false;
-                row.TopPadding = MigraDocCore.DocumentObjectModel.Unit.FromPoint(1.5);
+                row.TopPadding = MigraDoc.DocumentObjectModel.Unit.FromPoint(1.5);
 
                 row.Cells[0].Shading.Color = PDFSetStyles.TableGray;
-                row.Cells[0].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Left;
-                row.Cells[0].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Center;
+                row.Cells[0].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Left;
+                row.Cells[0].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Center;
                 // The left half of this row is left blank so that dependent care benefits line up
                 // with the other right-hand boxes.
                 row.Cells[0].AddParagraph("");
 
-                row.Cells[1].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Right;
+                row.Cells[1].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Right;
                 row.Cells[1].AddParagraph("");
 
                 row.Cells[2].Shading.Color = PDFSetStyles.TableGray;
-                row.Cells[2].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Left;
-                row.Cells[2].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Center;
+                row.Cells[2].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Left;
+                row.Cells[2].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Center;
                 row.Cells[2].AddParagraph("Dependent care benefits");
 
-                row.Cells[3].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Right;
+                row.Cells[3].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Right;
                 row.Cells[3].AddParagraph(_DependentCareBenefits.ToString("N2"));
 
                 row = table.AddRow();
-                row.Format.Font.Size = MigraDocCore.DocumentObjectModel.Unit.FromPoint(10);
+                row.Format.Font.Size = MigraDoc.DocumentObjectModel.Unit.FromPoint(10);
                 row.Format.Font.Bold = false;
-                row.TopPadding = MigraDocCore.DocumentObjectModel.Unit.FromPoint(1.5);
+                row.TopPadding = MigraDoc.DocumentObjectModel.Unit.FromPoint(1.5);
 
                 row.Cells[0].Shading.Color = PDFSetStyles.TableGray;
-                row.Cells[0].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Left;
-                row.Cells[0].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Center;
+                row.Cells[0].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Left;
+                row.Cells[0].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Center;
                 row.Cells[0].AddParagraph("Non-qualified plans");
 
-                row.Cells[1].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Right;
+                row.Cells[1].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Right;
                 row.Cells[1].AddParagraph(_NonqualifiedPlans.ToString("N2"));
 
                 row.Cells[2].Shading.Color = PDFSetStyles.TableGray;
-                row.Cells[2].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Left;
-                row.Cells[2].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Center;
+                row.Cells[2].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Left;
+                row.Cells[2].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Center;
                 row.Cells[2].AddParagraph("12a");
 
-                row.Cells[3].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Right;
+                row.Cells[3].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Right;
                 // Box 12 prints as code|amount, using the amount's plain ToString rather than N2.
                 // For example, code "D" with 1500.00 prints "D|1500.00".
                 row.Cells[3].AddParagraph(_12a_1 + "|" + _12a_2.ToString());
 
                 row = table.AddRow();
-                row.Format.Font.Size = MigraDocCore.DocumentObjectModel.Unit.FromPoint(10);
+                row.Format.Font.Size = MigraDoc.DocumentObjectModel.Unit.FromPoint(10);
                 row.Format.Font.Bold = false;
-                row.TopPadding = MigraDocCore.DocumentObjectModel.Unit.FromPoint(1.5);
+                row.TopPadding = MigraDoc.DocumentObjectModel.Unit.FromPoint(1.5);
 
                 row.Cells[0].Shading.Color = PDFSetStyles.TableGray;
-                row.Cells[0].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Left;
-                row.Cells[0].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Center;
+                row.Cells[0].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Left;
+                row.Cells[0].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Center;
                 row.Cells[0].AddParagraph("Statement for statutory employee");
 
-                row.Cells[1].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Right;
+                row.Cells[1].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Right;
                 // The checkbox flags print as Y or N.
                 if (_StatEmpl) { row.Cells[1].AddParagraph("Y"); }
                 else { row.Cells[1].AddParagraph("N"); }
 
                 row.Cells[2].Shading.Color = PDFSetStyles.TableGray;
-                row.Cells[2].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Left;
-                row.Cells[2].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Center;
+                row.Cells[2].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Left;
+                row.Cells[2].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Center;
                 row.Cells[2].AddParagraph("12b");
 
-                row.Cells[3].Format.Alignment =  MigraDocCore.DocumentObjectModel.ParagraphAlignment.Right;
+                row.Cells[3].Format.Alignment =  MigraDoc.DocumentObjectModel.ParagraphAlignment.Right;
                 row.Cells[3].AddParagraph(_12b_1 + "|" + _12b_2.ToString());
 
                 row = table.AddRow();
-                row.Format.Font.Size = MigraDocCore.DocumentObjectModel.Unit.FromPoint(10);
+                row.Format.Font.Size = MigraDoc.DocumentObjectModel.Unit.FromPoint(10);
                 row.Format.Font.Bold = false;
-                row.TopPadding = MigraDocCore.DocumentObjectModel.Unit.FromPoint(1.5);
+                row.TopPadding = MigraDoc.DocumentObjectModel.Unit.FromPoint(1.5);
 
                 row.Cells[0].Shading.Color = PDFSetStyles.TableGray;
-                row.Cells[0].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Left;
-                row.Cells[0].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Center;
+                row.Cells[0].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Left;
+                row.Cells[0].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Center;
                 row.Cells[0].AddParagraph("Statement for retirement plan");
 
-                row.Cells[1].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Right;
+                row.Cells[1].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Right;
                 if (_RetirementPlan) { row.Cells[1].AddParagraph("Y"); }
                 else { row.Cells[1].AddParagraph("N"); }
 
                 row.Cells[2].Shading.Color = PDFSetStyles.TableGray;
-                row.Cells[2].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Left;
-                row.Cells[2].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Center;
+                row.Cells[2].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Left;
+                row.Cells[2].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Center;
                 row.Cells[2].AddParagraph("12c");
 
-                row.Cells[3].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Right;
+                row.Cells[3].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Right;
                 row.Cells[3].AddParagraph(_12c_1 + "|" + _12c_2.ToString());
 
                 row = table.AddRow();
-                row.Format.Font.Size = MigraDocCore.DocumentObjectModel.Unit.FromPoint(10);
+                row.Format.Font.Size = MigraDoc.DocumentObjectModel.Unit.FromPoint(10);
                 row.Format.Font.Bold = false;
-                row.TopPadding = MigraDocCore.DocumentObjectModel.Unit.FromPoint(1.5);
+                row.TopPadding = MigraDoc.DocumentObjectModel.Unit.FromPoint(1.5);
 
                 row.Cells[0].Shading.Color = PDFSetStyles.TableGray;
-                row.Cells[0].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Left;
-                row.Cells[0].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Center;
+                row.Cells[0].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Left;
+                row.Cells[0].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Center;
                 row.Cells[0].AddParagraph("Statement for sick pay");
 
-                row.Cells[1].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Right;
+                row.Cells[1].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Right;
                 if (_SickPay) { row.Cells[1].AddParagraph("Y"); }
                 else { row.Cells[1].AddParagraph("N"); }
 
                 row.Cells[2].Shading.Color = PDFSetStyles.TableGray;
-                row.Cells[2].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Left;
-                row.Cells[2].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Center;
+                row.Cells[2].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Left;
+                row.Cells[2].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Center;
                 row.Cells[2].AddParagraph("12d");
 
-                row.Cells[3].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Right;
+                row.Cells[3].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Right;
                 row.Cells[3].AddParagraph(_12d_1 + "|" + _12d_2.ToString());
 
                 // para is the paragraph above the table, so this break adds space there and not
@@ -1430,25 +1431,25 @@ namespace Selsarix
                 para.AddLineBreak();
 
                 row = table.AddRow();
-                row.Format.Font.Size = MigraDocCore.DocumentObjectModel.Unit.FromPoint(10);
+                row.Format.Font.Size = MigraDoc.DocumentObjectModel.Unit.FromPoint(10);
                 row.Format.Font.Bold = false;
-                row.TopPadding = MigraDocCore.DocumentObjectModel.Unit.FromPoint(1.5);
+                row.TopPadding = MigraDoc.DocumentObjectModel.Unit.FromPoint(1.5);
 
                 row.Cells[0].Shading.Color = PDFSetStyles.TableGray;
-                row.Cells[0].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Left;
-                row.Cells[0].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Center;
+                row.Cells[0].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Left;
+                row.Cells[0].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Center;
                 row.Cells[0].AddParagraph("Other");
 
-                row.Cells[1].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Right;
+                row.Cells[1].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Right;
                 row.Cells[1].AddParagraph(_Other.ToString("N2"));
 
                 row.Cells[2].Shading.Color = PDFSetStyles.TableGray;
-                row.Cells[2].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Left;
-                row.Cells[2].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Center;
+                row.Cells[2].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Left;
+                row.Cells[2].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Center;
                 // The right half of the last row is left blank, so "Other" has no partner box.
                 row.Cells[2].AddParagraph("");
 
-                row.Cells[3].Format.Alignment =  MigraDocCore.DocumentObjectModel.ParagraphAlignment.Right;
+                row.Cells[3].Format.Alignment =  MigraDoc.DocumentObjectModel.ParagraphAlignment.Right;
                 row.Cells[3].AddParagraph("");
 
                 para.AddLineBreak(); para.AddLineBreak();
@@ -1458,137 +1459,137 @@ namespace Selsarix
                 // A new paragraph is started after the payments table, so this heading prints
                 // below it.
                 para = sect.AddParagraph();
-                para.AddFormattedText("State and Local ", MigraDocCore.DocumentObjectModel.TextFormat.Bold).Font.Size = MigraDocCore.DocumentObjectModel.Unit.FromPoint(10);
+                para.AddFormattedText("State and Local ", MigraDoc.DocumentObjectModel.TextFormat.Bold).Font.Size = MigraDoc.DocumentObjectModel.Unit.FromPoint(10);
 
                 // With no tax rows, a single sentence replaces the table.
                 if (_dtTaxes.Rows.Count == 0)
                 {
-                    para.AddFormattedText("There is no State income/tax to report", MigraDocCore.DocumentObjectModel.TextFormat.Italic).Font.Size = MigraDocCore.DocumentObjectModel.Unit.FromPoint(10);
+                    para.AddFormattedText("There is no State income/tax to report", MigraDoc.DocumentObjectModel.TextFormat.Italic).Font.Size = MigraDoc.DocumentObjectModel.Unit.FromPoint(10);
                     para.AddLineBreak();
 
                 }
                 else
                 {
-                    MigraDocCore.DocumentObjectModel.Tables.Table table1;
+                    MigraDoc.DocumentObjectModel.Tables.Table table1;
 
                     table1 = sect.AddTable();
                     table1.Style = "Table";
                     table1.Borders.Color = PDFSetStyles.TableBorder;
-                    table1.Borders.Width = MigraDocCore.DocumentObjectModel.Unit.FromPoint(0.25);
-                    table1.Borders.Left.Width = MigraDocCore.DocumentObjectModel.Unit.FromPoint(0.5);
-                    table1.Borders.Right.Width = MigraDocCore.DocumentObjectModel.Unit.FromPoint(0.5);
-                    table1.Rows.LeftIndent = MigraDocCore.DocumentObjectModel.Unit.FromPoint(0);
+                    table1.Borders.Width = MigraDoc.DocumentObjectModel.Unit.FromPoint(0.25);
+                    table1.Borders.Left.Width = MigraDoc.DocumentObjectModel.Unit.FromPoint(0.5);
+                    table1.Borders.Right.Width = MigraDoc.DocumentObjectModel.Unit.FromPoint(0.5);
+                    table1.Rows.LeftIndent = MigraDoc.DocumentObjectModel.Unit.FromPoint(0);
 
                     // There are seven columns in the order of the data row fields: state (Text1),
                     // state ID (Text2), state wages (Value1), state tax (Value2), local wages
                     // (Value3), local tax (Value4) and locality (Text3). Their widths add up to 4
                     // + 4 + 2×4 + 4 = 20 cm.
                     columnTable = table1.AddColumn("4cm");
-                    columnTable.Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Left;
+                    columnTable.Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Left;
 
                     columnTable = table1.AddColumn("4cm");
-                    columnTable.Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Left;
+                    columnTable.Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Left;
 
                     columnTable = table1.AddColumn("2cm");
-                    columnTable.Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Right;
+                    columnTable.Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Right;
 
                     columnTable = table1.AddColumn("2cm");
-                    columnTable.Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Right;
+                    columnTable.Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Right;
 
                     columnTable = table1.AddColumn("2cm");
-                    columnTable.Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Right;
+                    columnTable.Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Right;
 
                     columnTable = table1.AddColumn("2cm");
-                    columnTable.Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Right;
+                    columnTable.Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Right;
 
                     columnTable = table1.AddColumn("4cm");
-                    columnTable.Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Left;
+                    columnTable.Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Left;
 
-                    MigraDocCore.DocumentObjectModel.Tables.Row row1;
+                    MigraDoc.DocumentObjectModel.Tables.Row row1;
                     // The first row holds the column headings. Data rows follow, one per row of
                     // _dtTaxes and in table order.
                     row1 = table1.AddRow();
-                    row1.Format.Font.Size = MigraDocCore.DocumentObjectModel.Unit.FromPoint(9);
+                    row1.Format.Font.Size = MigraDoc.DocumentObjectModel.Unit.FromPoint(9);
                     row1.Format.Font.Bold = false;
-                    row1.TopPadding = MigraDocCore.DocumentObjectModel.Unit.FromPoint(1.5);
+                    row1.TopPadding = MigraDoc.DocumentObjectModel.Unit.FromPoint(1.5);
 
                     row1.Cells[0].Shading.Color = PDFSetStyles.TableGray;
-                    row1.Cells[0].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Left;
-                    row1.Cells[0].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Center;
+                    row1.Cells[0].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Left;
+                    row1.Cells[0].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Center;
                     row1.Cells[0].AddParagraph("State");
 
                     row1.Cells[1].Shading.Color = PDFSetStyles.TableGray;
-                    row1.Cells[1].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Left;
-                    row1.Cells[1].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Center;
+                    row1.Cells[1].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Left;
+                    row1.Cells[1].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Center;
                     row1.Cells[1].AddParagraph("Employer's state ID number");
 
                     row1.Cells[2].Shading.Color = PDFSetStyles.TableGray;
-                    row1.Cells[2].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Left;
-                    row1.Cells[2].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Center;
+                    row1.Cells[2].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Left;
+                    row1.Cells[2].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Center;
                     row1.Cells[2].AddParagraph("State wages, tips, etc");
 
                     row1.Cells[3].Shading.Color = PDFSetStyles.TableGray;
-                    row1.Cells[3].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Right;
-                    row1.Cells[3].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Center;
+                    row1.Cells[3].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Right;
+                    row1.Cells[3].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Center;
                     row1.Cells[3].AddParagraph("State income tax");
 
                     row1.Cells[4].Shading.Color = PDFSetStyles.TableGray;
-                    row1.Cells[4].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Right;
-                    row1.Cells[4].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Center;
+                    row1.Cells[4].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Right;
+                    row1.Cells[4].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Center;
                     row1.Cells[4].AddParagraph("Local wages, tips, etc");
 
                     row1.Cells[5].Shading.Color = PDFSetStyles.TableGray;
-                    row1.Cells[5].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Right;
-                    row1.Cells[5].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Center;
+                    row1.Cells[5].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Right;
+                    row1.Cells[5].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Center;
                     row1.Cells[5].AddParagraph("Local income tax");
 
                     row1.Cells[6].Shading.Color = PDFSetStyles.TableGray;
-                    row1.Cells[6].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Left;
-                    row1.Cells[6].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Center;
+                    row1.Cells[6].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Left;
+                    row1.Cells[6].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Center;
                     row1.Cells[6].AddParagraph("Locality name");
 
                     for (int i = 0; i < _dtTaxes.Rows.Count; i++)
                     {
                         row1 = table1.AddRow();
-                        row1.Format.Font.Size = MigraDocCore.DocumentObjectModel.Unit.FromPoint(9);
+                        row1.Format.Font.Size = MigraDoc.DocumentObjectModel.Unit.FromPoint(9);
                         row1.Format.Font.Bold = false;
-                        row1.TopPadding = MigraDocCore.DocumentObjectModel.Unit.FromPoint(1.5);
+                        row1.TopPadding = MigraDoc.DocumentObjectModel.Unit.FromPoint(1.5);
 
                         row1.Cells[0].Shading.Color = PDFSetStyles.TableGray;
-                        row1.Cells[0].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Left;
-                        row1.Cells[0].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Center;
+                        row1.Cells[0].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Left;
+                        row1.Cells[0].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Center;
                         row1.Cells[0].AddParagraph(_dtTaxes.Rows[i].Field<string>("Text1"));
 
                         row1.Cells[1].Shading.Color = PDFSetStyles.TableGray;
-                        row1.Cells[1].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Left;
-                        row1.Cells[1].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Center;
+                        row1.Cells[1].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Left;
+                        row1.Cells[1].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Center;
                         row1.Cells[1].AddParagraph(_dtTaxes.Rows[i].Field<string>("Text2"));
 
                         row1.Cells[2].Shading.Color = PDFSetStyles.TableGray;
-                        row1.Cells[2].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Right;
-                        row1.Cells[2].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Center;
+                        row1.Cells[2].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Right;
+                        row1.Cells[2].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Center;
                         // Row amounts use the plain decimal ToString, so they show the stored
                         // scale without group separators. This is unlike the payments table above.
                         row1.Cells[2].AddParagraph(_dtTaxes.Rows[i].Field<decimal>("Value1").ToString());
 
                         row1.Cells[3].Shading.Color = PDFSetStyles.TableGray;
-                        row1.Cells[3].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Right;
-                        row1.Cells[3].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Center;
+                        row1.Cells[3].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Right;
+                        row1.Cells[3].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Center;
                         row1.Cells[3].AddParagraph(_dtTaxes.Rows[i].Field<decimal>("Value2").ToString());
 
                         row1.Cells[4].Shading.Color = PDFSetStyles.TableGray;
-                        row1.Cells[4].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Right;
-                        row1.Cells[4].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Center;
+                        row1.Cells[4].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Right;
+                        row1.Cells[4].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Center;
                         row1.Cells[4].AddParagraph(_dtTaxes.Rows[i].Field<decimal>("Value3").ToString());
 
                         row1.Cells[5].Shading.Color = PDFSetStyles.TableGray;
-                        row1.Cells[5].Format.Alignment =  MigraDocCore.DocumentObjectModel.ParagraphAlignment.Right;
-                        row1.Cells[5].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Center;
+                        row1.Cells[5].Format.Alignment =  MigraDoc.DocumentObjectModel.ParagraphAlignment.Right;
+                        row1.Cells[5].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Center;
                         row1.Cells[5].AddParagraph(_dtTaxes.Rows[i].Field<decimal>("Value4").ToString());
 
                         row1.Cells[6].Shading.Color = PDFSetStyles.TableGray;
-                        row1.Cells[6].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Left;
-                        row1.Cells[6].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Center;
+                        row1.Cells[6].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Left;
+                        row1.Cells[6].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Center;
                         row1.Cells[6].AddParagraph(_dtTaxes.Rows[i].Field<string>("Text3"));
                     }
                 }

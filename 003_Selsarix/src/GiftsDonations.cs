@@ -19,6 +19,7 @@ using MigraDocCore.Rendering;
 
 namespace Selsarix
 {
+    using MigraDoc = MigraDocCore;
     class GiftsDonations : TableItemBase
     {
         #region Private Variables
@@ -617,13 +618,13 @@ namespace Selsarix
         /// Appends a heading and a five-column table of all rows, followed by a total row that uses
         /// the totals from the last SetTotals call, not a fresh sum.
         /// </summary>
-        public void PrintToPdf(MigraDocCore.DocumentObjectModel.Section sectEmp)
+        public void PrintToPdf(MigraDoc.DocumentObjectModel.Section sectEmp)
         {
-            MigraDocCore.DocumentObjectModel.Paragraph gdPar = sectEmp.AddParagraph();
+            MigraDoc.DocumentObjectModel.Paragraph gdPar = sectEmp.AddParagraph();
             gdPar.AddFormattedText("Gifts and Donations", TextFormat.Bold).Font.Size = 12;
             gdPar.AddLineBreak();
 
-            MigraDocCore.DocumentObjectModel.Tables.Table gdTab = sectEmp.AddTable();
+            MigraDoc.DocumentObjectModel.Tables.Table gdTab = sectEmp.AddTable();
             gdTab.Style = "Table";
             gdTab.Borders.Color = PDFSetStyles.TableBorder;
             gdTab.Borders.Width = 0.25;
@@ -631,49 +632,49 @@ namespace Selsarix
             gdTab.Borders.Right.Width = 0.5;
             gdTab.Rows.LeftIndent = 0;
 
-            MigraDocCore.DocumentObjectModel.Tables.Column col = gdTab.AddColumn("2.5cm");
-            col.Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Right;
+            MigraDoc.DocumentObjectModel.Tables.Column col = gdTab.AddColumn("2.5cm");
+            col.Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Right;
             col = gdTab.AddColumn("4cm");
-            col.Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Right;
+            col.Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Right;
             col = gdTab.AddColumn("2cm");
-            col.Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Right;
+            col.Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Right;
             col = gdTab.AddColumn("3.5cm");
-            col.Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Right;
+            col.Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Right;
             col = gdTab.AddColumn("3.5cm");
-            col.Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Right;
+            col.Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Right;
 
-            MigraDocCore.DocumentObjectModel.Tables.Row row = gdTab.AddRow();
+            MigraDoc.DocumentObjectModel.Tables.Row row = gdTab.AddRow();
             // HeadingFormat makes MigraDoc repeat this row at the top of each page the table
             // spans.
             row.HeadingFormat = true;
-            row.Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Center;
+            row.Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Center;
             row.Format.Font.Bold = true;
             row.Format.Font.Size = 10;
             row.Shading.Color = PDFSetStyles.TableBlue;
             row.Cells[0].AddParagraph("Date");
-            row.Cells[0].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Left;
-            row.Cells[0].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Bottom;
+            row.Cells[0].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Left;
+            row.Cells[0].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Bottom;
             row.Cells[0].Format.Font.Bold = true;
             row.Cells[1].AddParagraph("Description");
-            row.Cells[1].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Left;
-            row.Cells[1].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Bottom;
+            row.Cells[1].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Left;
+            row.Cells[1].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Bottom;
             row.Cells[1].Format.Font.Bold = true;
             row.Cells[2].AddParagraph("Share Expenses");
-            row.Cells[2].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Left;
-            row.Cells[2].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Bottom;
+            row.Cells[2].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Left;
+            row.Cells[2].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Bottom;
             row.Cells[2].Format.Font.Bold = true;
             row.Cells[3].AddParagraph("Amount");
-            row.Cells[3].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Right;
-            row.Cells[3].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Bottom;
+            row.Cells[3].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Right;
+            row.Cells[3].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Bottom;
             row.Cells[3].Format.Font.Bold = true;
             row.Cells[4].AddParagraph("Amount Share");
-            row.Cells[4].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Right;
-            row.Cells[4].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Bottom;
+            row.Cells[4].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Right;
+            row.Cells[4].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Bottom;
             row.Cells[4].Format.Font.Bold = true;
             // This draws a box around the whole header row, from column 0 to column 4.
-            gdTab.SetEdge(0, 0, 2, 0, MigraDocCore.DocumentObjectModel.Tables.Edge.Box, MigraDocCore.DocumentObjectModel.BorderStyle.Single, 0.75, MigraDocCore.DocumentObjectModel.Color.Empty);
+            gdTab.SetEdge(0, 0, 2, 0, MigraDoc.DocumentObjectModel.Tables.Edge.Box, MigraDoc.DocumentObjectModel.BorderStyle.Single, 0.75, MigraDoc.DocumentObjectModel.Color.Empty);
 
-            MigraDocCore.DocumentObjectModel.Tables.Row itemRow;
+            MigraDoc.DocumentObjectModel.Tables.Row itemRow;
 
             if (_ItemTable.Rows.Count > 0)
             {
@@ -689,19 +690,19 @@ namespace Selsarix
                     row.Format.Font.Bold = false;
                     itemRow.TopPadding = 1.5;
                     itemRow.Cells[0].Shading.Color = PDFSetStyles.TableGray;
-                    itemRow.Cells[0].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Center;
+                    itemRow.Cells[0].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Center;
                     itemRow.Cells[0].AddParagraph(tempDate.ToShortDateString());
-                    itemRow.Cells[1].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Left;
+                    itemRow.Cells[1].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Left;
                     itemRow.Cells[1].AddParagraph(DataHelper.DecodeString(_ItemTable.Rows[i]["Description"].ToString()));
-                    itemRow.Cells[2].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Right;
+                    itemRow.Cells[2].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Right;
                     itemRow.Cells[2].Shading.Color = PDFSetStyles.TableGray;
                     // The percentage is shown with four decimals and the amounts with two, using
                     // the current culture's grouping.
                     itemRow.Cells[2].AddParagraph(tempShareExpenses.ToString("N4"));
-                    itemRow.Cells[3].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Right;
+                    itemRow.Cells[3].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Right;
                     itemRow.Cells[3].Shading.Color = PDFSetStyles.TableGray;
                     itemRow.Cells[3].AddParagraph(tempAmount.ToString("N2"));
-                    itemRow.Cells[4].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Right;
+                    itemRow.Cells[4].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Right;
                     itemRow.Cells[4].AddParagraph(tempAmountShare.ToString("N2"));
                     itemRow.Cells[4].Shading.Color = PDFSetStyles.TableGray;
                 }
@@ -712,21 +713,21 @@ namespace Selsarix
             row.Format.Font.Size = 10;
             itemRow.Format.Font.Bold = true;
             itemRow.Cells[0].Shading.Color = PDFSetStyles.TableGray;
-            itemRow.Cells[0].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Center;
-            itemRow.Cells[0].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Left;
+            itemRow.Cells[0].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Center;
+            itemRow.Cells[0].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Left;
             itemRow.Cells[0].AddParagraph("Total");
-            itemRow.Cells[1].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Left;
+            itemRow.Cells[1].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Left;
             itemRow.Cells[1].Shading.Color = PDFSetStyles.TableGray;
             itemRow.Cells[1].AddParagraph("");
-            itemRow.Cells[2].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Left;
+            itemRow.Cells[2].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Left;
             itemRow.Cells[2].Shading.Color = PDFSetStyles.TableGray;
             itemRow.Cells[2].AddParagraph("");
             itemRow.Cells[3].Shading.Color = PDFSetStyles.TableGray;
             itemRow.Cells[3].AddParagraph(_TotalAmount.ToString("N2"));
-            itemRow.Cells[3].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Right;
+            itemRow.Cells[3].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Right;
             itemRow.Cells[4].Shading.Color = PDFSetStyles.TableGray;
             itemRow.Cells[4].AddParagraph(_TotalShareAmount.ToString("N2"));
-            itemRow.Cells[4].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Right;
+            itemRow.Cells[4].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Right;
 
             sectEmp.AddParagraph("");
 

@@ -14,6 +14,7 @@ using PdfSharpCore.Pdf;
 
 namespace Selsarix
 {
+    using MigraDoc = MigraDocCore;
     internal class IncomeLossDetail : TableItemBase
     {
         
@@ -581,19 +582,19 @@ namespace Selsarix
             row.Shading.Color = PDFSetStyles.TableBlue;
             row.Cells[0].AddParagraph("Date");
             row.Cells[0].Format.Alignment = ParagraphAlignment.Left;
-            row.Cells[0].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Bottom;
+            row.Cells[0].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Bottom;
             row.Cells[0].Format.Font.Bold = true;
             row.Cells[1].AddParagraph("Description");
             row.Cells[1].Format.Alignment = ParagraphAlignment.Left;
-            row.Cells[1].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Bottom;
+            row.Cells[1].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Bottom;
             row.Cells[1].Format.Font.Bold = true;
             row.Cells[2].AddParagraph("Expense Type");
             row.Cells[2].Format.Alignment = ParagraphAlignment.Left;
-            row.Cells[2].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Bottom;
+            row.Cells[2].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Bottom;
             row.Cells[2].Format.Font.Bold = true;
             row.Cells[3].AddParagraph("AmountPaid");
             row.Cells[3].Format.Alignment = ParagraphAlignment.Right;
-            row.Cells[3].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Bottom;
+            row.Cells[3].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Bottom;
             row.Cells[3].Format.Font.Bold = true;
 
             // Set the borders of the specified cell range
@@ -614,7 +615,7 @@ namespace Selsarix
                     row.Format.Font.Bold = false;
                     row.TopPadding = 1.5;
                     row.Cells[0].Shading.Color = PDFSetStyles.TableGray;
-                    row.Cells[0].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Center;
+                    row.Cells[0].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Center;
                     row.Cells[0].AddParagraph((dtDateCreated.ToShortDateString()));
                     row.Cells[1].Format.Alignment = ParagraphAlignment.Left;
                     row.Cells[1].AddParagraph((DataHelper.DecodeString(_ItemTable.Rows[i]["Description"].ToString())));
@@ -632,7 +633,7 @@ namespace Selsarix
             row.Format.Font.Size = 10;
             row.Format.Font.Bold = true;
             row.Cells[0].Shading.Color = PDFSetStyles.TableGray;
-            row.Cells[0].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Center;
+            row.Cells[0].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Center;
             row.Cells[0].Format.Alignment = ParagraphAlignment.Left;
             row.Cells[0].AddParagraph(("Total"));
             row.Cells[1].Format.Alignment = ParagraphAlignment.Left;

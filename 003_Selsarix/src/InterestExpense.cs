@@ -7,6 +7,7 @@ using System.Data;
 
 namespace Selsarix
 {
+    using MigraDoc = MigraDocCore;
     internal class InterestExpense : TableItemBase
     {
         public decimal TotalAmount
@@ -552,13 +553,13 @@ namespace Selsarix
         }
 
         // print on a PDF section
-        public void PrintToPdf(MigraDocCore.DocumentObjectModel.Section sectEmp)
+        public void PrintToPdf(MigraDoc.DocumentObjectModel.Section sectEmp)
         {
-            MigraDocCore.DocumentObjectModel.Paragraph paragraph = sectEmp.AddParagraph();
-            paragraph.AddFormattedText("Interest Expense", MigraDocCore.DocumentObjectModel.TextFormat.Bold).Font.Size = 12;
+            MigraDoc.DocumentObjectModel.Paragraph paragraph = sectEmp.AddParagraph();
+            paragraph.AddFormattedText("Interest Expense", MigraDoc.DocumentObjectModel.TextFormat.Bold).Font.Size = 12;
             paragraph.AddLineBreak();
 
-            MigraDocCore.DocumentObjectModel.Tables.Table table = sectEmp.AddTable();
+            MigraDoc.DocumentObjectModel.Tables.Table table = sectEmp.AddTable();
             table.Style = "Table";
             table.Borders.Color = PDFSetStyles.TableBorder;
             table.Borders.Width = 0.25;
@@ -567,49 +568,49 @@ namespace Selsarix
 
             table.Rows.LeftIndent = 0;
             // Before you can add a row, you must define the columns
-            MigraDocCore.DocumentObjectModel.Tables.Column column = table.AddColumn("2.5cm");
-            column.Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Right;
+            MigraDoc.DocumentObjectModel.Tables.Column column = table.AddColumn("2.5cm");
+            column.Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Right;
             column = table.AddColumn("4cm");
-            column.Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Right;
+            column.Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Right;
             column = table.AddColumn("3.5cm");
-            column.Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Right;
+            column.Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Right;
             column = table.AddColumn("3.5cm");
-            column.Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Right;
+            column.Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Right;
             column = table.AddColumn("3.5cm");
-            column.Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Right;
+            column.Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Right;
 
             // Create the header of the table
-            MigraDocCore.DocumentObjectModel.Tables.Row row = table.AddRow();
+            MigraDoc.DocumentObjectModel.Tables.Row row = table.AddRow();
             row.HeadingFormat = true;
-            row.Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Center;
+            row.Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Center;
             row.Format.Font.Bold = true;
             row.Format.Font.Size = 10;
             row.Shading.Color = PDFSetStyles.TableBlue;
             row.Cells[0].AddParagraph("Date");
-            row.Cells[0].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Left;
-            row.Cells[0].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Bottom;
+            row.Cells[0].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Left;
+            row.Cells[0].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Bottom;
             row.Cells[0].Format.Font.Bold = true;
             row.Cells[1].AddParagraph("Description");
-            row.Cells[1].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Bottom;
-            row.Cells[1].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Left;
+            row.Cells[1].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Bottom;
+            row.Cells[1].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Left;
             row.Cells[1].Format.Font.Bold = true;
             row.Cells[2].AddParagraph("Share of Expenses");
-            row.Cells[2].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Right;
-            row.Cells[2].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Bottom;
+            row.Cells[2].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Right;
+            row.Cells[2].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Bottom;
             row.Cells[2].Format.Font.Bold = true;
             row.Cells[3].AddParagraph("Amount Paid");
-            row.Cells[3].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Right;
-            row.Cells[3].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Bottom;
+            row.Cells[3].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Right;
+            row.Cells[3].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Bottom;
             row.Cells[3].Format.Font.Bold = true;
             row.Cells[4].AddParagraph("Share of Amount Paid");
-            row.Cells[4].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Right;
-            row.Cells[4].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Bottom;
+            row.Cells[4].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Right;
+            row.Cells[4].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Bottom;
             row.Cells[4].Format.Font.Bold = true;
 
             // This draws a box around the header cells from column 0 to column 2 on row 0.
-            table.SetEdge(0, 0, 2, 0, MigraDocCore.DocumentObjectModel.Tables.Edge.Box, MigraDocCore.DocumentObjectModel.BorderStyle.Single, 0.75, MigraDocCore.DocumentObjectModel.Color.Empty);
+            table.SetEdge(0, 0, 2, 0, MigraDoc.DocumentObjectModel.Tables.Edge.Box, MigraDoc.DocumentObjectModel.BorderStyle.Single, 0.75, MigraDoc.DocumentObjectModel.Color.Empty);
 
-            MigraDocCore.DocumentObjectModel.Tables.Row row2;
+            MigraDoc.DocumentObjectModel.Tables.Row row2;
             // Data rows are printed from the stored cells; the totals row below uses the cached
             // totals, so SetTotals must have run before printing.
             if (_ItemTable.Rows.Count > 0)
@@ -626,20 +627,20 @@ namespace Selsarix
                     row.Format.Font.Bold = false;
                     row2.TopPadding = 1.5;
                     row2.Cells[0].Shading.Color = PDFSetStyles.TableGray;
-                    row2.Cells[0].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Center;
+                    row2.Cells[0].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Center;
                     row2.Cells[0].AddParagraph(dt.ToShortDateString());
 
-                    row2.Cells[1].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Left;
+                    row2.Cells[1].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Left;
                     row2.Cells[1].AddParagraph(DataHelper.DecodeString(_ItemTable.Rows[i]["Description"].ToString()));
-                    row2.Cells[2].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Right;
+                    row2.Cells[2].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Right;
                     row2.Cells[2].Shading.Color = PDFSetStyles.TableGray;
                     // The share percent is printed with four decimals and the amounts with two,
                     // e.g. 33.3333 and 1,234.50.
                     row2.Cells[2].AddParagraph(pcn.ToString("N4"));
-                    row2.Cells[3].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Right;
+                    row2.Cells[3].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Right;
                     row2.Cells[3].Shading.Color = PDFSetStyles.TableGray;
                     row2.Cells[3].AddParagraph(DaysCount.ToString("N2"));
-                    row2.Cells[4].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Right;
+                    row2.Cells[4].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Right;
                     row2.Cells[4].AddParagraph(PropertyExp.ToString("N2"));
                     row2.Cells[4].Shading.Color = PDFSetStyles.TableGray;
                 } // end for
@@ -650,21 +651,21 @@ namespace Selsarix
             row.Format.Font.Size = 10;
             row2.Format.Font.Bold = true;
             row2.Cells[0].Shading.Color = PDFSetStyles.TableGray;
-            row2.Cells[0].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Center;
-            row2.Cells[0].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Left;
+            row2.Cells[0].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Center;
+            row2.Cells[0].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Left;
             row2.Cells[0].AddParagraph("Total");
-            row2.Cells[1].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Left;
+            row2.Cells[1].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Left;
             row2.Cells[1].Shading.Color = PDFSetStyles.TableGray;
             row2.Cells[1].AddParagraph("");
             row2.Cells[2].Shading.Color = PDFSetStyles.TableGray;
             row2.Cells[2].AddParagraph("");
-            row2.Cells[2].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Right;
+            row2.Cells[2].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Right;
             row2.Cells[3].Shading.Color = PDFSetStyles.TableGray;
             row2.Cells[3].AddParagraph(_TotalAmount.ToString("N2"));
-            row2.Cells[3].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Right;
+            row2.Cells[3].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Right;
             row2.Cells[4].Shading.Color = PDFSetStyles.TableGray;
             row2.Cells[4].AddParagraph(_TotalShareAmount.ToString("N2"));
-            row2.Cells[4].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Right;
+            row2.Cells[4].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Right;
 
             sectEmp.AddParagraph("");
         }

@@ -6,6 +6,7 @@ using GalvaRo.Framework.Library;
 
 namespace Selsarix
 {
+  using MigraDoc = MigraDocCore;
   class MiscIncomeUSA : TableItemBase
   {
     #region 'Private Variables
@@ -432,17 +433,17 @@ namespace Selsarix
       }
     }
 
-    public void PrintToPdf(MigraDocCore.DocumentObjectModel.Section sectEmp)
+    public void PrintToPdf(MigraDoc.DocumentObjectModel.Section sectEmp)
     {
       SetTotals();
-      MigraDocCore.DocumentObjectModel.Tables.Column column;
-      MigraDocCore.DocumentObjectModel.Tables.Row rowT;
-      MigraDocCore.DocumentObjectModel.Paragraph para = sectEmp.AddParagraph();
-      MigraDocCore.DocumentObjectModel.FormattedText ftTitle;
-      ftTitle = para.AddFormattedText("Miscellaneous Income", MigraDocCore.DocumentObjectModel.TextFormat.Bold);
+      MigraDoc.DocumentObjectModel.Tables.Column column;
+      MigraDoc.DocumentObjectModel.Tables.Row rowT;
+      MigraDoc.DocumentObjectModel.Paragraph para = sectEmp.AddParagraph();
+      MigraDoc.DocumentObjectModel.FormattedText ftTitle;
+      ftTitle = para.AddFormattedText("Miscellaneous Income", MigraDoc.DocumentObjectModel.TextFormat.Bold);
       ftTitle.Font.Size = 12;
       para.AddLineBreak();
-      MigraDocCore.DocumentObjectModel.Tables.Table ptable1 = sectEmp.AddTable();
+      MigraDoc.DocumentObjectModel.Tables.Table ptable1 = sectEmp.AddTable();
       ptable1.Style = "Table";
       #region Columns
       ptable1.Borders.Color = PDFSetStyles.TableBorder;
@@ -452,69 +453,69 @@ namespace Selsarix
       ptable1.Rows.LeftIndent = 0;
 
       column = ptable1.AddColumn("4cm");
-      column.Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Right;
+      column.Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Right;
 
       column = ptable1.AddColumn("4cm");
-      column.Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Right;
+      column.Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Right;
 
       column = ptable1.AddColumn("3cm");
-      column.Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Right;
+      column.Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Right;
 
       column = ptable1.AddColumn("3cm");
-      column.Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Right;
+      column.Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Right;
 
       column = ptable1.AddColumn("3cm");
-      column.Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Right;
+      column.Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Right;
 
       column = ptable1.AddColumn("3cm");
-      column.Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Right;
+      column.Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Right;
 
       column = ptable1.AddColumn("3cm");
-      column.Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Right;
+      column.Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Right;
 
       column = ptable1.AddColumn("3cm");
-      column.Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Right;
+      column.Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Right;
       #endregion
       rowT = ptable1.AddRow();
       rowT.HeadingFormat = true;
-      rowT.Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Center;
+      rowT.Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Center;
       rowT.Format.Font.Bold = true;
       rowT.Format.Font.Size = 10;
       rowT.Shading.Color = PDFSetStyles.TableBlue;
 
       rowT.Cells[0].AddParagraph("Income Type");
-      rowT.Cells[0].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Left;
-      rowT.Cells[0].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Bottom;
+      rowT.Cells[0].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Left;
+      rowT.Cells[0].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Bottom;
       rowT.Cells[0].Format.Font.Bold = true;
       rowT.Cells[1].AddParagraph("Payer Name");
-      rowT.Cells[1].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Left;
-      rowT.Cells[1].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Bottom;
+      rowT.Cells[1].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Left;
+      rowT.Cells[1].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Bottom;
       rowT.Cells[1].Format.Font.Bold = true;
       rowT.Cells[2].AddParagraph("Payer Federal ID");
-      rowT.Cells[2].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Left;
-      rowT.Cells[2].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Bottom;
+      rowT.Cells[2].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Left;
+      rowT.Cells[2].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Bottom;
       rowT.Cells[2].Format.Font.Bold = true;
       rowT.Cells[3].AddParagraph("Recipient ID");
-      rowT.Cells[3].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Left;
-      rowT.Cells[3].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Bottom;
+      rowT.Cells[3].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Left;
+      rowT.Cells[3].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Bottom;
       rowT.Cells[3].Format.Font.Bold = true;
       rowT.Cells[4].AddParagraph("Account Number");
-      rowT.Cells[4].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Left;
-      rowT.Cells[4].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Bottom;
+      rowT.Cells[4].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Left;
+      rowT.Cells[4].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Bottom;
       rowT.Cells[4].Format.Font.Bold = true;
       rowT.Cells[5].AddParagraph("Payments");
-      rowT.Cells[5].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Right;
-      rowT.Cells[5].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Bottom;
+      rowT.Cells[5].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Right;
+      rowT.Cells[5].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Bottom;
       rowT.Cells[5].Format.Font.Bold = true;
       rowT.Cells[6].AddParagraph("Federal Tax");
-      rowT.Cells[6].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Right;
-      rowT.Cells[6].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Bottom;
+      rowT.Cells[6].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Right;
+      rowT.Cells[6].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Bottom;
       rowT.Cells[6].Format.Font.Bold = true;
       rowT.Cells[7].AddParagraph("State Tax");
-      rowT.Cells[7].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Right;
-      rowT.Cells[7].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Bottom;
+      rowT.Cells[7].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Right;
+      rowT.Cells[7].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Bottom;
       rowT.Cells[7].Format.Font.Bold = true;
-      ptable1.SetEdge(0, 0, 2, 0, MigraDocCore.DocumentObjectModel.Tables.Edge.Box, MigraDocCore.DocumentObjectModel.BorderStyle.Single, 0.75, MigraDocCore.DocumentObjectModel.Color.Empty);
+      ptable1.SetEdge(0, 0, 2, 0, MigraDoc.DocumentObjectModel.Tables.Edge.Box, MigraDoc.DocumentObjectModel.BorderStyle.Single, 0.75, MigraDoc.DocumentObjectModel.Color.Empty);
 
       if (_ItemTable.Rows.Count > 0)
       {
@@ -528,27 +529,27 @@ namespace Selsarix
           rowT.Format.Font.Bold = false;
           rowT.TopPadding = 1.5;
           rowT.Cells[0].Shading.Color = PDFSetStyles.TableGray;
-          rowT.Cells[0].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Center;
-          rowT.Cells[0].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Left;
+          rowT.Cells[0].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Center;
+          rowT.Cells[0].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Left;
           rowT.Cells[0].AddParagraph(DataHelper.DecodeString(_ItemTable.Rows[i]["IncomeType"].ToString()));
-          rowT.Cells[1].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Left;
+          rowT.Cells[1].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Left;
           rowT.Cells[1].AddParagraph(DataHelper.DecodeString(_ItemTable.Rows[i]["PayerName"].ToString()));
-          rowT.Cells[2].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Left;
+          rowT.Cells[2].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Left;
           rowT.Cells[2].Shading.Color = PDFSetStyles.TableGray;
           rowT.Cells[2].AddParagraph(DataHelper.DecodeString(_ItemTable.Rows[i]["PayerID"].ToString()));
-          rowT.Cells[3].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Left;
+          rowT.Cells[3].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Left;
           rowT.Cells[3].Shading.Color = PDFSetStyles.TableGray;
           rowT.Cells[3].AddParagraph(DataHelper.DecodeString(_ItemTable.Rows[i]["RecipientID"].ToString()));
-          rowT.Cells[4].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Left;
+          rowT.Cells[4].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Left;
           rowT.Cells[4].Shading.Color = PDFSetStyles.TableGray;
           rowT.Cells[4].AddParagraph(DataHelper.DecodeString(_ItemTable.Rows[i]["AccountNumber"].ToString()));
-          rowT.Cells[5].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Right;
+          rowT.Cells[5].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Right;
           rowT.Cells[5].Shading.Color = PDFSetStyles.TableGray;
           rowT.Cells[5].AddParagraph(tAmt.ToString("N2"));
-          rowT.Cells[6].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Right;
+          rowT.Cells[6].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Right;
           rowT.Cells[6].Shading.Color = PDFSetStyles.TableGray;
           rowT.Cells[6].AddParagraph(tTxFed.ToString("N2"));
-          rowT.Cells[7].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Right;
+          rowT.Cells[7].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Right;
           rowT.Cells[7].Shading.Color = PDFSetStyles.TableGray;
           rowT.Cells[7].AddParagraph(tTxSt.ToString("N2"));
         }
@@ -558,21 +559,21 @@ namespace Selsarix
       rowT.Format.Font.Size = 10;
       rowT.Format.Font.Bold = true;
       rowT.Cells[0].Shading.Color = PDFSetStyles.TableGray;
-      rowT.Cells[0].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Left;
-      rowT.Cells[0].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Center;
+      rowT.Cells[0].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Left;
+      rowT.Cells[0].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Center;
       rowT.Cells[0].AddParagraph("Total");
-      rowT.Cells[1].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Left;
+      rowT.Cells[1].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Left;
       rowT.Cells[1].Shading.Color = PDFSetStyles.TableGray;
       rowT.Cells[1].AddParagraph("");
       rowT.Cells[5].Shading.Color = PDFSetStyles.TableGray;
       rowT.Cells[5].AddParagraph(_TotalAmount.ToString("N2"));
-      rowT.Cells[5].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Right;
+      rowT.Cells[5].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Right;
       rowT.Cells[6].Shading.Color = PDFSetStyles.TableGray;
       rowT.Cells[6].AddParagraph(_TotalFederalTax.ToString("N2"));
-      rowT.Cells[6].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Right;
+      rowT.Cells[6].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Right;
       rowT.Cells[7].Shading.Color = PDFSetStyles.TableGray;
       rowT.Cells[7].AddParagraph(_TotalStateTax.ToString("N2"));
-      rowT.Cells[7].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Right;
+      rowT.Cells[7].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Right;
       sectEmp.AddParagraph("");
     }
 

@@ -8,6 +8,7 @@ using MigraDocCore.DocumentObjectModel;
 
 namespace Selsarix
 {
+    using MigraDoc = MigraDocCore;
     class NetMedicalExpenses : TableItemBase
     {
         private decimal _TotalPayment;
@@ -540,7 +541,7 @@ namespace Selsarix
             Paragraph paragraph = sectEmp.AddParagraph();
             paragraph.AddFormattedText("Net Medical Expenses", TextFormat.Bold).Font.Size = Unit.FromPoint(12);
             paragraph.AddLineBreak();
-            MigraDocCore.DocumentObjectModel.Tables.Table table;
+            MigraDoc.DocumentObjectModel.Tables.Table table;
             table = sectEmp.AddTable();
             table.Style = "Table";
             table.Borders.Color = PDFSetStyles.TableBorder;
@@ -550,7 +551,7 @@ namespace Selsarix
             table.Rows.LeftIndent = 0;
 
             // Before you can add a row, you must define the columns
-            MigraDocCore.DocumentObjectModel.Tables.Column column = table.AddColumn("2.5cm");
+            MigraDoc.DocumentObjectModel.Tables.Column column = table.AddColumn("2.5cm");
             column.Format.Alignment = ParagraphAlignment.Right;
             column = table.AddColumn("8cm");
             column.Format.Alignment = ParagraphAlignment.Right;
@@ -562,7 +563,7 @@ namespace Selsarix
             column.Format.Alignment = ParagraphAlignment.Right;
 
             // Create the header of the table
-            MigraDocCore.DocumentObjectModel.Tables.Row row = table.AddRow();
+            MigraDoc.DocumentObjectModel.Tables.Row row = table.AddRow();
             // Marking the row as heading repeats it at the top of each page when the table breaks.
             row.HeadingFormat = true;
             row.Format.Alignment = ParagraphAlignment.Center;
@@ -571,30 +572,30 @@ namespace Selsarix
             row.Shading.Color = PDFSetStyles.TableBlue;
             row.Cells[0].AddParagraph("Date");
             row.Cells[0].Format.Alignment = ParagraphAlignment.Left;
-            row.Cells[0].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Bottom;
+            row.Cells[0].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Bottom;
             row.Cells[0].Format.Font.Bold = true;
             row.Cells[1].AddParagraph("Description");
             row.Cells[1].Format.Alignment = ParagraphAlignment.Left;
-            row.Cells[1].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Bottom;
+            row.Cells[1].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Bottom;
             row.Cells[1].Format.Font.Bold = true;
             row.Cells[2].AddParagraph("Gross Payment");
             row.Cells[2].Format.Alignment = ParagraphAlignment.Right;
-            row.Cells[2].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Bottom;
+            row.Cells[2].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Bottom;
             row.Cells[2].Format.Font.Bold = true;
             row.Cells[3].AddParagraph("Benefit Paid");
             row.Cells[3].Format.Alignment = ParagraphAlignment.Right;
-            row.Cells[3].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Bottom;
+            row.Cells[3].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Bottom;
             row.Cells[3].Format.Font.Bold = true;
             row.Cells[4].AddParagraph("Net Payment");
             row.Cells[4].Format.Alignment = ParagraphAlignment.Right;
-            row.Cells[4].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Bottom;
+            row.Cells[4].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Bottom;
             row.Cells[4].Format.Font.Bold = true;
 
             // Set a borders for the Heading
-            table.SetEdge(0, 0, 2, 0, MigraDocCore.DocumentObjectModel.Tables.Edge.Box, BorderStyle.Single, 0.75, Color.Empty);
+            table.SetEdge(0, 0, 2, 0, MigraDoc.DocumentObjectModel.Tables.Edge.Box, BorderStyle.Single, 0.75, Color.Empty);
 
             //*********************fill with data
-            MigraDocCore.DocumentObjectModel.Tables.Row dataRow;
+            MigraDoc.DocumentObjectModel.Tables.Row dataRow;
 
             if (_ItemTable.Rows.Count > 0)
             {
@@ -612,7 +613,7 @@ namespace Selsarix
                     row.Format.Font.Bold = false;
                     dataRow.TopPadding = 1.5;
                     dataRow.Cells[0].Shading.Color = PDFSetStyles.TableGray;
-                    dataRow.Cells[0].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Center;
+                    dataRow.Cells[0].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Center;
                     dataRow.Cells[0].AddParagraph(dCreated.ToShortDateString());
                     dataRow.Cells[1].Format.Alignment = ParagraphAlignment.Left;
                     dataRow.Cells[1].AddParagraph(DataHelper.DecodeString(_ItemTable.Rows[i]["Description"].ToString()));
@@ -636,7 +637,7 @@ namespace Selsarix
             dataRow.Format.Font.Bold = true;
             dataRow.Cells[0].Shading.Color = PDFSetStyles.TableGray;
             dataRow.Cells[0].Format.Alignment = ParagraphAlignment.Left;
-            dataRow.Cells[0].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Center;
+            dataRow.Cells[0].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Center;
             dataRow.Cells[0].AddParagraph("Total");
             dataRow.Cells[1].Format.Alignment = ParagraphAlignment.Left;
             dataRow.Cells[1].Shading.Color = PDFSetStyles.TableGray;

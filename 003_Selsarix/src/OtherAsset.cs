@@ -5,6 +5,7 @@ using GalvaRo.Framework.Library;
 
 namespace Selsarix
 {
+    using MigraDoc = MigraDocCore;
     /// <summary>
     /// One other asset of a client: name, owners, description and percentage share, loaded from and
     /// saved to XML and printed to a PDF section.
@@ -333,52 +334,52 @@ namespace Selsarix
         /// Adds one paragraph of label and value lines, then an empty paragraph as a gap before the
         /// next item.
         /// </summary>
-        public void PrintToPdf(MigraDocCore.DocumentObjectModel.Section sectEmp)
+        public void PrintToPdf(MigraDoc.DocumentObjectModel.Section sectEmp)
         {
-            MigraDocCore.DocumentObjectModel.Paragraph para;
+            MigraDoc.DocumentObjectModel.Paragraph para;
 
             para = sectEmp.AddParagraph();
 
-            para.AddFormattedText("Other Asset", MigraDocCore.DocumentObjectModel.TextFormat.Bold).Font.Size = 12;
+            para.AddFormattedText("Other Asset", MigraDoc.DocumentObjectModel.TextFormat.Bold).Font.Size = 12;
 
             para.AddLineBreak();
 
-            para.AddFormattedText("Asset name: ", MigraDocCore.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
+            para.AddFormattedText("Asset name: ", MigraDoc.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
             para.AddTab();
             para.AddTab();
-            para.AddFormattedText(this._Name, MigraDocCore.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
+            para.AddFormattedText(this._Name, MigraDoc.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
 
             para.AddLineBreak();
 
-            para.AddFormattedText("Asset desription: ", MigraDocCore.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
+            para.AddFormattedText("Asset desription: ", MigraDoc.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
             para.AddTab();
-            para.AddFormattedText(this._Description, MigraDocCore.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
+            para.AddFormattedText(this._Description, MigraDoc.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
 
             para.AddLineBreak();
 
-            para.AddFormattedText("Asset owner/s: ", MigraDocCore.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
+            para.AddFormattedText("Asset owner/s: ", MigraDoc.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
             para.AddTab();
-            para.AddFormattedText(this._Owner, MigraDocCore.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
+            para.AddFormattedText(this._Owner, MigraDoc.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
 
             para.AddLineBreak();
 
-            para.AddFormattedText("Asset ownership: ", MigraDocCore.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
+            para.AddFormattedText("Asset ownership: ", MigraDoc.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
             para.AddTab();
             // Four decimals then a percent sign, so 50 prints as "50.0000%".
-            para.AddFormattedText(this._Ownership.ToString("N4"), MigraDocCore.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
-            para.AddFormattedText("%", MigraDocCore.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
+            para.AddFormattedText(this._Ownership.ToString("N4"), MigraDoc.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
+            para.AddFormattedText("%", MigraDoc.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
 
             para.AddLineBreak();
 
-            para.AddFormattedText("Asset created: ", MigraDocCore.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
+            para.AddFormattedText("Asset created: ", MigraDoc.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
             para.AddTab();
-            para.AddFormattedText(this._Created, MigraDocCore.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
+            para.AddFormattedText(this._Created, MigraDoc.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
 
             para.AddLineBreak();
 
-            para.AddFormattedText("Asset updated: ", MigraDocCore.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
+            para.AddFormattedText("Asset updated: ", MigraDoc.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
             para.AddTab();
-            para.AddFormattedText(this._Updated, MigraDocCore.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
+            para.AddFormattedText(this._Updated, MigraDoc.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
 
             para.AddLineBreak();
 

@@ -8,6 +8,7 @@ using MigraDocCore.DocumentObjectModel.Tables;
 
 namespace Selsarix
 {
+    using MigraDoc = MigraDocCore;
     /// <summary>
     /// Other expenses for one profile. Rows live in _ItemTable for editing and in tList.rmList as
     /// stored records; the Convert methods copy between the two.
@@ -651,7 +652,7 @@ namespace Selsarix
             rowHeading.Cells[4].VerticalAlignment = VerticalAlignment.Bottom;
             rowHeading.Cells[4].Format.Font.Bold = true;
 
-            tblOtherExpenses.SetEdge(0, 0, 2, 0, MigraDocCore.DocumentObjectModel.Tables.Edge.Box, BorderStyle.Single, 0.75, MigraDocCore.DocumentObjectModel.Color.Empty);
+            tblOtherExpenses.SetEdge(0, 0, 2, 0, MigraDoc.DocumentObjectModel.Tables.Edge.Box, BorderStyle.Single, 0.75, MigraDoc.DocumentObjectModel.Color.Empty);
             // With no rows, only the heading and a total row of 0.00 are printed.
             if (_ItemTable.Rows.Count > 0)
             {

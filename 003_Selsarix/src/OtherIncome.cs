@@ -12,6 +12,7 @@ using MigraDocCore.Rendering;
 
 namespace Selsarix
 {
+    using MigraDoc = MigraDocCore;
     /// <summary>
     /// Workpaper for a profile's miscellaneous income entries. The editable table has ID, Del,
     /// DateCreated, Description and AmountPaid columns. Each table row is backed by a transaction
@@ -466,11 +467,11 @@ namespace Selsarix
         /// </summary>
         public void PrintToPdf(Section sectEmp)
         {
-            MigraDocCore.DocumentObjectModel.Paragraph para = sectEmp.AddParagraph();
+            MigraDoc.DocumentObjectModel.Paragraph para = sectEmp.AddParagraph();
             para.AddFormattedText("Other Income", TextFormat.Bold).Font.Size = 12;
             para.AddLineBreak();
 
-            MigraDocCore.DocumentObjectModel.Tables.Table tableB1;
+            MigraDoc.DocumentObjectModel.Tables.Table tableB1;
 
             tableB1 = sectEmp.AddTable();
             tableB1.Style = "Table";
@@ -481,7 +482,7 @@ namespace Selsarix
             tableB1.Rows.LeftIndent = 0;
 
             // Before you can add a row, you must define the columns
-            MigraDocCore.DocumentObjectModel.Tables.Column column = tableB1.AddColumn("2.5cm");
+            MigraDoc.DocumentObjectModel.Tables.Column column = tableB1.AddColumn("2.5cm");
             column.Format.Alignment = ParagraphAlignment.Right;
 
             column = tableB1.AddColumn("10cm");
@@ -491,7 +492,7 @@ namespace Selsarix
             column.Format.Alignment = ParagraphAlignment.Right;
 
             // Create the header of the table
-            MigraDocCore.DocumentObjectModel.Tables.Row row = tableB1.AddRow();
+            MigraDoc.DocumentObjectModel.Tables.Row row = tableB1.AddRow();
             // A heading row repeats at the top of each page when the table breaks across pages.
             row.HeadingFormat = true;
             row.Format.Alignment = ParagraphAlignment.Center;
@@ -500,21 +501,21 @@ namespace Selsarix
             row.Shading.Color = PDFSetStyles.TableBlue;
             row.Cells[0].AddParagraph("Date");
             row.Cells[0].Format.Alignment = ParagraphAlignment.Left;
-            row.Cells[0].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Top;
+            row.Cells[0].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Top;
             row.Cells[0].Format.Font.Bold = true;
 
             row.Cells[1].AddParagraph("Description");
             row.Cells[1].Format.Alignment = ParagraphAlignment.Left;
-            row.Cells[1].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Top;
+            row.Cells[1].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Top;
             row.Cells[1].Format.Font.Bold = true;
 
             row.Cells[2].AddParagraph("Amount Paid");
             row.Cells[2].Format.Alignment = ParagraphAlignment.Right;
-            row.Cells[2].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Top;
+            row.Cells[2].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Top;
             row.Cells[2].Format.Font.Bold = true;
 
             // Draws a box around the header row, from column 0 to column 2 in row 0.
-            tableB1.SetEdge(0, 0, 2, 0, MigraDocCore.DocumentObjectModel.Tables.Edge.Box, MigraDocCore.DocumentObjectModel.BorderStyle.Single, 0.75, MigraDocCore.DocumentObjectModel.Color.Empty);
+            tableB1.SetEdge(0, 0, 2, 0, MigraDoc.DocumentObjectModel.Tables.Edge.Box, MigraDoc.DocumentObjectModel.BorderStyle.Single, 0.75, MigraDoc.DocumentObjectModel.Color.Empty);
 
             if (_ItemTable.Rows.Count > 0)
             {
@@ -523,13 +524,13 @@ namespace Selsarix
                     DateTime dt = _ItemTable.Rows[ctr].Field<DateTime>("DateCreated");
                     decimal pd = _ItemTable.Rows[ctr].Field<decimal>("AmountPaid");
 
-                    MigraDocCore.DocumentObjectModel.Tables.Row row1 = tableB1.AddRow();
+                    MigraDoc.DocumentObjectModel.Tables.Row row1 = tableB1.AddRow();
                     row.Format.Font.Size = 10;
                     row.Format.Font.Bold = false;
                     row1.TopPadding = 1.5;
 
                     row1.Cells[0].Shading.Color = PDFSetStyles.TableGray;
-                    row1.Cells[0].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Center;
+                    row1.Cells[0].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Center;
                     row1.Cells[0].AddParagraph(dt.ToShortDateString());
 
                     row1.Cells[1].Format.Alignment = ParagraphAlignment.Left;
@@ -543,13 +544,13 @@ namespace Selsarix
                 }
             }
 
-            MigraDocCore.DocumentObjectModel.Tables.Row row2 = tableB1.AddRow();
+            MigraDoc.DocumentObjectModel.Tables.Row row2 = tableB1.AddRow();
             row2.TopPadding = 1.5;
             row.Format.Font.Size = 10;
             row2.Format.Font.Bold = true;
             row2.Cells[0].Shading.Color = PDFSetStyles.TableGray;
             row2.Cells[0].Format.Alignment = ParagraphAlignment.Left;
-            row2.Cells[0].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Center;
+            row2.Cells[0].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Center;
             row2.Cells[0].AddParagraph("Total");
             row2.Cells[1].Format.Alignment = ParagraphAlignment.Left;
             row2.Cells[1].Shading.Color = PDFSetStyles.TableGray;

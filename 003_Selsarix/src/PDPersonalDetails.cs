@@ -16,6 +16,7 @@ using MigraDocCore.Rendering;
 
 namespace Selsarix
 {
+    using MigraDoc = MigraDocCore;
     class PDPersonalDetails : ItemBase
     {
 
@@ -412,7 +413,7 @@ namespace Selsarix
         public void PrintToPdf(Section sect)
         {
             Paragraph para;
-            MigraDocCore.DocumentObjectModel.FormattedText ftext;
+            MigraDoc.DocumentObjectModel.FormattedText ftext;
 
             para = sect.AddParagraph();
 

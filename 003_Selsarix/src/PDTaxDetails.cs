@@ -4,6 +4,7 @@ using GalvaRo.Framework.Library;
 
 namespace Selsarix
 {
+	using MigraDoc = MigraDocCore;
 	/// <summary>
 	/// Class for tax details, including personal TFN for individual taxpayer in a profile
 	/// </summary>
@@ -845,193 +846,193 @@ namespace Selsarix
 		/// </summary>
 		/// <param name="sect">Section (MigraDoc class) PDF section to be written to</param>
 		/// <param name="_exportSensitive">Do we export sensitive information (TFN, account number)</param>
-		public void PrintToPdf(MigraDocCore.DocumentObjectModel.Section sect, bool _exportSensitive)
+		public void PrintToPdf(MigraDoc.DocumentObjectModel.Section sect, bool _exportSensitive)
 		{
-			MigraDocCore.DocumentObjectModel.Paragraph paragraph;
+			MigraDoc.DocumentObjectModel.Paragraph paragraph;
 			paragraph = sect.AddParagraph();
-			paragraph.AddFormattedText("Tax Details", MigraDocCore.DocumentObjectModel.TextFormat.Bold).Font.Size = 12;
+			paragraph.AddFormattedText("Tax Details", MigraDoc.DocumentObjectModel.TextFormat.Bold).Font.Size = 12;
 			paragraph.AddLineBreak();
 			if (_Profile.TaxJurisdiction == "USA")
 			{
 				// Print SSN
-				paragraph.AddFormattedText("Social Security No: ", MigraDocCore.DocumentObjectModel.TextFormat.Italic).Font.Size = 10;
+				paragraph.AddFormattedText("Social Security No: ", MigraDoc.DocumentObjectModel.TextFormat.Italic).Font.Size = 10;
 				paragraph.AddTab();
-				paragraph.AddFormattedText(_SSN, MigraDocCore.DocumentObjectModel.TextFormat.Italic).Font.Size = 10;
+				paragraph.AddFormattedText(_SSN, MigraDoc.DocumentObjectModel.TextFormat.Italic).Font.Size = 10;
 				paragraph.AddLineBreak();
 				paragraph.AddLineBreak();
 				// Print filing status
-				paragraph.AddFormattedText("Filing Status: ", MigraDocCore.DocumentObjectModel.TextFormat.Italic).Font.Size = 10;
+				paragraph.AddFormattedText("Filing Status: ", MigraDoc.DocumentObjectModel.TextFormat.Italic).Font.Size = 10;
 				paragraph.AddTab();
 				paragraph.AddTab();
-				paragraph.AddFormattedText(_FilingStatus, MigraDocCore.DocumentObjectModel.TextFormat.Italic).Font.Size = 10;
+				paragraph.AddFormattedText(_FilingStatus, MigraDoc.DocumentObjectModel.TextFormat.Italic).Font.Size = 10;
 				paragraph.AddLineBreak();
 				paragraph.AddLineBreak();
 			}
 			if (_Profile.TaxJurisdiction == "Australia")
 			{
 				// Print TFN
-				paragraph.AddFormattedText("Tax file number: ", MigraDocCore.DocumentObjectModel.TextFormat.Italic).Font.Size = 10;
+				paragraph.AddFormattedText("Tax file number: ", MigraDoc.DocumentObjectModel.TextFormat.Italic).Font.Size = 10;
 				paragraph.AddTab();
 				paragraph.AddTab();
 				if (_exportSensitive)
 				{
 					if (_TFN != "")
 					{
-						paragraph.AddFormattedText(_TFN, MigraDocCore.DocumentObjectModel.TextFormat.Italic).Font.Size = 10;
+						paragraph.AddFormattedText(_TFN, MigraDoc.DocumentObjectModel.TextFormat.Italic).Font.Size = 10;
 					}
 					else
 					{
-						paragraph.AddFormattedText("[No TFN]", MigraDocCore.DocumentObjectModel.TextFormat.Italic).Font.Size = 10;
+						paragraph.AddFormattedText("[No TFN]", MigraDoc.DocumentObjectModel.TextFormat.Italic).Font.Size = 10;
 					}
 				}
 				else
 				{
-					paragraph.AddFormattedText("[TFN not printed]", MigraDocCore.DocumentObjectModel.TextFormat.Italic).Font.Size = 10;
+					paragraph.AddFormattedText("[TFN not printed]", MigraDoc.DocumentObjectModel.TextFormat.Italic).Font.Size = 10;
 				}
 				paragraph.AddLineBreak();
-				paragraph.AddFormattedText("ABN: ", MigraDocCore.DocumentObjectModel.TextFormat.Italic).Font.Size = 10;
+				paragraph.AddFormattedText("ABN: ", MigraDoc.DocumentObjectModel.TextFormat.Italic).Font.Size = 10;
 				paragraph.AddTab();
 				paragraph.AddTab();
 				paragraph.AddTab();
 				paragraph.AddTab();
-				paragraph.AddFormattedText(_ABN, MigraDocCore.DocumentObjectModel.TextFormat.Italic).Font.Size = 10;
+				paragraph.AddFormattedText(_ABN, MigraDoc.DocumentObjectModel.TextFormat.Italic).Font.Size = 10;
 				paragraph.AddLineBreak();
 				paragraph.AddLineBreak();
 			}
-			paragraph.AddFormattedText("Tax Agent?: ", MigraDocCore.DocumentObjectModel.TextFormat.Italic).Font.Size = 10;
+			paragraph.AddFormattedText("Tax Agent?: ", MigraDoc.DocumentObjectModel.TextFormat.Italic).Font.Size = 10;
 			paragraph.AddTab();
 			paragraph.AddTab();
 			paragraph.AddTab();
 			if (_AgentQuery == true)
 			{
-				paragraph.AddFormattedText("Yes", MigraDocCore.DocumentObjectModel.TextFormat.Italic).Font.Size = 10;
+				paragraph.AddFormattedText("Yes", MigraDoc.DocumentObjectModel.TextFormat.Italic).Font.Size = 10;
 				paragraph.AddLineBreak();
-				paragraph.AddFormattedText("Tax Agent name: ", MigraDocCore.DocumentObjectModel.TextFormat.Italic).Font.Size = 10;
+				paragraph.AddFormattedText("Tax Agent name: ", MigraDoc.DocumentObjectModel.TextFormat.Italic).Font.Size = 10;
 				paragraph.AddTab();
 				paragraph.AddTab();
 				if (_AgentName != "")
 				{
-					paragraph.AddFormattedText(_AgentName, MigraDocCore.DocumentObjectModel.TextFormat.Italic).Font.Size = 10;
+					paragraph.AddFormattedText(_AgentName, MigraDoc.DocumentObjectModel.TextFormat.Italic).Font.Size = 10;
 				}
 				else
 				{
-					paragraph.AddFormattedText("[No agent name]", MigraDocCore.DocumentObjectModel.TextFormat.Italic).Font.Size = 10;
+					paragraph.AddFormattedText("[No agent name]", MigraDoc.DocumentObjectModel.TextFormat.Italic).Font.Size = 10;
 				}
 				paragraph.AddLineBreak();
-				paragraph.AddFormattedText("Tax Agent contact: ", MigraDocCore.DocumentObjectModel.TextFormat.Italic).Font.Size = 10;
+				paragraph.AddFormattedText("Tax Agent contact: ", MigraDoc.DocumentObjectModel.TextFormat.Italic).Font.Size = 10;
 				paragraph.AddTab();
 				paragraph.AddTab();
 				if (_AgentContact != "")
 				{
-					paragraph.AddFormattedText(_AgentContact, MigraDocCore.DocumentObjectModel.TextFormat.Italic).Font.Size = 10;
+					paragraph.AddFormattedText(_AgentContact, MigraDoc.DocumentObjectModel.TextFormat.Italic).Font.Size = 10;
 				}
 				else
 				{
-					paragraph.AddFormattedText("[No agent contact]", MigraDocCore.DocumentObjectModel.TextFormat.Italic).Font.Size = 10;
+					paragraph.AddFormattedText("[No agent contact]", MigraDoc.DocumentObjectModel.TextFormat.Italic).Font.Size = 10;
 				}
 				paragraph.AddLineBreak();
-				paragraph.AddFormattedText("Tax Agent reference: ", MigraDocCore.DocumentObjectModel.TextFormat.Italic).Font.Size = 10;
+				paragraph.AddFormattedText("Tax Agent reference: ", MigraDoc.DocumentObjectModel.TextFormat.Italic).Font.Size = 10;
 				paragraph.AddTab();
 				if (_Reference != "")
 				{
-					paragraph.AddFormattedText(_Reference, MigraDocCore.DocumentObjectModel.TextFormat.Italic).Font.Size = 10;
+					paragraph.AddFormattedText(_Reference, MigraDoc.DocumentObjectModel.TextFormat.Italic).Font.Size = 10;
 				}
 				else
 				{
-					paragraph.AddFormattedText("[No agent reference]", MigraDocCore.DocumentObjectModel.TextFormat.Italic).Font.Size = 10;
+					paragraph.AddFormattedText("[No agent reference]", MigraDoc.DocumentObjectModel.TextFormat.Italic).Font.Size = 10;
 				}
 				paragraph.AddLineBreak();
 			}
 			else
 			{
-				paragraph.AddFormattedText("No", MigraDocCore.DocumentObjectModel.TextFormat.Italic).Font.Size = 10;
+				paragraph.AddFormattedText("No", MigraDoc.DocumentObjectModel.TextFormat.Italic).Font.Size = 10;
 				paragraph.AddLineBreak();
 			}
 			paragraph.AddLineBreak();
-			paragraph.AddFormattedText("Pay refund into account?: ", MigraDocCore.DocumentObjectModel.TextFormat.Italic).Font.Size = 10;
+			paragraph.AddFormattedText("Pay refund into account?: ", MigraDoc.DocumentObjectModel.TextFormat.Italic).Font.Size = 10;
 			paragraph.AddTab();
 			if (_EFTQuery == true)
 			{
-				paragraph.AddFormattedText("Yes", MigraDocCore.DocumentObjectModel.TextFormat.Italic).Font.Size = 10;
+				paragraph.AddFormattedText("Yes", MigraDoc.DocumentObjectModel.TextFormat.Italic).Font.Size = 10;
 				paragraph.AddLineBreak();
 				if (_Profile.TaxJurisdiction == "Australia")
 				{
-					paragraph.AddFormattedText("Account BSB: ", MigraDocCore.DocumentObjectModel.TextFormat.Italic).Font.Size = 10;
+					paragraph.AddFormattedText("Account BSB: ", MigraDoc.DocumentObjectModel.TextFormat.Italic).Font.Size = 10;
 					paragraph.AddTab();
 					paragraph.AddTab();
 					paragraph.AddTab();
 					if (_AccountBSB != "")
 					{
-						paragraph.AddFormattedText(_AccountBSB, MigraDocCore.DocumentObjectModel.TextFormat.Italic).Font.Size = 10;
+						paragraph.AddFormattedText(_AccountBSB, MigraDoc.DocumentObjectModel.TextFormat.Italic).Font.Size = 10;
 					}
 					else
 					{
-						paragraph.AddFormattedText("[No account BSB]", MigraDocCore.DocumentObjectModel.TextFormat.Italic).Font.Size = 10;
+						paragraph.AddFormattedText("[No account BSB]", MigraDoc.DocumentObjectModel.TextFormat.Italic).Font.Size = 10;
 					}
 					paragraph.AddLineBreak();
 				}
 				if (_Profile.TaxJurisdiction == "USA")
 				{
-					paragraph.AddFormattedText("Routing Number: ", MigraDocCore.DocumentObjectModel.TextFormat.Italic).Font.Size = 10;
+					paragraph.AddFormattedText("Routing Number: ", MigraDoc.DocumentObjectModel.TextFormat.Italic).Font.Size = 10;
 					paragraph.AddTab();
 					paragraph.AddTab();
 					if (_RoutingNumber != "")
 					{
-						paragraph.AddFormattedText(_RoutingNumber, MigraDocCore.DocumentObjectModel.TextFormat.Italic).Font.Size = 10;
+						paragraph.AddFormattedText(_RoutingNumber, MigraDoc.DocumentObjectModel.TextFormat.Italic).Font.Size = 10;
 					}
 					else
 					{
-						paragraph.AddFormattedText("[No routing number]", MigraDocCore.DocumentObjectModel.TextFormat.Italic).Font.Size = 10;
+						paragraph.AddFormattedText("[No routing number]", MigraDoc.DocumentObjectModel.TextFormat.Italic).Font.Size = 10;
 					}
 					paragraph.AddLineBreak();
-					paragraph.AddFormattedText("Account Type: ", MigraDocCore.DocumentObjectModel.TextFormat.Italic).Font.Size = 10;
+					paragraph.AddFormattedText("Account Type: ", MigraDoc.DocumentObjectModel.TextFormat.Italic).Font.Size = 10;
 					paragraph.AddTab();
 					paragraph.AddTab();
 					if (_AccountType != "")
 					{
-						paragraph.AddFormattedText(_AccountType, MigraDocCore.DocumentObjectModel.TextFormat.Italic).Font.Size = 10;
+						paragraph.AddFormattedText(_AccountType, MigraDoc.DocumentObjectModel.TextFormat.Italic).Font.Size = 10;
 					}
 					else
 					{
-						paragraph.AddFormattedText("[No accpunt type]", MigraDocCore.DocumentObjectModel.TextFormat.Italic).Font.Size = 10;
+						paragraph.AddFormattedText("[No accpunt type]", MigraDoc.DocumentObjectModel.TextFormat.Italic).Font.Size = 10;
 					}
 					paragraph.AddLineBreak();
 				}
-				paragraph.AddFormattedText("Account Number: ", MigraDocCore.DocumentObjectModel.TextFormat.Italic).Font.Size = 10;
+				paragraph.AddFormattedText("Account Number: ", MigraDoc.DocumentObjectModel.TextFormat.Italic).Font.Size = 10;
 				paragraph.AddTab();
 				paragraph.AddTab();
 				if (_exportSensitive)
 				{
 					if (_AccountNumber != "")
 					{
-						paragraph.AddFormattedText(_AccountNumber, MigraDocCore.DocumentObjectModel.TextFormat.Italic).Font.Size = 10;
+						paragraph.AddFormattedText(_AccountNumber, MigraDoc.DocumentObjectModel.TextFormat.Italic).Font.Size = 10;
 					}
 					else
 					{
-						paragraph.AddFormattedText("[No account number]", MigraDocCore.DocumentObjectModel.TextFormat.Italic).Font.Size = 10;
+						paragraph.AddFormattedText("[No account number]", MigraDoc.DocumentObjectModel.TextFormat.Italic).Font.Size = 10;
 					}
 				}
 				else
 				{
-					paragraph.AddFormattedText("[Account Number not printed]", MigraDocCore.DocumentObjectModel.TextFormat.Italic).Font.Size = 10;
+					paragraph.AddFormattedText("[Account Number not printed]", MigraDoc.DocumentObjectModel.TextFormat.Italic).Font.Size = 10;
 				}
 				paragraph.AddLineBreak();
-				paragraph.AddFormattedText("Account name: ", MigraDocCore.DocumentObjectModel.TextFormat.Italic).Font.Size = 10;
+				paragraph.AddFormattedText("Account name: ", MigraDoc.DocumentObjectModel.TextFormat.Italic).Font.Size = 10;
 				paragraph.AddTab();
 				paragraph.AddTab();
 				if (_AccountName != "")
 				{
-					paragraph.AddFormattedText(_AccountName, MigraDocCore.DocumentObjectModel.TextFormat.Italic).Font.Size = 10;
+					paragraph.AddFormattedText(_AccountName, MigraDoc.DocumentObjectModel.TextFormat.Italic).Font.Size = 10;
 				}
 				else
 				{
-					paragraph.AddFormattedText("[No account name]", MigraDocCore.DocumentObjectModel.TextFormat.Italic).Font.Size = 10;
+					paragraph.AddFormattedText("[No account name]", MigraDoc.DocumentObjectModel.TextFormat.Italic).Font.Size = 10;
 				}
 				paragraph.AddLineBreak();
 			}
 			else
 			{
-				paragraph.AddFormattedText("No", MigraDocCore.DocumentObjectModel.TextFormat.Italic).Font.Size = 10;
+				paragraph.AddFormattedText("No", MigraDoc.DocumentObjectModel.TextFormat.Italic).Font.Size = 10;
 				paragraph.AddLineBreak();
 			}
 			paragraph.AddLineBreak();

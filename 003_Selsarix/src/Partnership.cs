@@ -4,6 +4,7 @@ using System.Xml;
 
 namespace Selsarix
 {
+    using MigraDoc = MigraDocCore;
     class Partnership : ItemBase
     {
         private string _Name = "";
@@ -513,128 +514,128 @@ namespace Selsarix
                 throw new TXDataException(GalvaRo.Framework.Library.ErrorSeverity.Severe, excep.Source, "Partnership import XML error", excep.Message);
             }
         }
-        public void PrintToPdf(MigraDocCore.DocumentObjectModel.Section sectEmp, bool _exportSensitive)
+        public void PrintToPdf(MigraDoc.DocumentObjectModel.Section sectEmp, bool _exportSensitive)
         {
-            MigraDocCore.DocumentObjectModel.Paragraph paragraph = sectEmp.AddParagraph();
-            paragraph.AddFormattedText("Partnership Asset", MigraDocCore.DocumentObjectModel.TextFormat.Bold).Font.Size = 12;
+            MigraDoc.DocumentObjectModel.Paragraph paragraph = sectEmp.AddParagraph();
+            paragraph.AddFormattedText("Partnership Asset", MigraDoc.DocumentObjectModel.TextFormat.Bold).Font.Size = 12;
             paragraph.AddLineBreak();
-            paragraph.AddFormattedText("Partnership name: ", MigraDocCore.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
+            paragraph.AddFormattedText("Partnership name: ", MigraDoc.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
             paragraph.AddTab();
             paragraph.AddTab();
             paragraph.AddTab();
-            paragraph.AddFormattedText(this._Name, MigraDocCore.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
+            paragraph.AddFormattedText(this._Name, MigraDoc.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
             paragraph.AddLineBreak();
-            paragraph.AddFormattedText("Description: ", MigraDocCore.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
+            paragraph.AddFormattedText("Description: ", MigraDoc.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
             paragraph.AddTab();
             paragraph.AddTab();
             paragraph.AddTab();
             paragraph.AddTab();
-            paragraph.AddFormattedText(this._Description, MigraDocCore.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
+            paragraph.AddFormattedText(this._Description, MigraDoc.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
             paragraph.AddLineBreak();
             if(this._Profile.TaxJurisdiction == "Australia")
             {
-                paragraph.AddFormattedText("Tax File Number: ", MigraDocCore.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
+                paragraph.AddFormattedText("Tax File Number: ", MigraDoc.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
                 paragraph.AddTab();
                 paragraph.AddTab();
                 paragraph.AddTab();
                 if(_exportSensitive)
                 {
-                    paragraph.AddFormattedText(this._TFN, MigraDocCore.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
+                    paragraph.AddFormattedText(this._TFN, MigraDoc.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
                 }
                 else
                 {
-                    paragraph.AddFormattedText("[Not printed]", MigraDocCore.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
+                    paragraph.AddFormattedText("[Not printed]", MigraDoc.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
                 }
                 paragraph.AddLineBreak();
             }
-            paragraph.AddFormattedText("Other Owner/s: ", MigraDocCore.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
+            paragraph.AddFormattedText("Other Owner/s: ", MigraDoc.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
             paragraph.AddTab();
             paragraph.AddTab();
             paragraph.AddTab();
-            paragraph.AddFormattedText(this._Owner, MigraDocCore.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
+            paragraph.AddFormattedText(this._Owner, MigraDoc.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
             paragraph.AddLineBreak();
             if(this._Profile.TaxJurisdiction == "USA")
             {
-                paragraph.AddFormattedText("Partnership or S Corp: ", MigraDocCore.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
+                paragraph.AddFormattedText("Partnership or S Corp: ", MigraDoc.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
                 paragraph.AddTab();
                 paragraph.AddTab();
                 if(this._IsSCorp == true)
                 {
-                    paragraph.AddFormattedText("S", MigraDocCore.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
+                    paragraph.AddFormattedText("S", MigraDoc.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
                 }
                 else
                 {
-                    paragraph.AddFormattedText("P", MigraDocCore.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
+                    paragraph.AddFormattedText("P", MigraDoc.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
                 }
                 paragraph.AddLineBreak();
-                paragraph.AddFormattedText("IRS Centre where files return: ", MigraDocCore.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
+                paragraph.AddFormattedText("IRS Centre where files return: ", MigraDoc.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
                 paragraph.AddTab();
-                paragraph.AddFormattedText(this._IRSCentre, MigraDocCore.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
+                paragraph.AddFormattedText(this._IRSCentre, MigraDoc.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
                 paragraph.AddLineBreak();
-                paragraph.AddFormattedText("Foreign Partnership: ", MigraDocCore.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
+                paragraph.AddFormattedText("Foreign Partnership: ", MigraDoc.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
                 paragraph.AddTab();
                 paragraph.AddTab();
                 paragraph.AddTab();
                 if (this._IsForeignPartnership == true)
                 {
-                    paragraph.AddFormattedText("Y", MigraDocCore.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
+                    paragraph.AddFormattedText("Y", MigraDoc.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
                 }
                 else
                 {
-                    paragraph.AddFormattedText("N", MigraDocCore.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
+                    paragraph.AddFormattedText("N", MigraDoc.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
                 }
                 paragraph.AddLineBreak();
-                paragraph.AddFormattedText("Employer Identification Number: ", MigraDocCore.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
+                paragraph.AddFormattedText("Employer Identification Number: ", MigraDoc.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
                 paragraph.AddTab();
-                paragraph.AddFormattedText(this._EIN, MigraDocCore.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
+                paragraph.AddFormattedText(this._EIN, MigraDoc.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
                 paragraph.AddLineBreak();
-                paragraph.AddFormattedText("Publicly Traded Partnership: ", MigraDocCore.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
+                paragraph.AddFormattedText("Publicly Traded Partnership: ", MigraDoc.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
                 paragraph.AddTab();
                 paragraph.AddTab();
                 if (this._isPTP == true)
                 {
-                    paragraph.AddFormattedText("Y", MigraDocCore.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
+                    paragraph.AddFormattedText("Y", MigraDoc.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
                 }
                 else
                 {
-                    paragraph.AddFormattedText("N", MigraDocCore.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
+                    paragraph.AddFormattedText("N", MigraDoc.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
                 }
                 paragraph.AddLineBreak();
-                paragraph.AddFormattedText("Partner Identification Number: ", MigraDocCore.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
+                paragraph.AddFormattedText("Partner Identification Number: ", MigraDoc.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
                 paragraph.AddTab();
-                paragraph.AddFormattedText(this._PartnerIdentifier, MigraDocCore.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
+                paragraph.AddFormattedText(this._PartnerIdentifier, MigraDoc.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
                 paragraph.AddLineBreak();
-                paragraph.AddFormattedText("Partner Type: ", MigraDocCore.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
+                paragraph.AddFormattedText("Partner Type: ", MigraDoc.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
                 paragraph.AddTab();
                 paragraph.AddTab();
                 paragraph.AddTab();
                 paragraph.AddTab();
-                paragraph.AddFormattedText(this._PartnerType, MigraDocCore.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
+                paragraph.AddFormattedText(this._PartnerType, MigraDoc.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
                 paragraph.AddLineBreak();
-                paragraph.AddFormattedText("Partner Domestic/Foreign: ", MigraDocCore.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
+                paragraph.AddFormattedText("Partner Domestic/Foreign: ", MigraDoc.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
                 paragraph.AddTab();
                 paragraph.AddTab();
-                paragraph.AddFormattedText(this._PartnerDomicile, MigraDocCore.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
+                paragraph.AddFormattedText(this._PartnerDomicile, MigraDoc.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
                 paragraph.AddLineBreak();
             }
-            paragraph.AddFormattedText("My Ownership: ", MigraDocCore.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
+            paragraph.AddFormattedText("My Ownership: ", MigraDoc.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
             paragraph.AddTab();
             paragraph.AddTab();
             paragraph.AddTab();
-            paragraph.AddFormattedText(this._Ownership.ToString("N4"), MigraDocCore.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
-            paragraph.AddFormattedText("%", MigraDocCore.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
+            paragraph.AddFormattedText(this._Ownership.ToString("N4"), MigraDoc.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
+            paragraph.AddFormattedText("%", MigraDoc.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
             paragraph.AddLineBreak();
-            paragraph.AddFormattedText("Asset created: ", MigraDocCore.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
+            paragraph.AddFormattedText("Asset created: ", MigraDoc.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
             paragraph.AddTab();
             paragraph.AddTab();
             paragraph.AddTab();
-            paragraph.AddFormattedText(this._Created, MigraDocCore.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
+            paragraph.AddFormattedText(this._Created, MigraDoc.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
             paragraph.AddLineBreak();
-            paragraph.AddFormattedText("Asset updated: ", MigraDocCore.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
+            paragraph.AddFormattedText("Asset updated: ", MigraDoc.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
             paragraph.AddTab();
             paragraph.AddTab();
             paragraph.AddTab();
-            paragraph.AddFormattedText(this._Updated, MigraDocCore.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
+            paragraph.AddFormattedText(this._Updated, MigraDoc.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
             paragraph.AddLineBreak();
             sectEmp.AddParagraph("");
         }

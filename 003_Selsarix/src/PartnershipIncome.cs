@@ -6,6 +6,7 @@ using VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignm
 
 namespace Selsarix
 {
+    using MigraDoc = MigraDocCore;
     /// <summary>
     /// Partnership workpaper: holds the partnership's gross figures and this taxpayer's share of
     /// each one, worked out from the ownership percentage.
@@ -492,13 +493,13 @@ namespace Selsarix
         /// Adds a heading and a three-column table to the given section: label, gross figure and
         /// this taxpayer's share. The widths add up to 10 + 3.5 + 3.5 = 17cm.
         /// </summary>
-        public void PrintToPdf(MigraDocCore.DocumentObjectModel.Section sectEmp)
+        public void PrintToPdf(MigraDoc.DocumentObjectModel.Section sectEmp)
         {
-            MigraDocCore.DocumentObjectModel.Paragraph par;
+            MigraDoc.DocumentObjectModel.Paragraph par;
             Table tabFrank;
             //Header row
             par = sectEmp.AddParagraph();
-            par.AddFormattedText("Partnership Income", MigraDocCore.DocumentObjectModel.TextFormat.Bold).Font.Size = 12;
+            par.AddFormattedText("Partnership Income", MigraDoc.DocumentObjectModel.TextFormat.Bold).Font.Size = 12;
             par.AddLineBreak();
             tabFrank = sectEmp.AddTable();
             tabFrank.Style = "Table";
@@ -509,12 +510,12 @@ namespace Selsarix
 
             tabFrank.Rows.LeftIndent = 0;
             Column column = tabFrank.AddColumn("10cm");
-            column.Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Right;
+            column.Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Right;
             column = tabFrank.AddColumn("3.5cm");
-            column.Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Right;
+            column.Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Right;
 
             column = tabFrank.AddColumn("3.5cm");
-            column.Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Right;
+            column.Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Right;
 
             // Header row. The label cell is left empty so the two value columns get titles.
             Row row = tabFrank.AddRow();
@@ -523,12 +524,12 @@ namespace Selsarix
             row.Format.Font.Bold = false;
             row.Cells[0].Shading.Color = PDFSetStyles.TableGray;
             row.Cells[0].VerticalAlignment = VerticalAlignment.Center;
-            row.Cells[0].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Left;
+            row.Cells[0].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Left;
             row.Cells[0].AddParagraph("");
-            row.Cells[1].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Right;
+            row.Cells[1].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Right;
             row.Cells[1].Shading.Color = PDFSetStyles.TableGray;
             row.Cells[1].AddParagraph("Gross");
-            row.Cells[2].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Right;
+            row.Cells[2].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Right;
             row.Cells[2].Shading.Color = PDFSetStyles.TableGray;
             row.Cells[2].AddParagraph("My Share");
             
@@ -538,14 +539,14 @@ namespace Selsarix
             row.Format.Font.Bold = false;
             row.Cells[0].Shading.Color = PDFSetStyles.TableGray;
             row.Cells[0].VerticalAlignment = VerticalAlignment.Center;
-            row.Cells[0].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Left;
+            row.Cells[0].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Left;
             row.Cells[0].AddParagraph("Primary Production Income/Loss");
-            row.Cells[1].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Right;
+            row.Cells[1].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Right;
             row.Cells[1].Shading.Color = PDFSetStyles.TableGray;
             // N2 gives two decimals with group separators, for example 1234.5 prints as "1,234.50"
             // in an English culture.
             row.Cells[1].AddParagraph(_Primary.ToString("N2"));
-            row.Cells[2].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Right;
+            row.Cells[2].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Right;
             row.Cells[2].Shading.Color = PDFSetStyles.TableGray;
             row.Cells[2].AddParagraph(_SharePrimary.ToString("N2"));
             
@@ -555,12 +556,12 @@ namespace Selsarix
             row.Format.Font.Bold = false;
             row.Cells[0].Shading.Color = PDFSetStyles.TableGray;
             row.Cells[0].VerticalAlignment = VerticalAlignment.Center;
-            row.Cells[0].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Left;
+            row.Cells[0].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Left;
             row.Cells[0].AddParagraph("Non Primary Production Income/Loss");
-            row.Cells[1].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Right;
+            row.Cells[1].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Right;
             row.Cells[1].Shading.Color = PDFSetStyles.TableGray;
             row.Cells[1].AddParagraph(_NonPrimary.ToString("N2"));
-            row.Cells[2].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Right;
+            row.Cells[2].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Right;
             row.Cells[2].Shading.Color = PDFSetStyles.TableGray;
             row.Cells[2].AddParagraph(_ShareNonPrimary.ToString("N2"));
             
@@ -570,12 +571,12 @@ namespace Selsarix
             row.Format.Font.Bold = false;
             row.Cells[0].Shading.Color = PDFSetStyles.TableGray;
             row.Cells[0].VerticalAlignment = VerticalAlignment.Center;
-            row.Cells[0].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Left;
+            row.Cells[0].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Left;
             row.Cells[0].AddParagraph("ABN Tax Withheld");
-            row.Cells[1].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Right;
+            row.Cells[1].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Right;
             row.Cells[1].Shading.Color = PDFSetStyles.TableGray;
             row.Cells[1].AddParagraph(_ABNTax.ToString("N2"));
-            row.Cells[2].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Right;
+            row.Cells[2].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Right;
             row.Cells[2].Shading.Color = PDFSetStyles.TableGray;
             row.Cells[2].AddParagraph(_ShareABNTax.ToString("N2"));
             
@@ -585,12 +586,12 @@ namespace Selsarix
             row.Format.Font.Bold = false;
             row.Cells[0].Shading.Color = PDFSetStyles.TableGray;
             row.Cells[0].VerticalAlignment = VerticalAlignment.Center;
-            row.Cells[0].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Left;
+            row.Cells[0].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Left;
             row.Cells[0].AddParagraph("Franking Credits");
-            row.Cells[1].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Right;
+            row.Cells[1].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Right;
             row.Cells[1].Shading.Color = PDFSetStyles.TableGray;
             row.Cells[1].AddParagraph(_FrankingCredits.ToString("N2"));
-            row.Cells[2].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Right;
+            row.Cells[2].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Right;
             row.Cells[2].Shading.Color = PDFSetStyles.TableGray;
             row.Cells[2].AddParagraph(_ShareFrankingCredits.ToString("N2"));
             
@@ -600,12 +601,12 @@ namespace Selsarix
             row.Format.Font.Bold = false;
             row.Cells[0].Shading.Color = PDFSetStyles.TableGray;
             row.Cells[0].VerticalAlignment = VerticalAlignment.Center;
-            row.Cells[0].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Left;
+            row.Cells[0].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Left;
             row.Cells[0].AddParagraph("TFN Tax Withheld");
-            row.Cells[1].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Right;
+            row.Cells[1].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Right;
             row.Cells[1].Shading.Color = PDFSetStyles.TableGray;
             row.Cells[1].AddParagraph(_TFNTax.ToString("N2"));
-            row.Cells[2].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Right;
+            row.Cells[2].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Right;
             row.Cells[2].Shading.Color = PDFSetStyles.TableGray;
             row.Cells[2].AddParagraph(_ShareTFNTax.ToString("N2"));
             
@@ -615,12 +616,12 @@ namespace Selsarix
             row.Format.Font.Bold = false;
             row.Cells[0].Shading.Color = PDFSetStyles.TableGray;
             row.Cells[0].VerticalAlignment = VerticalAlignment.Center;
-            row.Cells[0].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Left;
+            row.Cells[0].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Left;
             row.Cells[0].AddParagraph("Credit for Tax Withheld - Foreign Tax Withholding");
-            row.Cells[1].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Right;
+            row.Cells[1].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Right;
             row.Cells[1].Shading.Color = PDFSetStyles.TableGray;
             row.Cells[1].AddParagraph(_CreditForeignTax.ToString("N2"));
-            row.Cells[2].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Right;
+            row.Cells[2].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Right;
             row.Cells[2].Shading.Color = PDFSetStyles.TableGray;
             row.Cells[2].AddParagraph(_ShareCreditForeignTax.ToString("N2"));
             
@@ -630,12 +631,12 @@ namespace Selsarix
             row.Format.Font.Bold = false;
             row.Cells[0].Shading.Color = PDFSetStyles.TableGray;
             row.Cells[0].VerticalAlignment = VerticalAlignment.Center;
-            row.Cells[0].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Left;
+            row.Cells[0].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Left;
             row.Cells[0].AddParagraph("Australian Franking Credit For NZ Company");
-            row.Cells[1].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Right;
+            row.Cells[1].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Right;
             row.Cells[1].Shading.Color = PDFSetStyles.TableGray;
             row.Cells[1].AddParagraph(_AUCreditsForNZ.ToString("N2"));
-            row.Cells[2].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Right;
+            row.Cells[2].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Right;
             row.Cells[2].Shading.Color = PDFSetStyles.TableGray;
             row.Cells[2].AddParagraph(_ShareAUCreditsForNZ.ToString("N2"));
             // Empty paragraph that keeps space between this table and whatever the section adds

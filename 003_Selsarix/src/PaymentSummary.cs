@@ -7,6 +7,7 @@ using MigraDocCore.DocumentObjectModel.Tables;
 
 namespace Selsarix
 {
+    using MigraDoc = MigraDocCore;
     /// <summary>
     /// One employee payment summary. Loaded from XML by SetNodeValues, saved by WriteXML,
     /// CompileLocalXML or ExportLocalXML, imported by TX15Import and printed by PrintToPdf. The
@@ -869,7 +870,7 @@ namespace Selsarix
 
                 row.Cells[0].Shading.Color = PDFSetStyles.TableGray;
                 row.Cells[0].Format.Alignment = ParagraphAlignment.Left;
-                row.Cells[0].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Center;
+                row.Cells[0].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Center;
                 row.Cells[0].AddParagraph("Gross Payments");
 
                 row.Cells[1].Format.Alignment = ParagraphAlignment.Right;
@@ -880,7 +881,7 @@ namespace Selsarix
 
                 row.Cells[2].Shading.Color = PDFSetStyles.TableGray;
                 row.Cells[2].Format.Alignment = ParagraphAlignment.Left;
-                row.Cells[2].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Center;
+                row.Cells[2].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Center;
                 row.Cells[2].AddParagraph("Lump Sum A");
 
                 row.Cells[3].Format.Alignment = ParagraphAlignment.Right;
@@ -893,7 +894,7 @@ namespace Selsarix
 
                 row.Cells[0].Shading.Color = PDFSetStyles.TableGray;
                 row.Cells[0].Format.Alignment = ParagraphAlignment.Left;
-                row.Cells[0].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Center;
+                row.Cells[0].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Center;
                 row.Cells[0].AddParagraph("Tax Withheld");
 
                 row.Cells[1].Format.Alignment = ParagraphAlignment.Right;
@@ -901,7 +902,7 @@ namespace Selsarix
 
                 row.Cells[2].Shading.Color = PDFSetStyles.TableGray;
                 row.Cells[2].Format.Alignment = ParagraphAlignment.Left;
-                row.Cells[2].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Center;
+                row.Cells[2].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Center;
                 row.Cells[2].AddParagraph("Lump Sum A Tax");
 
                 row.Cells[3].Format.Alignment = ParagraphAlignment.Right;
@@ -914,7 +915,7 @@ namespace Selsarix
 
                 row.Cells[0].Shading.Color = PDFSetStyles.TableGray;
                 row.Cells[0].Format.Alignment = ParagraphAlignment.Left;
-                row.Cells[0].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Center;
+                row.Cells[0].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Center;
                 row.Cells[0].AddParagraph("FBT");
 
                 row.Cells[1].Format.Alignment = ParagraphAlignment.Right;
@@ -922,7 +923,7 @@ namespace Selsarix
 
                 row.Cells[2].Shading.Color = PDFSetStyles.TableGray;
                 row.Cells[2].Format.Alignment = ParagraphAlignment.Left;
-                row.Cells[2].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Center;
+                row.Cells[2].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Center;
                 row.Cells[2].AddParagraph("Lump Sum A type");
 
                 row.Cells[3].Format.Alignment = ParagraphAlignment.Right;
@@ -936,7 +937,7 @@ namespace Selsarix
 
                 row.Cells[0].Shading.Color = PDFSetStyles.TableGray;
                 row.Cells[0].Format.Alignment = ParagraphAlignment.Left;
-                row.Cells[0].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Center;
+                row.Cells[0].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Center;
                 row.Cells[0].AddParagraph("CDEP");
 
                 row.Cells[1].Format.Alignment = ParagraphAlignment.Right;
@@ -944,7 +945,7 @@ namespace Selsarix
 
                 row.Cells[2].Shading.Color = PDFSetStyles.TableGray;
                 row.Cells[2].Format.Alignment = ParagraphAlignment.Left;
-                row.Cells[2].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Center;
+                row.Cells[2].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Center;
                 row.Cells[2].AddParagraph("Lump Sum B");
 
                 row.Cells[3].Format.Alignment = ParagraphAlignment.Right;
@@ -957,7 +958,7 @@ namespace Selsarix
 
                 row.Cells[0].Shading.Color = PDFSetStyles.TableGray;
                 row.Cells[0].Format.Alignment = ParagraphAlignment.Left;
-                row.Cells[0].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Center;
+                row.Cells[0].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Center;
                 row.Cells[0].AddParagraph("Other Exempt");
 
                 row.Cells[1].Format.Alignment = ParagraphAlignment.Right;
@@ -965,7 +966,7 @@ namespace Selsarix
 
                 row.Cells[2].Shading.Color = PDFSetStyles.TableGray;
                 row.Cells[2].Format.Alignment = ParagraphAlignment.Left;
-                row.Cells[2].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Center;
+                row.Cells[2].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Center;
                 row.Cells[2].AddParagraph("Lump Sum B Tax");
 
                 row.Cells[3].Format.Alignment = ParagraphAlignment.Right;
@@ -980,7 +981,7 @@ namespace Selsarix
 
                 row.Cells[0].Shading.Color = PDFSetStyles.TableGray;
                 row.Cells[0].Format.Alignment = ParagraphAlignment.Left;
-                row.Cells[0].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Center;
+                row.Cells[0].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Center;
                 row.Cells[0].AddParagraph("");
 
                 row.Cells[1].Format.Alignment = ParagraphAlignment.Right;
@@ -988,7 +989,7 @@ namespace Selsarix
 
                 row.Cells[2].Shading.Color = PDFSetStyles.TableGray;
                 row.Cells[2].Format.Alignment = ParagraphAlignment.Left;
-                row.Cells[2].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Center;
+                row.Cells[2].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Center;
                 row.Cells[2].AddParagraph("Lump Sum D");
 
                 row.Cells[3].Format.Alignment = ParagraphAlignment.Right;
@@ -1001,7 +1002,7 @@ namespace Selsarix
 
                 row.Cells[0].Shading.Color = PDFSetStyles.TableGray;
                 row.Cells[0].Format.Alignment = ParagraphAlignment.Left;
-                row.Cells[0].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Center;
+                row.Cells[0].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Center;
                 row.Cells[0].AddParagraph("");
 
                 row.Cells[1].Format.Alignment = ParagraphAlignment.Right;
@@ -1009,7 +1010,7 @@ namespace Selsarix
 
                 row.Cells[2].Shading.Color = PDFSetStyles.TableGray;
                 row.Cells[2].Format.Alignment = ParagraphAlignment.Left;
-                row.Cells[2].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Center;
+                row.Cells[2].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Center;
                 row.Cells[2].AddParagraph("Lump Sum E");
 
                 row.Cells[3].Format.Alignment = ParagraphAlignment.Right;

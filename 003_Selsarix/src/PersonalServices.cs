@@ -12,6 +12,7 @@ using VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignm
 
 namespace Selsarix
 {
+    using MigraDoc = MigraDocCore;
     class PersonalServices : TableItemBase
     {
         #region Private Data
@@ -701,7 +702,7 @@ namespace Selsarix
             row.Cells[3].Format.Font.Bold = true;
 
             // A 0.75 box is drawn around the header row only, from column 0 to 2 on row 0.
-            tabEmp.SetEdge(0, 0, 2, 0, Edge.Box, BorderStyle.Single, 0.75, MigraDocCore.DocumentObjectModel.Color.Empty);
+            tabEmp.SetEdge(0, 0, 2, 0, Edge.Box, BorderStyle.Single, 0.75, MigraDoc.DocumentObjectModel.Color.Empty);
 
             // add table
             if (this._ItemTable.Rows.Count > 0)

@@ -6,6 +6,7 @@ using MigraDocCore.DocumentObjectModel;
 
 namespace Selsarix
 {
+    using MigraDoc = MigraDocCore;
     /// <summary>
     /// Holds one property asset for a taxpayer profile. Each property setter marks the item dirty
     /// only when the new value differs, except PropertyAddress, which always does. The load, import
@@ -1005,7 +1006,7 @@ namespace Selsarix
         /// rows. The number of tabs after each label differs by label length, so that the values
         /// line up in one column. Changing a label may need a different tab count.
         /// </summary>
-        public void PrintToPdf(MigraDocCore.DocumentObjectModel.Section sectEmp)
+        public void PrintToPdf(MigraDoc.DocumentObjectModel.Section sectEmp)
         {
             // property asset header paragraph
             Paragraph theParagraph = sectEmp.AddParagraph();

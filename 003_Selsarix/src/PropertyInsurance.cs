@@ -5,6 +5,7 @@ using GalvaRo.Framework.Library;
 
 namespace Selsarix
 {
+    using MigraDoc = MigraDocCore;
     /// <summary>
     /// One insurance policy held on a property. Loading goes through SetNodeValues, saving through
     /// WriteXML, CompileLocalXML or ExportLocalXML, and printing through PrintToPdf, so a new field
@@ -424,59 +425,59 @@ namespace Selsarix
         /// two tabs so the values line up in a column, the value, and a line break. All text is 10
         /// point and not bold, except the broker heading.
         /// </summary>
-        public void PrintToPdf(MigraDocCore.DocumentObjectModel.Section sect)
+        public void PrintToPdf(MigraDoc.DocumentObjectModel.Section sect)
         {            
-            MigraDocCore.DocumentObjectModel.Paragraph para = sect.AddParagraph();
+            MigraDoc.DocumentObjectModel.Paragraph para = sect.AddParagraph();
 
-            para.AddFormattedText("Description: ", MigraDocCore.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
+            para.AddFormattedText("Description: ", MigraDoc.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
             para.AddTab();
             para.AddTab();
-            para.AddFormattedText(_Description, MigraDocCore.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
+            para.AddFormattedText(_Description, MigraDoc.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
             para.AddLineBreak();            
-            para.AddFormattedText("Policy type: ", MigraDocCore.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
+            para.AddFormattedText("Policy type: ", MigraDoc.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
             para.AddTab();
             para.AddTab();
-            para.AddFormattedText(_PolicyType, MigraDocCore.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
+            para.AddFormattedText(_PolicyType, MigraDoc.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
             para.AddLineBreak();
-            para.AddFormattedText("Insurer: ", MigraDocCore.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
+            para.AddFormattedText("Insurer: ", MigraDoc.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
             para.AddTab();
             para.AddTab();
-            para.AddFormattedText(_Insurer, MigraDocCore.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
+            para.AddFormattedText(_Insurer, MigraDoc.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
             para.AddLineBreak();
-            para.AddFormattedText("PolicyNumber: ", MigraDocCore.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
+            para.AddFormattedText("PolicyNumber: ", MigraDoc.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
             para.AddTab();
             para.AddTab();
-            para.AddFormattedText(_PolicyNumber, MigraDocCore.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
+            para.AddFormattedText(_PolicyNumber, MigraDoc.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
             para.AddLineBreak();
-            para.AddFormattedText("Policy start date: ", MigraDocCore.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
+            para.AddFormattedText("Policy start date: ", MigraDoc.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
             para.AddTab();
             para.AddTab();
-            para.AddFormattedText(_PolicyStartDate.ToShortDateString(), MigraDocCore.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
+            para.AddFormattedText(_PolicyStartDate.ToShortDateString(), MigraDoc.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
             para.AddLineBreak();
-            para.AddFormattedText("Policy renewal date: ", MigraDocCore.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
+            para.AddFormattedText("Policy renewal date: ", MigraDoc.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
             para.AddTab();
             para.AddTab();
-            para.AddFormattedText(_PolicyRenewalDate.ToShortDateString(), MigraDocCore.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
+            para.AddFormattedText(_PolicyRenewalDate.ToShortDateString(), MigraDoc.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
             para.AddLineBreak();
-            para.AddFormattedText("Payment frequency: ", MigraDocCore.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
+            para.AddFormattedText("Payment frequency: ", MigraDoc.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
             para.AddTab();
             para.AddTab();
-            para.AddFormattedText(_PaymentFrequency, MigraDocCore.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
+            para.AddFormattedText(_PaymentFrequency, MigraDoc.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
             para.AddLineBreak();
-            para.AddFormattedText("Premium amount: ", MigraDocCore.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
+            para.AddFormattedText("Premium amount: ", MigraDoc.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
             para.AddTab();
             para.AddTab();
             // Amounts are shown with two decimals, matching the stored form.
-            para.AddFormattedText(_PremiumAmount.ToString("F2"), MigraDocCore.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
+            para.AddFormattedText(_PremiumAmount.ToString("F2"), MigraDoc.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
             para.AddLineBreak();
-            para.AddFormattedText("Excess amount: ", MigraDocCore.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
+            para.AddFormattedText("Excess amount: ", MigraDoc.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
             para.AddTab();
             para.AddTab();
-            para.AddFormattedText(_ExcessAmount.ToString("F2"), MigraDocCore.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
+            para.AddFormattedText(_ExcessAmount.ToString("F2"), MigraDoc.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
             para.AddLineBreak();
             // The broker heading is printed even when there are no broker details, so it then
             // stands directly above the policy note.
-            para.AddFormattedText("Insurance Broker ", MigraDocCore.DocumentObjectModel.TextFormat.Bold).Font.Size = 10;
+            para.AddFormattedText("Insurance Broker ", MigraDoc.DocumentObjectModel.TextFormat.Bold).Font.Size = 10;
             para.AddTab();
             para.AddTab();
             para.AddLineBreak();
@@ -485,37 +486,37 @@ namespace Selsarix
             // company is set, empty values still print their labels.
             if (_BrokerCompany != "")
             {
-                para.AddFormattedText("Broker company: ", MigraDocCore.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
+                para.AddFormattedText("Broker company: ", MigraDoc.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
                 para.AddTab();
                 para.AddTab();
-                para.AddFormattedText(_BrokerCompany, MigraDocCore.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
+                para.AddFormattedText(_BrokerCompany, MigraDoc.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
                 para.AddLineBreak();
-                para.AddFormattedText("Broker contact: ", MigraDocCore.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
+                para.AddFormattedText("Broker contact: ", MigraDoc.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
                 para.AddTab();
                 para.AddTab();
-                para.AddFormattedText(_BrokerContact, MigraDocCore.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
+                para.AddFormattedText(_BrokerContact, MigraDoc.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
                 para.AddLineBreak();
-                para.AddFormattedText("Broker phone: ", MigraDocCore.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
+                para.AddFormattedText("Broker phone: ", MigraDoc.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
                 para.AddTab();
                 para.AddTab();
-                para.AddFormattedText(_BrokerPhone, MigraDocCore.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
+                para.AddFormattedText(_BrokerPhone, MigraDoc.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
                 para.AddLineBreak();
-                para.AddFormattedText("Broker fax: ", MigraDocCore.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
+                para.AddFormattedText("Broker fax: ", MigraDoc.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
                 para.AddTab();
                 para.AddTab();
-                para.AddFormattedText(_BrokerFax, MigraDocCore.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
+                para.AddFormattedText(_BrokerFax, MigraDoc.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
                 para.AddLineBreak();
-                para.AddFormattedText("Broker email: ", MigraDocCore.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
+                para.AddFormattedText("Broker email: ", MigraDoc.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
                 para.AddTab();
                 para.AddTab();
-                para.AddFormattedText(_BrokerEmail, MigraDocCore.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
+                para.AddFormattedText(_BrokerEmail, MigraDoc.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
                 para.AddLineBreak(); 
             }
             // The policy note is printed after the broker block whether or not it is empty.
-            para.AddFormattedText("Policy note: ", MigraDocCore.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
+            para.AddFormattedText("Policy note: ", MigraDoc.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
             para.AddTab();
             para.AddTab();
-            para.AddFormattedText(_PolicyNote, MigraDocCore.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
+            para.AddFormattedText(_PolicyNote, MigraDoc.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
             para.AddLineBreak();   
         }
 

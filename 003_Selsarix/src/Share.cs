@@ -2,6 +2,7 @@ using System;
 
 namespace Selsarix
 {
+    using MigraDoc = MigraDocCore;
     /// <summary>
     /// One share holding within a profile's workpaper. The setters raise the dirty flag only when
     /// the value really changes, so assigning the same value leaves a loaded record clean.
@@ -331,44 +332,44 @@ namespace Selsarix
         /// Prints the holding as one paragraph of label and value lines. The number of tabs after
         /// each label varies with the label's length so the values line up in a column.
         /// </summary>
-        public void PrintToPdf(MigraDocCore.DocumentObjectModel.Section sectEmp)
+        public void PrintToPdf(MigraDoc.DocumentObjectModel.Section sectEmp)
         {
-            MigraDocCore.DocumentObjectModel.Paragraph paraHeader = sectEmp.AddParagraph();
-            paraHeader.AddFormattedText("Shares Asset", MigraDocCore.DocumentObjectModel.TextFormat.Bold).Font.Size = 12;
+            MigraDoc.DocumentObjectModel.Paragraph paraHeader = sectEmp.AddParagraph();
+            paraHeader.AddFormattedText("Shares Asset", MigraDoc.DocumentObjectModel.TextFormat.Bold).Font.Size = 12;
             paraHeader.AddLineBreak();
-            paraHeader.AddFormattedText("Company/Entity: ", MigraDocCore.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
+            paraHeader.AddFormattedText("Company/Entity: ", MigraDoc.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
             paraHeader.AddTab();
-            paraHeader.AddFormattedText(_Name, MigraDocCore.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
+            paraHeader.AddFormattedText(_Name, MigraDoc.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
             paraHeader.AddLineBreak();
-            paraHeader.AddFormattedText("Owner/s: ", MigraDocCore.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
+            paraHeader.AddFormattedText("Owner/s: ", MigraDoc.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
             paraHeader.AddTab();
             paraHeader.AddTab();
-            paraHeader.AddFormattedText(_Owner, MigraDocCore.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
+            paraHeader.AddFormattedText(_Owner, MigraDoc.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
             paraHeader.AddLineBreak();
-            paraHeader.AddFormattedText("SRN/HIN: ", MigraDocCore.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
+            paraHeader.AddFormattedText("SRN/HIN: ", MigraDoc.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
             paraHeader.AddTab();
             paraHeader.AddTab();
-            paraHeader.AddFormattedText(_SRN, MigraDocCore.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
+            paraHeader.AddFormattedText(_SRN, MigraDoc.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
             paraHeader.AddLineBreak();
-            paraHeader.AddFormattedText("Security Code: ", MigraDocCore.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
+            paraHeader.AddFormattedText("Security Code: ", MigraDoc.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
             paraHeader.AddTab();
-            paraHeader.AddFormattedText(_Code, MigraDocCore.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
+            paraHeader.AddFormattedText(_Code, MigraDoc.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
             paraHeader.AddLineBreak();
-            paraHeader.AddFormattedText("Ownership: ", MigraDocCore.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
+            paraHeader.AddFormattedText("Ownership: ", MigraDoc.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
             paraHeader.AddTab();
             paraHeader.AddTab();
             // N4 gives four decimal places with group separators, so 33.3333333 prints as
             // "33.3333", then the "%" sign follows.
-            paraHeader.AddFormattedText(_Ownership.ToString("N4"), MigraDocCore.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10; 
-            paraHeader.AddFormattedText("%", MigraDocCore.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
+            paraHeader.AddFormattedText(_Ownership.ToString("N4"), MigraDoc.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10; 
+            paraHeader.AddFormattedText("%", MigraDoc.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
             paraHeader.AddLineBreak();
-            paraHeader.AddFormattedText("Asset created: ", MigraDocCore.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
+            paraHeader.AddFormattedText("Asset created: ", MigraDoc.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
             paraHeader.AddTab();
-            paraHeader.AddFormattedText(_Created, MigraDocCore.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
+            paraHeader.AddFormattedText(_Created, MigraDoc.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
             paraHeader.AddLineBreak();
-            paraHeader.AddFormattedText("Asset updated: ", MigraDocCore.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
+            paraHeader.AddFormattedText("Asset updated: ", MigraDoc.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
             paraHeader.AddTab();
-            paraHeader.AddFormattedText(_Updated, MigraDocCore.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
+            paraHeader.AddFormattedText(_Updated, MigraDoc.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
             paraHeader.AddLineBreak();
             // The empty paragraph adds a gap before the next item printed into the same section.
             sectEmp.AddParagraph("");

@@ -14,6 +14,7 @@ using GalvaRo.Framework.Library;
 
 namespace Selsarix
 {
+    using MigraDoc = MigraDocCore;
     class ShareExpense : TableItemBase
     {
         private decimal _TotalAmount;     //!<Total of amount paid.
@@ -592,7 +593,7 @@ namespace Selsarix
             row.Cells[4].VerticalAlignment = VerticalAlignment.Bottom;
             row.Cells[4].Format.Font.Bold = true;
             // Draws a heavier box around the header row, from cell 0 to cell 2.
-            table.SetEdge(0, 0, 2, 0, MigraDocCore.DocumentObjectModel.Tables.Edge.Box, BorderStyle.Single, 0.75, Color.Empty);
+            table.SetEdge(0, 0, 2, 0, MigraDoc.DocumentObjectModel.Tables.Edge.Box, BorderStyle.Single, 0.75, Color.Empty);
 
             Row row2;
             if (_ItemTable.Rows.Count > 0)

@@ -16,6 +16,7 @@ using GalvaRo.Framework.Library;
 
 namespace Selsarix
 {
+    using MigraDoc = MigraDocCore;
     /// <summary>
     /// Dividend workpaper. Entries live in _ItemTable for editing and in tList.rmList for storage,
     /// with generic columns mapped as Value1 unfranked, Value2 franked, Value3 franking credit,
@@ -653,7 +654,7 @@ namespace Selsarix
         // 5. PDF METHODS
         #region PDF Compilation
 
-        public void PrintToPdf(MigraDocCore.DocumentObjectModel.Section sectEmp)
+        public void PrintToPdf(MigraDoc.DocumentObjectModel.Section sectEmp)
         {
             #region Workpaper
 
@@ -664,7 +665,7 @@ namespace Selsarix
             Cell cell;
 
             para = sectEmp.AddParagraph();
-            para.AddFormattedText("Share Income", MigraDocCore.DocumentObjectModel.TextFormat.Bold).Font.Size = 12;
+            para.AddFormattedText("Share Income", MigraDoc.DocumentObjectModel.TextFormat.Bold).Font.Size = 12;
             para.AddLineBreak();
 
             // Create the item table
@@ -740,7 +741,7 @@ namespace Selsarix
             cell.Format.Font.Bold = true;
 
             // Draws a box around the header row only.
-            tableEmp.SetEdge(0, 0, 2, 0, MigraDocCore.DocumentObjectModel.Tables.Edge.Box, BorderStyle.Single, 0.75);
+            tableEmp.SetEdge(0, 0, 2, 0, MigraDoc.DocumentObjectModel.Tables.Edge.Box, BorderStyle.Single, 0.75);
 
             int ix = 0;
             if (_ItemTable.Rows.Count > 0)

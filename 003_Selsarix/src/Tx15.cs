@@ -6,6 +6,7 @@ using System.Security;
 
 namespace Selsarix
 {
+    using MigraDoc = MigraDocCore;
     class Tx15
     {
         public static string[] Workpapers()
@@ -506,26 +507,26 @@ namespace Selsarix
         /// Appends the PAYG section to the section passed in. What is shown depends on PAYGQuery:
         /// an annual line, a quarterly table, or only the mode text for any other value.
         /// </summary>
-        public void PrintToPdf(MigraDocCore.DocumentObjectModel.Section sect)
+        public void PrintToPdf(MigraDoc.DocumentObjectModel.Section sect)
         {
-            MigraDocCore.DocumentObjectModel.Paragraph p1 = sect.AddParagraph();
+            MigraDoc.DocumentObjectModel.Paragraph p1 = sect.AddParagraph();
 
-            p1.AddFormattedText("Pay As You Go Payments", MigraDocCore.DocumentObjectModel.TextFormat.Bold).Font.Size = 12;
+            p1.AddFormattedText("Pay As You Go Payments", MigraDoc.DocumentObjectModel.TextFormat.Bold).Font.Size = 12;
             p1.AddLineBreak();
-            p1.AddFormattedText("PAYG Payments: ", MigraDocCore.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
+            p1.AddFormattedText("PAYG Payments: ", MigraDoc.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
             p1.AddTab();
             p1.AddTab();
-            p1.AddFormattedText(this.PAYGQuery, MigraDocCore.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
+            p1.AddFormattedText(this.PAYGQuery, MigraDoc.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
             p1.AddLineBreak();
 
             // Matching is exact and case-sensitive, so values such as "annual" or "No" print only
             // the mode line.
             if (this.PAYGQuery == "Annual")
             {
-                p1.AddFormattedText("Annual Payment: ", MigraDocCore.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
+                p1.AddFormattedText("Annual Payment: ", MigraDoc.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
                 p1.AddTab();
                 p1.AddTab();
-                p1.AddFormattedText(this.PAYGAnnual.ToString("N2"), MigraDocCore.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
+                p1.AddFormattedText(this.PAYGAnnual.ToString("N2"), MigraDoc.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
                 p1.AddLineBreak();
             }
             else if (this.PAYGQuery == "Quarterly")
@@ -533,7 +534,7 @@ namespace Selsarix
 
                 // The table is added to the section after p1, so it prints below the heading
                 // paragraph; the final line break goes into p1, which sits above the table.
-                MigraDocCore.DocumentObjectModel.Tables.Table PAYGtable = sect.AddTable();
+                MigraDoc.DocumentObjectModel.Tables.Table PAYGtable = sect.AddTable();
                 PAYGtable.Style = "Table";
                 PAYGtable.Borders.Color = PDFSetStyles.TableBorder;
                 PAYGtable.Borders.Width = 0.25;
@@ -541,39 +542,39 @@ namespace Selsarix
                 PAYGtable.Borders.Right.Width = 0.5;
                 PAYGtable.Rows.LeftIndent = 0.0;
 
-                MigraDocCore.DocumentObjectModel.Tables.Column column2 = PAYGtable.AddColumn("5cm");
-                column2.Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Left;
+                MigraDoc.DocumentObjectModel.Tables.Column column2 = PAYGtable.AddColumn("5cm");
+                column2.Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Left;
 
                 column2 = PAYGtable.AddColumn("4cm");
-                column2.Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Left;
+                column2.Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Left;
 
-                MigraDocCore.DocumentObjectModel.Tables.Row row3 = PAYGtable.AddRow();
+                MigraDoc.DocumentObjectModel.Tables.Row row3 = PAYGtable.AddRow();
                 row3.HeadingFormat = true;
-                row3.Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Center;
+                row3.Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Center;
                 row3.Format.Font.Bold = true;
                 row3.Format.Font.Size = 10;
                 row3.Shading.Color = PDFSetStyles.TableBlue;
                 row3.Cells[0].AddParagraph("Quarter");
-                row3.Cells[0].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Left;
-                row3.Cells[0].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Bottom;
+                row3.Cells[0].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Left;
+                row3.Cells[0].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Bottom;
                 row3.Cells[0].Format.Font.Bold = true;
                 row3.Cells[1].AddParagraph("Amount");
-                row3.Cells[1].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Right;
-                row3.Cells[1].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Bottom;
+                row3.Cells[1].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Right;
+                row3.Cells[1].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Bottom;
                 row3.Cells[1].Format.Font.Bold = true;
                 // Draws a 0.75-point box around the heading row, from column 0 row 0 spanning 2
                 // columns and 0 extra rows.
-                PAYGtable.SetEdge(0, 0, 2, 0, MigraDocCore.DocumentObjectModel.Tables.Edge.Box, MigraDocCore.DocumentObjectModel.BorderStyle.Single, 0.75, MigraDocCore.DocumentObjectModel.Color.Empty);
+                PAYGtable.SetEdge(0, 0, 2, 0, MigraDoc.DocumentObjectModel.Tables.Edge.Box, MigraDoc.DocumentObjectModel.BorderStyle.Single, 0.75, MigraDoc.DocumentObjectModel.Color.Empty);
 
-                MigraDocCore.DocumentObjectModel.Tables.Row row4 = PAYGtable.AddRow();
+                MigraDoc.DocumentObjectModel.Tables.Row row4 = PAYGtable.AddRow();
                 row3.Format.Font.Size = 10;
                 row3.Format.Font.Bold = false;
                 row4.TopPadding = 1.5;
                 row4.Cells[0].Shading.Color = PDFSetStyles.TableGray;
-                row4.Cells[0].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Left;
-                row4.Cells[0].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Center;
+                row4.Cells[0].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Left;
+                row4.Cells[0].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Center;
                 row4.Cells[0].AddParagraph("September quarter");
-                row4.Cells[1].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Right;
+                row4.Cells[1].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Right;
                 // The quarters print in the order September, December, March, June, which maps
                 // PAYGQuarter1 to PAYGQuarter4 to a year running from July to June.
                 row4.Cells[1].AddParagraph(this.PAYGQuarter1.ToString("N2"));
@@ -582,41 +583,41 @@ namespace Selsarix
                 row3.Format.Font.Bold = false;
                 row4.TopPadding = 1.5;
                 row4.Cells[0].Shading.Color = PDFSetStyles.TableGray;
-                row4.Cells[0].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Left;
-                row4.Cells[0].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Center;
+                row4.Cells[0].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Left;
+                row4.Cells[0].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Center;
                 row4.Cells[0].AddParagraph("December quarter");
-                row4.Cells[1].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Right;
+                row4.Cells[1].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Right;
                 row4.Cells[1].AddParagraph(this.PAYGQuarter2.ToString("N2"));
                 row4 = PAYGtable.AddRow();
                 row3.Format.Font.Size = 10;
                 row3.Format.Font.Bold = false;
                 row4.TopPadding = 1.5;
                 row4.Cells[0].Shading.Color = PDFSetStyles.TableGray;
-                row4.Cells[0].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Left;
-                row4.Cells[0].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Center;
+                row4.Cells[0].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Left;
+                row4.Cells[0].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Center;
                 row4.Cells[0].AddParagraph("March quarter");
-                row4.Cells[1].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Right;
+                row4.Cells[1].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Right;
                 row4.Cells[1].AddParagraph(this.PAYGQuarter3.ToString("N2"));
                 row4 = PAYGtable.AddRow();
                 row3.Format.Font.Size = 10;
                 row3.Format.Font.Bold = false;
                 row4.TopPadding = 1.5;
                 row4.Cells[0].Shading.Color = PDFSetStyles.TableGray;
-                row4.Cells[0].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Left;
-                row4.Cells[0].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Center;
+                row4.Cells[0].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Left;
+                row4.Cells[0].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Center;
                 row4.Cells[0].AddParagraph("June quarter");
-                row4.Cells[1].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Right;
+                row4.Cells[1].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Right;
                 row4.Cells[1].AddParagraph(this.PAYGQuarter4.ToString("N2"));
                 row4 = PAYGtable.AddRow();
                 row3.Format.Font.Size = 10;
                 row3.Format.Font.Bold = false;
                 row4.TopPadding = 1.5;
                 row4.Cells[0].Shading.Color = PDFSetStyles.TableGray;
-                row4.Cells[0].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Left;
-                row4.Cells[0].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Center;
+                row4.Cells[0].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Left;
+                row4.Cells[0].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Center;
                 row4.Cells[0].Format.Font.Bold = true;
                 row4.Cells[0].AddParagraph("Total");
-                row4.Cells[1].Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Right;
+                row4.Cells[1].Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Right;
                 // Prints the stored total; it matches the quarters because every load and setter
                 // path recomputes it.
                 row4.Cells[1].AddParagraph(this.PAYGQuarterTotal.ToString("N2"));

@@ -4,6 +4,7 @@ using GalvaRo.Framework.Library;
 
 namespace Selsarix
 {
+    using MigraDoc = MigraDocCore;
     class Vehicle : ItemBase
     {
         private string _Name = "";
@@ -634,109 +635,109 @@ namespace Selsarix
         /// that values line up despite the labels' lengths. Changing a label's length may need a
         /// different tab count.
         /// </summary>
-        public void PrintToPdf(MigraDocCore.DocumentObjectModel.Section sectEmp)
+        public void PrintToPdf(MigraDoc.DocumentObjectModel.Section sectEmp)
         {
-            MigraDocCore.DocumentObjectModel.Paragraph paraEmp = sectEmp.AddParagraph();
-            paraEmp.AddFormattedText("Motor Vehicles", MigraDocCore.DocumentObjectModel.TextFormat.Bold).Font.Size = 12;
+            MigraDoc.DocumentObjectModel.Paragraph paraEmp = sectEmp.AddParagraph();
+            paraEmp.AddFormattedText("Motor Vehicles", MigraDoc.DocumentObjectModel.TextFormat.Bold).Font.Size = 12;
             paraEmp.AddLineBreak();
-            paraEmp.AddFormattedText("Vehicle make: ", MigraDocCore.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
+            paraEmp.AddFormattedText("Vehicle make: ", MigraDoc.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
             paraEmp.AddTab();
             paraEmp.AddTab();
-            paraEmp.AddFormattedText(_Name, MigraDocCore.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
+            paraEmp.AddFormattedText(_Name, MigraDoc.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
             paraEmp.AddLineBreak();
-            paraEmp.AddFormattedText("Vehicle model: ", MigraDocCore.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
+            paraEmp.AddFormattedText("Vehicle model: ", MigraDoc.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
             paraEmp.AddTab();
             paraEmp.AddTab();
-            paraEmp.AddFormattedText(_Model, MigraDocCore.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
+            paraEmp.AddFormattedText(_Model, MigraDoc.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
             paraEmp.AddLineBreak();
-            paraEmp.AddFormattedText("Registration: ", MigraDocCore.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
+            paraEmp.AddFormattedText("Registration: ", MigraDoc.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
             paraEmp.AddTab();
             paraEmp.AddTab();
             paraEmp.AddTab();
-            paraEmp.AddFormattedText(_Registration, MigraDocCore.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
+            paraEmp.AddFormattedText(_Registration, MigraDoc.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
             paraEmp.AddLineBreak();
-            paraEmp.AddFormattedText("Engine capacity: ", MigraDocCore.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
+            paraEmp.AddFormattedText("Engine capacity: ", MigraDoc.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
             paraEmp.AddTab();
             paraEmp.AddTab();
-            paraEmp.AddFormattedText(_Capacity, MigraDocCore.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
+            paraEmp.AddFormattedText(_Capacity, MigraDoc.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
             paraEmp.AddLineBreak();
-            paraEmp.AddFormattedText("Date purchased: ", MigraDocCore.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
+            paraEmp.AddFormattedText("Date purchased: ", MigraDoc.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
             paraEmp.AddTab();
             paraEmp.AddTab();
-            paraEmp.AddFormattedText(_DatePurchased.ToShortDateString(), MigraDocCore.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
+            paraEmp.AddFormattedText(_DatePurchased.ToShortDateString(), MigraDoc.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
             paraEmp.AddLineBreak();
-            paraEmp.AddFormattedText("Purchase amount: ", MigraDocCore.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
+            paraEmp.AddFormattedText("Purchase amount: ", MigraDoc.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
             paraEmp.AddTab();
             paraEmp.AddTab();
             // N2 and N1 use the current culture's grouping. For example, 13200 prints as
             // "13,200.00" for the amount and "13,200.0" for a distance under an English culture.
-            paraEmp.AddFormattedText(_PurchaseAmount.ToString("N2"), MigraDocCore.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
+            paraEmp.AddFormattedText(_PurchaseAmount.ToString("N2"), MigraDoc.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
             paraEmp.AddLineBreak();
-            paraEmp.AddFormattedText("Did you have the vehicle for the full year?: ", MigraDocCore.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
+            paraEmp.AddFormattedText("Did you have the vehicle for the full year?: ", MigraDoc.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
             paraEmp.AddTab();
             if (_FullYear == true)
-                paraEmp.AddFormattedText("Yes", MigraDocCore.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
+                paraEmp.AddFormattedText("Yes", MigraDoc.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
             else
-                paraEmp.AddFormattedText("No", MigraDocCore.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
+                paraEmp.AddFormattedText("No", MigraDoc.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
             paraEmp.AddLineBreak();
             // only show this if false
             if (_FullYear == false)
             {
-                paraEmp.AddFormattedText("From: ", MigraDocCore.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
+                paraEmp.AddFormattedText("From: ", MigraDoc.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
                 paraEmp.AddTab();
                 paraEmp.AddTab();
                 paraEmp.AddTab();
                 paraEmp.AddTab();
-                paraEmp.AddFormattedText(_StartDate.ToShortDateString(), MigraDocCore.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
+                paraEmp.AddFormattedText(_StartDate.ToShortDateString(), MigraDoc.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
                 paraEmp.AddLineBreak();
-                paraEmp.AddFormattedText("To: ", MigraDocCore.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
+                paraEmp.AddFormattedText("To: ", MigraDoc.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
                 paraEmp.AddTab();
                 paraEmp.AddTab();
                 paraEmp.AddTab();
                 paraEmp.AddTab();
-                paraEmp.AddFormattedText(_EndDate.ToShortDateString(), MigraDocCore.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
+                paraEmp.AddFormattedText(_EndDate.ToShortDateString(), MigraDoc.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
                 paraEmp.AddLineBreak();
             }
-            paraEmp.AddFormattedText("Date disposed: ", MigraDocCore.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
+            paraEmp.AddFormattedText("Date disposed: ", MigraDoc.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
             paraEmp.AddTab();
             paraEmp.AddTab();
-            paraEmp.AddFormattedText(_DateDisposal.ToShortDateString(), MigraDocCore.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
+            paraEmp.AddFormattedText(_DateDisposal.ToShortDateString(), MigraDoc.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
             paraEmp.AddLineBreak();
-            paraEmp.AddFormattedText("Asset created: ", MigraDocCore.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
+            paraEmp.AddFormattedText("Asset created: ", MigraDoc.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
             paraEmp.AddTab();
             paraEmp.AddTab();
-            paraEmp.AddFormattedText(_Created, MigraDocCore.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
+            paraEmp.AddFormattedText(_Created, MigraDoc.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
             paraEmp.AddLineBreak();
-            paraEmp.AddFormattedText("Asset updated: ", MigraDocCore.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
+            paraEmp.AddFormattedText("Asset updated: ", MigraDoc.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
             paraEmp.AddTab();
             paraEmp.AddTab();
-            paraEmp.AddFormattedText(_Updated, MigraDocCore.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
+            paraEmp.AddFormattedText(_Updated, MigraDoc.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
             paraEmp.AddLineBreak();
             paraEmp.AddLineBreak();
-            paraEmp.AddFormattedText("Usage: ", MigraDocCore.DocumentObjectModel.TextFormat.Bold).Font.Size = 12;
+            paraEmp.AddFormattedText("Usage: ", MigraDoc.DocumentObjectModel.TextFormat.Bold).Font.Size = 12;
             paraEmp.AddLineBreak();
-            paraEmp.AddFormattedText("Opening Odometer (KM): ", MigraDocCore.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
+            paraEmp.AddFormattedText("Opening Odometer (KM): ", MigraDoc.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
             paraEmp.AddTab();
-            paraEmp.AddFormattedText(_OpeningOdo.ToString("N1"), MigraDocCore.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
+            paraEmp.AddFormattedText(_OpeningOdo.ToString("N1"), MigraDoc.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
             paraEmp.AddLineBreak();
-            paraEmp.AddFormattedText("Closing Odometer (KM): ", MigraDocCore.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
+            paraEmp.AddFormattedText("Closing Odometer (KM): ", MigraDoc.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
             paraEmp.AddTab();
-            paraEmp.AddFormattedText(_ClosingOdo.ToString("N1"), MigraDocCore.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
+            paraEmp.AddFormattedText(_ClosingOdo.ToString("N1"), MigraDoc.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
             paraEmp.AddLineBreak();
-            paraEmp.AddFormattedText("Distance Travelled (KM): ", MigraDocCore.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
+            paraEmp.AddFormattedText("Distance Travelled (KM): ", MigraDoc.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
             paraEmp.AddTab();
-            paraEmp.AddFormattedText(_Distance.ToString("N1"), MigraDocCore.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
+            paraEmp.AddFormattedText(_Distance.ToString("N1"), MigraDoc.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
             paraEmp.AddLineBreak();
-            paraEmp.AddFormattedText("Business Distance (KM): ", MigraDocCore.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
+            paraEmp.AddFormattedText("Business Distance (KM): ", MigraDoc.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
             paraEmp.AddTab();
-            paraEmp.AddFormattedText(_BusinessDistance.ToString("N1"), MigraDocCore.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
+            paraEmp.AddFormattedText(_BusinessDistance.ToString("N1"), MigraDoc.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
             paraEmp.AddLineBreak();
-            paraEmp.AddFormattedText("Notes: ", MigraDocCore.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
+            paraEmp.AddFormattedText("Notes: ", MigraDoc.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
             paraEmp.AddTab();
             paraEmp.AddTab();
             paraEmp.AddTab();
             paraEmp.AddTab();
-            paraEmp.AddFormattedText(_Notes, MigraDocCore.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
+            paraEmp.AddFormattedText(_Notes, MigraDoc.DocumentObjectModel.TextFormat.NotBold).Font.Size = 10;
             paraEmp.AddLineBreak();
             // The empty paragraph leaves a gap before whatever the caller adds next.
             sectEmp.AddParagraph("");

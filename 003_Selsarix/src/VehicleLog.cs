@@ -15,6 +15,7 @@ using System.Windows.Media;
 
 namespace Selsarix
 {
+	using MigraDoc = MigraDocCore;
 	class VehicleLog: TableItemBase
 	{
 		#region Public Properties
@@ -571,10 +572,10 @@ namespace Selsarix
 			}
 		}
 
-		public void PrintToPdf(MigraDocCore.DocumentObjectModel.Section sectEmp)
+		public void PrintToPdf(MigraDoc.DocumentObjectModel.Section sectEmp)
 		{
 			Paragraph para;
-			MigraDocCore.DocumentObjectModel.Tables.Table tab;
+			MigraDoc.DocumentObjectModel.Tables.Table tab;
 
 			para = sectEmp.AddParagraph();
 			para.AddFormattedText("Vehicle Log", TextFormat.Bold).Font.Size = 12;
@@ -587,7 +588,7 @@ namespace Selsarix
 			tab.Borders.Right.Width = 0.5;
 			tab.Rows.LeftIndent = 0;
 
-			MigraDocCore.DocumentObjectModel.Tables.Column column = tab.AddColumn("2.5cm");
+			MigraDoc.DocumentObjectModel.Tables.Column column = tab.AddColumn("2.5cm");
 			column.Format.Alignment = ParagraphAlignment.Right;
 
 			column = tab.AddColumn("6cm");
@@ -608,7 +609,7 @@ namespace Selsarix
 			column = tab.AddColumn("3.5cm");
 			column.Format.Alignment = ParagraphAlignment.Right;
 
-			MigraDocCore.DocumentObjectModel.Tables.Row row = tab.AddRow();
+			MigraDoc.DocumentObjectModel.Tables.Row row = tab.AddRow();
 			row.HeadingFormat = true;
 			row.Format.Alignment = ParagraphAlignment.Center;
 			row.Format.Font.Bold = true;
@@ -617,43 +618,43 @@ namespace Selsarix
 
 			row.Cells[0].AddParagraph("Date of Trip");
 			row.Cells[0].Format.Alignment = ParagraphAlignment.Left;
-			row.Cells[0].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Bottom;
+			row.Cells[0].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Bottom;
 			row.Cells[0].Format.Font.Bold = true;
 
 			row.Cells[1].AddParagraph("Purpose");
 			row.Cells[1].Format.Alignment = ParagraphAlignment.Left;
-			row.Cells[1].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Bottom;
+			row.Cells[1].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Bottom;
 			row.Cells[1].Format.Font.Bold = true;
 
 			row.Cells[2].AddParagraph("From (Date)");
 			row.Cells[2].Format.Alignment = ParagraphAlignment.Left;
-			row.Cells[2].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Bottom;
+			row.Cells[2].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Bottom;
 			row.Cells[2].Format.Font.Bold = true;
 
 			row.Cells[3].AddParagraph("To (Date)");
 			row.Cells[3].Format.Alignment = ParagraphAlignment.Left;
-			row.Cells[3].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Bottom;
+			row.Cells[3].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Bottom;
 			row.Cells[3].Format.Font.Bold = true;
 
 			row.Cells[4].AddParagraph("Start Odo");
 			row.Cells[4].Format.Alignment = ParagraphAlignment.Right;
-			row.Cells[4].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Bottom;
+			row.Cells[4].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Bottom;
 			row.Cells[4].Format.Font.Bold = true;
 
 			row.Cells[5].AddParagraph("End Odo");
 			row.Cells[5].Format.Alignment = ParagraphAlignment.Right;
-			row.Cells[5].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Bottom;
+			row.Cells[5].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Bottom;
 			row.Cells[5].Format.Font.Bold = true;
 
 			row.Cells[6].AddParagraph("Distance");
 			row.Cells[6].Format.Alignment = ParagraphAlignment.Right;
-			row.Cells[6].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Bottom;
+			row.Cells[6].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Bottom;
 			row.Cells[6].Format.Font.Bold = true;
 
 			// This draws a box around the three columns of the heading row.
-			tab.SetEdge(0, 0, 2, 0, MigraDocCore.DocumentObjectModel.Tables.Edge.Box, BorderStyle.Single, (MigraDocCore.DocumentObjectModel.Unit)0.75);
+			tab.SetEdge(0, 0, 2, 0, MigraDoc.DocumentObjectModel.Tables.Edge.Box, BorderStyle.Single, (MigraDoc.DocumentObjectModel.Unit)0.75);
 
-			MigraDocCore.DocumentObjectModel.Tables.Row itemRow;
+			MigraDoc.DocumentObjectModel.Tables.Row itemRow;
 
 			if (_ItemTable.Rows.Count > 0)
 			{
@@ -674,29 +675,29 @@ namespace Selsarix
 					itemRow.TopPadding = 1.5;
 
 					itemRow.Cells[0].Shading.Color = PDFSetStyles.TableGray;
-					itemRow.Cells[0].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Center;
+					itemRow.Cells[0].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Center;
 					itemRow.Cells[0].AddParagraph(tCreated.ToShortDateString());
 					
 					itemRow.Cells[1].Format.Alignment = ParagraphAlignment.Left;
 					itemRow.Cells[1].AddParagraph(DataHelper.DecodeString(_ItemTable.Rows[i]["Purpose"].ToString()));
 
 					itemRow.Cells[2].Shading.Color = PDFSetStyles.TableGray;
-					itemRow.Cells[2].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Center;
+					itemRow.Cells[2].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Center;
 					itemRow.Cells[2].Format.Alignment = ParagraphAlignment.Right;
 					itemRow.Cells[2].AddParagraph(tFrom.ToShortDateString());
 
 					itemRow.Cells[3].Shading.Color = PDFSetStyles.TableGray;
-					itemRow.Cells[3].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Center;
+					itemRow.Cells[3].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Center;
 					itemRow.Cells[3].Format.Alignment = ParagraphAlignment.Right;
 					itemRow.Cells[3].AddParagraph(tTo.ToShortDateString());
 
 					itemRow.Cells[4].Shading.Color = PDFSetStyles.TableGray;
-					itemRow.Cells[4].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Center;
+					itemRow.Cells[4].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Center;
 					itemRow.Cells[4].Format.Alignment = ParagraphAlignment.Right;
 					itemRow.Cells[4].AddParagraph(tStartOdo.ToString("N1"));
 
 					itemRow.Cells[5].Shading.Color = PDFSetStyles.TableGray;
-					itemRow.Cells[5].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Center;
+					itemRow.Cells[5].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Center;
 					itemRow.Cells[5].Format.Alignment = ParagraphAlignment.Right;
 					itemRow.Cells[5].AddParagraph(tEndOdo.ToString("N1"));
 
@@ -713,7 +714,7 @@ namespace Selsarix
 			row.Format.Font.Size = 10;
 			itemRow.Format.Font.Bold = true;
 			itemRow.Cells[0].Shading.Color = PDFSetStyles.TableGray;
-			itemRow.Cells[0].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Center;
+			itemRow.Cells[0].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Center;
 			itemRow.Cells[0].Format.Alignment = ParagraphAlignment.Left;
 			itemRow.Cells[0].AddParagraph("Total");
 			itemRow.Cells[1].Format.Alignment = ParagraphAlignment.Left;

@@ -26,6 +26,7 @@ using ImageSource = MigraDocCore.DocumentObjectModel.MigraDoc.DocumentObjectMode
 
 namespace Selsarix
 {
+    using MigraDoc = MigraDocCore;
     /// <summary>
     /// Interaction logic for PrintPDF.xaml
     /// </summary>
@@ -240,10 +241,10 @@ namespace Selsarix
 
                 // The document default is landscape, and every section added below also sets
                 // landscape explicitly.
-                doc.DefaultPageSetup.Orientation = MigraDocCore.DocumentObjectModel.Orientation.Landscape;
+                doc.DefaultPageSetup.Orientation = MigraDoc.DocumentObjectModel.Orientation.Landscape;
 
                 Section section = doc.AddSection();
-                section.PageSetup.Orientation = MigraDocCore.DocumentObjectModel.Orientation.Landscape;
+                section.PageSetup.Orientation = MigraDoc.DocumentObjectModel.Orientation.Landscape;
 
                 // Add image to header. MigraDocCore reads image files through the image source
                 // implementation, which is set once.
@@ -380,7 +381,7 @@ namespace Selsarix
                     // employment flag is set. If no sub-block finds data, the section holds only
                     // the heading.
                     Section secEmp = doc.AddSection();
-                    secEmp.PageSetup.Orientation = MigraDocCore.DocumentObjectModel.Orientation.Landscape;
+                    secEmp.PageSetup.Orientation = MigraDoc.DocumentObjectModel.Orientation.Landscape;
 
                     Paragraph paraEmp = secEmp.AddParagraph();
                     paraEmp.AddFormattedText("Employment Income", TextFormat.Bold).Font.Size = 14;
@@ -534,7 +535,7 @@ namespace Selsarix
                     if (dt.Rows.Count > 0)
                     {
                         Section secOE = doc.AddSection();
-                        secOE.PageSetup.Orientation = MigraDocCore.DocumentObjectModel.Orientation.Landscape;
+                        secOE.PageSetup.Orientation = MigraDoc.DocumentObjectModel.Orientation.Landscape;
 
                         Paragraph paraFEmp = secOE.AddParagraph();
                         paraFEmp.AddFormattedText("Foreign Employment Income", TextFormat.Bold).Font.Size = 14;
@@ -594,7 +595,7 @@ namespace Selsarix
                         // From here on, the variable "section" points to the newest section. Later
                         // blocks write into their own new section, not into the first one.
                         section = doc.AddSection();
-                        section.PageSetup.Orientation = MigraDocCore.DocumentObjectModel.Orientation.Landscape;
+                        section.PageSetup.Orientation = MigraDoc.DocumentObjectModel.Orientation.Landscape;
 
                         para = section.AddParagraph();
                         para.AddFormattedText("Interest Earning Assets", TextFormat.Bold).Font.Size = 14;
@@ -650,7 +651,7 @@ namespace Selsarix
                     if (dt.Rows.Count > 0)
                     {
                         section = doc.AddSection();
-                        section.PageSetup.Orientation = MigraDocCore.DocumentObjectModel.Orientation.Landscape;
+                        section.PageSetup.Orientation = MigraDoc.DocumentObjectModel.Orientation.Landscape;
 
                         para = section.AddParagraph();
                         para.AddFormattedText("Share Assets", TextFormat.Bold).Font.Size = 14;
@@ -725,7 +726,7 @@ namespace Selsarix
                     if (dt.Rows.Count > 0)
                     {
                         section = doc.AddSection();
-                        section.PageSetup.Orientation = MigraDocCore.DocumentObjectModel.Orientation.Landscape;
+                        section.PageSetup.Orientation = MigraDoc.DocumentObjectModel.Orientation.Landscape;
 
                         para = section.AddParagraph();
                         para.AddFormattedText("Property Assets", TextFormat.Bold).Font.Size = 14;
@@ -792,7 +793,7 @@ namespace Selsarix
                     if (dt.Rows.Count > 0)
                     {
                         section = doc.AddSection();
-                        section.PageSetup.Orientation = MigraDocCore.DocumentObjectModel.Orientation.Landscape;
+                        section.PageSetup.Orientation = MigraDoc.DocumentObjectModel.Orientation.Landscape;
 
                         para = section.AddParagraph();
                         para.AddFormattedText("Partnership Assets", TextFormat.Bold).Font.Size = 14;
@@ -873,7 +874,7 @@ namespace Selsarix
                     if (dt.Rows.Count > 0)
                     {
                         section = doc.AddSection();
-                        section.PageSetup.Orientation = MigraDocCore.DocumentObjectModel.Orientation.Landscape;
+                        section.PageSetup.Orientation = MigraDoc.DocumentObjectModel.Orientation.Landscape;
 
                         para = section.AddParagraph();
                         para.AddFormattedText("Managed Fund Assets", TextFormat.Bold).Font.Size = 14;
@@ -949,7 +950,7 @@ namespace Selsarix
                     if (dt.Rows.Count > 0)
                     {
                         section = doc.AddSection();
-                        section.PageSetup.Orientation = MigraDocCore.DocumentObjectModel.Orientation.Landscape;
+                        section.PageSetup.Orientation = MigraDoc.DocumentObjectModel.Orientation.Landscape;
 
                         para = section.AddParagraph();
                         para.AddFormattedText("Business Assets", TextFormat.Bold).Font.Size = 14;
@@ -1015,7 +1016,7 @@ namespace Selsarix
                     if (dt.Rows.Count > 0)
                     {
                         section = doc.AddSection();
-                        section.PageSetup.Orientation = MigraDocCore.DocumentObjectModel.Orientation.Landscape;
+                        section.PageSetup.Orientation = MigraDoc.DocumentObjectModel.Orientation.Landscape;
 
                         para = section.AddParagraph();
                         para.AddFormattedText("Other Assets", TextFormat.Bold).Font.Size = 14;
@@ -1066,7 +1067,7 @@ namespace Selsarix
                     if (dt.Rows.Count > 0)
                     {
                         section = doc.AddSection();
-                        section.PageSetup.Orientation = MigraDocCore.DocumentObjectModel.Orientation.Landscape;
+                        section.PageSetup.Orientation = MigraDoc.DocumentObjectModel.Orientation.Landscape;
 
                         para = section.AddParagraph();
                         para.AddFormattedText("Motor Vehicles", TextFormat.Bold).Font.Size = 14;
@@ -1102,7 +1103,7 @@ namespace Selsarix
                     // Unlike the asset blocks, this section is added whenever any expense flag is
                     // set. It may end up holding only its heading.
                     section = doc.AddSection();
-                    section.PageSetup.Orientation = MigraDocCore.DocumentObjectModel.Orientation.Landscape;
+                    section.PageSetup.Orientation = MigraDoc.DocumentObjectModel.Orientation.Landscape;
 
                     para = section.AddParagraph();
                     para.AddFormattedText("Other Expenses", TextFormat.Bold).Font.Size = 14;
@@ -1195,7 +1196,7 @@ namespace Selsarix
                     // Added whenever any flag in this group is set, even if no sub-block prints
                     // anything.
                     section = doc.AddSection();
-                    section.PageSetup.Orientation = MigraDocCore.DocumentObjectModel.Orientation.Landscape;
+                    section.PageSetup.Orientation = MigraDoc.DocumentObjectModel.Orientation.Landscape;
 
                     para = section.AddParagraph();
                     para.AddFormattedText("Other Information", TextFormat.Bold).Font.Size = 14;
@@ -1277,7 +1278,7 @@ namespace Selsarix
                     worker.ReportProgress(pgIncrement, progressMessage);
 
                     section = doc.AddSection();
-                    section.PageSetup.Orientation = MigraDocCore.DocumentObjectModel.Orientation.Landscape;
+                    section.PageSetup.Orientation = MigraDoc.DocumentObjectModel.Orientation.Landscape;
                     Paragraph notesPara = section.AddParagraph();
                     notesPara.AddFormattedText("Notes", TextFormat.Bold).Font.Size = 14;
                     notesPara.AddLineBreak();
