@@ -16,8 +16,8 @@ namespace GalvaRo.Framework.Library
         // Other names the program uses, each standing for one of the levels above.
         Fatal = Critical, FatalError = Critical, EV_FATAL = Critical, Severe = Critical, Blocking = Critical, Terminate = Critical, Stop = Critical, ReportAndStop = Critical,
         Error = High, ERR = High, ERROR = High, HIGH = High, Major = High, MajorError = High, Bad = High, Hard = High, Significant = High, UnExpected = High, ApplicationException = High, System = High,
-        Warning = Medium, ExclamationLevel = Medium, ExclamationLevel1 = Medium, Normal = Medium,
-        Minor = Low, Information = Low, Event = Low, EV = Low, Plain = Low, Development = Low
+        Warning = Medium, ExclamationLevel1 = Medium, Normal = Medium,
+        Minor = Low, Information = Low, Event = Low, Plain = Low, Development = Low
     }
 
     public enum ErrorType

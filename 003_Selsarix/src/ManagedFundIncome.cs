@@ -163,11 +163,6 @@ namespace Selsarix
 
         #region ========== Core Methods ==========
 
-        public ManagedFundIncome()
-            : base()
-        {
-            _WorkpaperType = "Fund Income";
-        }
         public ManagedFundIncome(string strProfile)
             : base(strProfile)
         {

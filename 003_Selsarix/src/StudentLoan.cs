@@ -26,11 +26,6 @@ namespace Selsarix
             set { if (value != _SFSS) { _SFSS = value; _isDirty = true; } }
         }
 
-        public StudentLoan()
-        {
-            _WorkpaperType = "Student Loan";
-            _DisplayName = "Student Loan";
-        }
         public StudentLoan(string strProfile)
             : base(strProfile)
         {
