@@ -29,37 +29,79 @@ namespace Selsarix
         public decimal Ownership
         {
             get { return _Ownership; }
-            set { if (value != _Ownership) { _Ownership = value; _isDirty = true; } }
+            set
+            {
+                if (value != _Ownership)
+                {
+                    _Ownership = value;
+                    _isDirty = true;
+                }
+            }
         }
 
         public decimal SaleProceedsQtyShare
         {
             get { return _SaleProceedsQtyShare; }
-            set { if (value != _SaleProceedsQtyShare) { _SaleProceedsQtyShare = value; _isDirty = true; } }
+            set
+            {
+                if (value != _SaleProceedsQtyShare)
+                {
+                    _SaleProceedsQtyShare = value;
+                    _isDirty = true;
+                }
+            }
         }
 
         public decimal ReductionQtyShare
         {
             get { return _ReductionQtyShare; }
-            set { if (value != _ReductionQtyShare) { _ReductionQtyShare = value; _isDirty = true; } }
+            set
+            {
+                if (value != _ReductionQtyShare)
+                {
+                    _ReductionQtyShare = value;
+                    _isDirty = true;
+                }
+            }
         }
 
         public decimal ShareAmountProceeds
         {
             get { return _ShareAmountProceeds; }
-            set { if (value != _ShareAmountProceeds) { _ShareAmountProceeds = value; _isDirty = true; } }
+            set
+            {
+                if (value != _ShareAmountProceeds)
+                {
+                    _ShareAmountProceeds = value;
+                    _isDirty = true;
+                }
+            }
         }
 
         public decimal ShareAmountReductionCost
         {
             get { return _ShareAmountReductionCost; }
-            set { if (value != _ShareAmountReductionCost) { _ShareAmountReductionCost = value; _isDirty = true; } }
+            set
+            {
+                if (value != _ShareAmountReductionCost)
+                {
+                    _ShareAmountReductionCost = value;
+                    _isDirty = true;
+                }
+            }
         }
 
         public decimal ShareAmountSellingExpenses
         {
             get { return _ShareAmountSellingExpenses; }
-            set { if (value != _ShareAmountSellingExpenses) { _ShareAmountSellingExpenses = value; _isDirty = true; } }
+            set
+            {
+                if (value != _ShareAmountSellingExpenses)
+                {
+                    _ShareAmountSellingExpenses = value;
+                    _isDirty = true;
+                }
+            }
         }
 
         /// <summary>

@@ -44,52 +44,122 @@ namespace Selsarix
         public string Description
         {
             get { return _Description; }
-            set { if (value != _Description) { _Description = value; _isDirty = true; } }
+            set
+            {
+                if (value != _Description)
+                {
+                    _Description = value;
+                    _isDirty = true;
+                }
+            }
         }
         public string Source
         {
             get { return _Source; }
-            set { if (value != _Source) { _Source = value; _isDirty = true; } }
+            set
+            {
+                if (value != _Source)
+                {
+                    _Source = value;
+                    _isDirty = true;
+                }
+            }
         }
         public string Lender
         {
             get { return _Lender; }
-            set { if (value != _Lender) { _Lender = value; _isDirty = true; } }
+            set
+            {
+                if (value != _Lender)
+                {
+                    _Lender = value;
+                    _isDirty = true;
+                }
+            }
         }
         public string LenderContactName
         {
             get { return _LenderContactName; }
-            set { if (value != _LenderContactName) { _LenderContactName = value; _isDirty = true; } }
+            set
+            {
+                if (value != _LenderContactName)
+                {
+                    _LenderContactName = value;
+                    _isDirty = true;
+                }
+            }
         }
         public string LenderContactPhone
         {
             get { return _LenderContactPhone; }
-            set { if (value != _LenderContactPhone) { _LenderContactPhone = value; _isDirty = true; } }
+            set
+            {
+                if (value != _LenderContactPhone)
+                {
+                    _LenderContactPhone = value;
+                    _isDirty = true;
+                }
+            }
         }
         public string LenderContactFax
         {
             get { return _LenderContactFax; }
-            set { if (value != _LenderContactFax) { _LenderContactFax = value; _isDirty = true; } }
+            set
+            {
+                if (value != _LenderContactFax)
+                {
+                    _LenderContactFax = value;
+                    _isDirty = true;
+                }
+            }
         }
         public string LenderContactEmail
         {
             get { return _LenderContactEmail; }
-            set { if (value != _LenderContactEmail) { _LenderContactEmail = value; _isDirty = true; } }
+            set
+            {
+                if (value != _LenderContactEmail)
+                {
+                    _LenderContactEmail = value;
+                    _isDirty = true;
+                }
+            }
         }
         public string LiabilityType
         {
             get { return _LiabilityType; }
-            set { if (value != _LiabilityType) { _LiabilityType = value; _isDirty = true; } }
+            set
+            {
+                if (value != _LiabilityType)
+                {
+                    _LiabilityType = value;
+                    _isDirty = true;
+                }
+            }
         }
         public string AccountNumber
         {
             get { return _AccountNumber; }
-            set { if (value != _AccountNumber) { _AccountNumber = value; _isDirty = true; } }
+            set
+            {
+                if (value != _AccountNumber)
+                {
+                    _AccountNumber = value;
+                    _isDirty = true;
+                }
+            }
         }
         public decimal LiabilityAmount
         {
             get { return _LiabilityAmount; }
-            set { if (value != _LiabilityAmount) { _LiabilityAmount = value; _isDirty = true; } }
+            set
+            {
+                if (value != _LiabilityAmount)
+                {
+                    _LiabilityAmount = value;
+                    _isDirty = true;
+                }
+            }
         }
         /// <summary>
         /// The part of the liability that belongs to this property, as a percentage.
@@ -97,7 +167,14 @@ namespace Selsarix
         public decimal Portion
         {
             get { return _Portion; }
-            set { if (value != _Portion) { _Portion = value; _isDirty = true; } }
+            set
+            {
+                if (value != _Portion)
+                {
+                    _Portion = value;
+                    _isDirty = true;
+                }
+            }
         }
         /// <summary>
         /// Term of the loan in whole years.
@@ -105,37 +182,86 @@ namespace Selsarix
         public int Term
         {
             get { return _Term; }
-            set { if (value != _Term) { _Term = value; _isDirty = true; } }
+            set
+            {
+                if (value != _Term)
+                {
+                    _Term = value;
+                    _isDirty = true;
+                }
+            }
         }
         public decimal InterestRate
         {
             get { return _InterestRate; }
-            set { if (value != _InterestRate) { _InterestRate = value; _isDirty = true; } }
+            set
+            {
+                if (value != _InterestRate)
+                {
+                    _InterestRate = value;
+                    _isDirty = true;
+                }
+            }
         }
         public DateTime StartDate
         {
             get { return _StartDate; }
-            set { if (value != _StartDate) { _StartDate = value; _isDirty = true; } }
+            set
+            {
+                if (value != _StartDate)
+                {
+                    _StartDate = value;
+                    _isDirty = true;
+                }
+            }
         }
         public DateTime EndDate
         {
             get { return _EndDate; }
-            set { if (value != _EndDate) { _EndDate = value; _isDirty = true; } }
+            set
+            {
+                if (value != _EndDate)
+                {
+                    _EndDate = value;
+                    _isDirty = true;
+                }
+            }
         }
         public string PaymentFrequency
         {
             get { return _PaymentFrequency; }
-            set { if (value != _PaymentFrequency) { _PaymentFrequency = value; _isDirty = true; } }
+            set
+            {
+                if (value != _PaymentFrequency)
+                {
+                    _PaymentFrequency = value;
+                    _isDirty = true;
+                }
+            }
         }
         public decimal PaymentAmount
         {
             get { return _PaymentAmount; }
-            set { if (value != _PaymentAmount) { _PaymentAmount = value; _isDirty = true; } }
+            set
+            {
+                if (value != _PaymentAmount)
+                {
+                    _PaymentAmount = value;
+                    _isDirty = true;
+                }
+            }
         }
         public string Note
         {
             get { return _Note; }
-            set { if (value != _Note) { _Note = value; _isDirty = true; } }
+            set
+            {
+                if (value != _Note)
+                {
+                    _Note = value;
+                    _isDirty = true;
+                }
+            }
         }
 
         #endregion Properties

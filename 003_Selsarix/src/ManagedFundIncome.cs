@@ -48,115 +48,248 @@ namespace Selsarix
         public decimal Primary
         {
             get { return _Primary; }
-            set { if (value != _Primary) { _Primary = value; _isDirty = true; } }
+            set
+            {
+                if (value != _Primary)
+                {
+                    _Primary = value;
+                    _isDirty = true;
+                }
+            }
         }
 
         public decimal NonPrimary
         {
             get { return _NonPrimary; }
-            set { if (value != _NonPrimary) { _NonPrimary = value; _isDirty = true; } }
+            set
+            {
+                if (value != _NonPrimary)
+                {
+                    _NonPrimary = value;
+                    _isDirty = true;
+                }
+            }
         }
 
         public decimal ABNTax
         {
             get { return _ABNTax; }
-            set { if (value != _ABNTax) { _ABNTax = value; _isDirty = true; } }
+            set
+            {
+                if (value != _ABNTax)
+                {
+                    _ABNTax = value;
+                    _isDirty = true;
+                }
+            }
         }
 
         public decimal TFNTax
         {
             get { return _TFNTax; }
-            set { if (value != _TFNTax) { _TFNTax = value; _isDirty = true; } }
+            set
+            {
+                if (value != _TFNTax)
+                {
+                    _TFNTax = value;
+                    _isDirty = true;
+                }
+            }
         }
 
         public decimal FrankingCredits
         {
             get { return _FrankingCredits; }
-            set { if (value != _FrankingCredits) { _FrankingCredits = value; _isDirty = true; } }
+            set
+            {
+                if (value != _FrankingCredits)
+                {
+                    _FrankingCredits = value;
+                    _isDirty = true;
+                }
+            }
         }
 
         public decimal Attributable
         {
             get { return _Attributable; }
-            set { if (value != _Attributable) { _Attributable = value; _isDirty = true; } }
+            set
+            {
+                if (value != _Attributable)
+                {
+                    _Attributable = value;
+                    _isDirty = true;
+                }
+            }
         }
 
         public decimal Other
         {
             get { return _Other; }
-            set { if (value != _Other) { _Other = value; _isDirty = true; } }
+            set
+            {
+                if (value != _Other)
+                {
+                    _Other = value;
+                    _isDirty = true;
+                }
+            }
         }
 
         public decimal CreditWithheld
         {
             get { return _CreditWithheld; }
-            set { if (value != _CreditWithheld) { _CreditWithheld = value; _isDirty = true; } }
+            set
+            {
+                if (value != _CreditWithheld)
+                {
+                    _CreditWithheld = value;
+                    _isDirty = true;
+                }
+            }
         }
 
         public decimal NZFrankingCredits
         {
             get { return _NZFrankingCredits; }
-            set { if (value != _NZFrankingCredits) { _NZFrankingCredits = value; _isDirty = true; } }
+            set
+            {
+                if (value != _NZFrankingCredits)
+                {
+                    _NZFrankingCredits = value;
+                    _isDirty = true;
+                }
+            }
         }
 
         public decimal SharePrimary
         {
             get { return _SharePrimary; }
-            set { if (value != _SharePrimary) { _SharePrimary = value; _isDirty = true; } }
+            set
+            {
+                if (value != _SharePrimary)
+                {
+                    _SharePrimary = value;
+                    _isDirty = true;
+                }
+            }
         }
 
         public decimal ShareNonPrimary
         {
             get { return _ShareNonPrimary; }
-            set { if (value != _ShareNonPrimary) { _ShareNonPrimary = value; _isDirty = true; } }
+            set
+            {
+                if (value != _ShareNonPrimary)
+                {
+                    _ShareNonPrimary = value;
+                    _isDirty = true;
+                }
+            }
         }
 
         public decimal ShareABNTax
         {
             get { return _ShareABNTax; }
-            set { if (value != _ShareABNTax) { _ShareABNTax = value; _isDirty = true; } }
+            set
+            {
+                if (value != _ShareABNTax)
+                {
+                    _ShareABNTax = value;
+                    _isDirty = true;
+                }
+            }
         }
 
         public decimal ShareTFNTax
         {
             get { return _ShareTFNTax; }
-            set { if (value != _ShareTFNTax) { _ShareTFNTax = value; _isDirty = true; } }
+            set
+            {
+                if (value != _ShareTFNTax)
+                {
+                    _ShareTFNTax = value;
+                    _isDirty = true;
+                }
+            }
         }
 
         public decimal ShareFrankingCredits
         {
             get { return _ShareFrankingCredits; }
-            set { if (value != _ShareFrankingCredits) { _ShareFrankingCredits = value; _isDirty = true; } }
+            set
+            {
+                if (value != _ShareFrankingCredits)
+                {
+                    _ShareFrankingCredits = value;
+                    _isDirty = true;
+                }
+            }
         }
 
         public decimal ShareAttributable
         {
             get { return _ShareAttributable; }
-            set { if (value != _ShareAttributable) { _ShareAttributable = value; _isDirty = true; } }
+            set
+            {
+                if (value != _ShareAttributable)
+                {
+                    _ShareAttributable = value;
+                    _isDirty = true;
+                }
+            }
         }
 
         public decimal ShareOther
         {
             get { return _ShareOther; }
-            set { if (value != _ShareOther) { _ShareOther = value; _isDirty = true; } }
+            set
+            {
+                if (value != _ShareOther)
+                {
+                    _ShareOther = value;
+                    _isDirty = true;
+                }
+            }
         }
 
         public decimal ShareCreditWithheld
         {
             get { return _ShareCreditWithheld; }
-            set { if (value != _ShareCreditWithheld) { _ShareCreditWithheld = value; _isDirty = true; } }
+            set
+            {
+                if (value != _ShareCreditWithheld)
+                {
+                    _ShareCreditWithheld = value;
+                    _isDirty = true;
+                }
+            }
         }
 
         public decimal ShareNZFrankingCredits
         {
             get { return _ShareNZFrankingCredits; }
-            set { if (value != _ShareNZFrankingCredits) { _ShareNZFrankingCredits = value; _isDirty = true; } }
+            set
+            {
+                if (value != _ShareNZFrankingCredits)
+                {
+                    _ShareNZFrankingCredits = value;
+                    _isDirty = true;
+                }
+            }
         }
 
         public decimal Ownership
         {
             get { return _Ownership; }
-            set { if (value != _Ownership) { _Ownership = value; _isDirty = true; } }
+            set
+            {
+                if (value != _Ownership)
+                {
+                    _Ownership = value;
+                    _isDirty = true;
+                }
+            }
         }
 
         #endregion

@@ -21,14 +21,77 @@ namespace Selsarix
         #endregion
 
         #region Properties
-        public string ID { get { return _ID; } set { _ID = value; } }
-        public string ProfileID { get { return _ProfileID; } set { _ProfileID = value; } }
-        public string ParentItemID { get { return _ParentItemID; } set { _ParentItemID = value; } }
-        public string RelatedItemID { get { return _RelatedItemID; } set { _RelatedItemID = value; } }
-        public string Workpaper { get { return _Workpaper; } set { _Workpaper = value; } }
-        public string DisplayName { get { return _DisplayName; } set { _DisplayName = value; } }
-        public string Type { get { return _Type; } set { _Type = value; } }
-        public string XMLData { get { return _XMLData; } set { _XMLData = value; } }
+        public string ID
+        {
+            get { return _ID; }
+            set
+            {
+                _ID = value;
+            }
+        }
+
+        public string ProfileID
+        {
+            get { return _ProfileID; }
+            set
+            {
+                _ProfileID = value;
+            }
+        }
+
+        public string ParentItemID
+        {
+            get { return _ParentItemID; }
+            set
+            {
+                _ParentItemID = value;
+            }
+        }
+
+        public string RelatedItemID
+        {
+            get { return _RelatedItemID; }
+            set
+            {
+                _RelatedItemID = value;
+            }
+        }
+
+        public string Workpaper
+        {
+            get { return _Workpaper; }
+            set
+            {
+                _Workpaper = value;
+            }
+        }
+
+        public string DisplayName
+        {
+            get { return _DisplayName; }
+            set
+            {
+                _DisplayName = value;
+            }
+        }
+
+        public string Type
+        {
+            get { return _Type; }
+            set
+            {
+                _Type = value;
+            }
+        }
+
+        public string XMLData
+        {
+            get { return _XMLData; }
+            set
+            {
+                _XMLData = value;
+            }
+        }
         #endregion
 
         #region Construction

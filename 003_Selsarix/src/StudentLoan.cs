@@ -17,13 +17,27 @@ namespace Selsarix
         public decimal HELP
         {
             get { return _HELP; }
-            set { if (value != _HELP) { _HELP = value; _isDirty = true; } }
+            set
+            {
+                if (value != _HELP)
+                {
+                    _HELP = value;
+                    _isDirty = true;
+                }
+            }
         }
 
         public decimal SFSS
         {
             get { return _SFSS; }
-            set { if (value != _SFSS) { _SFSS = value; _isDirty = true; } }
+            set
+            {
+                if (value != _SFSS)
+                {
+                    _SFSS = value;
+                    _isDirty = true;
+                }
+            }
         }
 
         public StudentLoan(string strProfile)
