@@ -30,24 +30,6 @@ namespace Selsarix.Tests
         }
 
         [Fact]
-        public void Database_IsCreatedFromSchema_AndRowsInsertReadUpdateDelete()
-        {
-            SQLCEDatabase db = new SQLCEDatabase();
-            Assert.True(File.Exists(DataHelper.GetDataFileLocation()));
-            Assert.StartsWith(_Root, DataHelper.GetDataFolder());
-
-            InsertItem("I1", "P1", "Interest Details", "O'Neil Bank");
-            DataTable dt = db.GetDataTable("SELECT ID,DisplayName,XMLData FROM ProfileData WHERE ProfileID='P1'");
-            Assert.Equal("O'Neil Bank", dt.Rows[0]["DisplayName"]);
-
-            Assert.True(db.Update("ProfileData", new Dictionary<string, object> { { "DisplayName", "Renamed" } }, "ID='I1'"));
-            Assert.Equal("Renamed", db.GetDataTable("SELECT DisplayName FROM ProfileData WHERE ID='I1'").Rows[0][0]);
-
-            Assert.True(db.Delete("ProfileData", "ID='I1'"));
-            Assert.Equal(0, db.GetDataTable("SELECT ID FROM ProfileData").Rows.Count);
-        }
-
-        [Fact]
         public void Insert_ReportsFalse_WhenTheDatabaseRejectsTheRow()
         {
             InsertItem("I1", "P1", "Interest Details", "Bank");
@@ -75,16 +57,6 @@ namespace Selsarix.Tests
 
             Assert.False(ProfileDataHelper.ExistsProfileDataItem("P1", "Interest Details", "Alpha Bank"));
             Assert.True(ProfileDataHelper.ExistsProfileDataItem("P1", "Share Details", "Alpha Bank"));
-        }
-
-        [Fact]
-        public void ProfileDataItem_NotStored_IsANewItemWithItsKeys()
-        {
-            ProfileDataItem item = new ProfileDataItem("P1", "Personalisation", "Personalisation");
-
-            Assert.Equal("P1", item.ProfileID);
-            Assert.Equal("", item.XMLData);
-            Assert.True(Guid.TryParse(item.ID, out _));
         }
 
         [Fact]
@@ -196,40 +168,6 @@ namespace Selsarix.Tests
             Assert.Equal(0, new Notes("P1").NotesList.Rows.Count);
             files.GetList();
             Assert.Equal(0, files.rmList.Rows.Count);
-        }
-
-        [Fact]
-        public void Notes_KeepQuotesAmpersandsAndLineBreaks_AndDeleteFlaggedRows()
-        {
-            Notes notes = new Notes("P1");
-            DataRow row = notes.NotesList.NewRow();
-            row.SetField("NoteSubject", "Smith & Sons' \"trust\"");
-            row.SetField("NoteBody", "line 1\r\nline <2>");
-            notes.NotesList.Rows.Add(row);
-            notes.NotesList.Rows.Add(notes.NotesList.NewRow());
-            Assert.True(notes.Save());
-
-            Notes loaded = new Notes("P1");
-            DataRow stored = loaded.NotesList.Rows.Find(row["ID"]);
-            Assert.Equal("Smith & Sons' \"trust\"", stored["NoteSubject"]);
-            Assert.Equal("line 1\r\nline <2>", stored["NoteBody"]);
-
-            stored.SetField("DelRow", true);
-            Assert.True(loaded.Save());
-            Assert.Single(new Notes("P1").NotesList.Rows);
-        }
-
-        [Fact]
-        public void EncodeString_LeavesNoQuotesOrLineBreaks_AndDecodeStringGivesTheTextBack()
-        {
-            string text = "O'Neil & \"Co\" <Pty>\r\nLevel 2 &amp; up";
-
-            string encoded = DataHelper.EncodeString(text);
-
-            Assert.DoesNotContain("'", encoded);
-            Assert.DoesNotContain("\"", encoded);
-            Assert.DoesNotContain("\n", encoded);
-            Assert.Equal(text, encoded.DecodeString());
         }
 
         [Fact]

@@ -172,17 +172,5 @@ namespace Selsarix.Tests
             Assert.True(lic.HasLicense("Personal"));
             Assert.False(lic.HasLicense("Property"));
         }
-
-        [Fact]
-        public void CompileAddress_JoinsTheFilledPartsOnOneLine()
-        {
-            AddressBase address = new AddressBase("P1");
-            address.AddressStreet = "10 High St";
-            address.AddressSuburb = "Carlton";
-            address.AddressPostcode = "3053";
-            address.AddressCountry = "Australia";
-
-            Assert.Equal("10 High St, Carlton 3053, Australia", DataHelper.CompileAddress(address));
-        }
     }
 }

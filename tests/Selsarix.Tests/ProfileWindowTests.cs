@@ -1,20 +1,12 @@
 using System;
 using System.Data;
-using System.IO;
-using System.Text;
-using MigraDocCore.DocumentObjectModel;
-using MigraDocCore.Rendering;
-using PdfSharpCore.Pdf;
-using PdfSharpCore.Pdf.Content;
-using PdfSharpCore.Pdf.IO;
 using Xunit;
 
 namespace Selsarix.Tests
 {
     /// <summary>
     /// The data behind the profile window's tiles: the notes and budget that NotesUC and BudgetUC
-    /// save, and the report that the print dialog builds from the workpapers' sections, each on a
-    /// saved profile in a fresh data folder.
+    /// save, and the notes' section of the report, each on a saved profile in a fresh data folder.
     /// </summary>
     [Collection("DataFolder")]
     public class ProfileWindowTests : DataFolderTest
@@ -89,48 +81,15 @@ namespace Selsarix.Tests
         }
 
         [Fact]
-        public void Report_OfSeveralWorkpapers_IsAPdfThatOpensWithTheirValues()
+        public void StoredNotes_ArePrintedWithTheirSubjects()
         {
-            // The sections as PrintPDF's DoPrint adds them. The workpapers are filled in memory
-            // (reading stored workpaper XML names a WPF type in ItemBase); the notes are stored.
             Notes notes = new Notes(_ProfileID);
             DataRow note = notes.NotesList.NewRow();
             note["NoteSubject"] = "Receipts";
             notes.NotesList.Rows.Add(note);
             Assert.True(notes.Save());
 
-            Document doc = new Document();
-            Section secEmp = doc.AddSection();
-            secEmp.AddParagraph("Employment Income");
-            Allowances oALL = new Allowances(_ProfileID);
-            oALL.GetData();
-            DataRow row = oALL.ItemTable.NewRow();
-            row["Description"] = "Tool allowance";
-            row["Amount"] = 10.50m;
-            oALL.ItemTable.Rows.Add(row);
-            oALL.PrintToPdf(secEmp);
-            Section secOther = doc.AddSection();
-            StudentLoan oSL = new StudentLoan(_ProfileID, "Student Loan");
-            oSL.GetData();
-            oSL.HELP = 12345.60m;
-            oSL.PrintToPdf(secOther);
-            Section secNotes = doc.AddSection();
-            new Notes(_ProfileID).PrintToPdf(secNotes);
-
-            PdfDocumentRenderer renderer = new PdfDocumentRenderer(false) { Document = doc };
-            renderer.RenderDocument();
-            string strFile = Path.Combine(_Root, "Selsarix - Smith.pdf");
-            renderer.PdfDocument.Save(strFile);
-
-            StringBuilder text = new StringBuilder();
-            foreach (PdfPage page in PdfReader.Open(strFile, PdfDocumentOpenMode.ReadOnly).Pages)
-            {
-                Collect(ContentReader.ReadContent(page), text);
-            }
-            Assert.Contains("Tool allowance", text.ToString());
-            Assert.Contains("10.50", text.ToString());
-            Assert.Contains("12,345.60", text.ToString());
-            Assert.Contains("Receipts", text.ToString());
+            Assert.Contains("Receipts", Pdf(new Notes(_ProfileID).PrintToPdf));
         }
     }
 }

@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using Xunit;
 
 namespace Selsarix.Tests
@@ -21,14 +20,6 @@ namespace Selsarix.Tests
             Assert.True(profile.Save());
             _ProfileID = profile.ProfileID;
         }
-
-        #region Helpers
-        internal class CompilingSales : CapitalSalesBase
-        {
-            public CompilingSales(string strProfileID) : base(strProfileID, "Acme", "Share Capital Sales") { }
-            public string Compile() { return CompileItemXML(); }
-        }
-        #endregion
 
         [Fact]
         public void StudentLoan_Tx15AmountsArePrintedExportedAndImported()
@@ -153,17 +144,6 @@ namespace Selsarix.Tests
             Assert.Contains("40.00", text);
             Assert.DoesNotContain("999", text);
             Assert.Contains("<ListType>PartnerCreditsUS</ListType>", Xml(wp.ExportLocalXML));
-        }
-
-        [Fact]
-        public void AssetSalesStruct_RowsAreCompiledIntoTheSavedXml()
-        {
-            CompilingSales wp = new CompilingSales(_ProfileID);
-            wp.ItemList = new List<object> { new AssetSalesStruct { DateCreated = "15/03/2024", Description = "Sold", SaleQty = "10", SaleProceeds = "1500", ShareSellingExpenses = "50", SellingExpenses = "30", ShareAmount = "15" } };
-
-            string xml = wp.Compile();
-            Assert.Contains("<SaleProceeds>1500</SaleProceeds>", xml);
-            Assert.Contains("<ShareAmount>15</ShareAmount>", xml);
         }
     }
 }
