@@ -140,9 +140,10 @@ namespace Selsarix.Tests
         [Fact]
         public void Preferences_AreReadFromThePreferencesFile_AndTheWizardShowsOnlyWithoutOne()
         {
-            // The preferences window writes this file in the user's documents folder.
+            // The preferences window writes this file in the user's documents folder, which the
+            // test project points at a temporary folder (HOME).
             string file = Environment.GetFolderPath(Environment.SpecialFolder.Personal) + "\\Taxstar.pref";
-            string kept = File.Exists(file) ? File.ReadAllText(file) : null;
+            Assert.StartsWith(Path.GetTempPath(), file);
             try
             {
                 File.Delete(file);
@@ -157,7 +158,6 @@ namespace Selsarix.Tests
             finally
             {
                 File.Delete(file);
-                if (kept != null) File.WriteAllText(file, kept);
             }
         }
 
