@@ -17,20 +17,29 @@ namespace Selsarix
         public decimal HELP
         {
             get { return _HELP; }
-            set { if (value != _HELP) { _HELP = value; _isDirty = true; } }
+            set
+            {
+                if (value != _HELP)
+                {
+                    _HELP = value;
+                    _isDirty = true;
+                }
+            }
         }
 
         public decimal SFSS
         {
             get { return _SFSS; }
-            set { if (value != _SFSS) { _SFSS = value; _isDirty = true; } }
+            set
+            {
+                if (value != _SFSS)
+                {
+                    _SFSS = value;
+                    _isDirty = true;
+                }
+            }
         }
 
-        public StudentLoan()
-        {
-            _WorkpaperType = "Student Loan";
-            _DisplayName = "Student Loan";
-        }
         public StudentLoan(string strProfile)
             : base(strProfile)
         {

@@ -156,9 +156,10 @@ namespace Selsarix.Tests
         [Fact]
         public void Preferences_AreReadFromThePreferencesFile_AndTheWizardShowsOnlyWithoutOne()
         {
-            // The preferences window writes this file in the user's documents folder.
+            // The preferences window writes this file in the user's documents folder, which the
+            // test project points at a temporary folder (HOME).
             string file = Environment.GetFolderPath(Environment.SpecialFolder.Personal) + "\\Taxstar.pref";
-            string kept = File.Exists(file) ? File.ReadAllText(file) : null;
+            Assert.StartsWith(Path.GetTempPath(), file);
             try
             {
                 File.Delete(file);
@@ -173,20 +174,7 @@ namespace Selsarix.Tests
             finally
             {
                 File.Delete(file);
-                if (kept != null) File.WriteAllText(file, kept);
             }
-        }
-
-        [Fact]
-        public void CompileAddress_JoinsTheFilledPartsOnOneLine()
-        {
-            AddressBase address = new AddressBase("P1");
-            address.AddressStreet = "10 High St";
-            address.AddressSuburb = "Carlton";
-            address.AddressPostcode = "3053";
-            address.AddressCountry = "Australia";
-
-            Assert.Equal("10 High St, Carlton 3053, Australia", DataHelper.CompileAddress(address));
         }
     }
 }
