@@ -1,6 +1,5 @@
 using System;
 using System.Windows;
-using System.Windows.Controls;
 
 namespace Selsarix
 {
@@ -10,9 +9,6 @@ namespace Selsarix
     /// </summary>
     public partial class LicenseManagerDlg : Window
     {
-        private TaxstarLicense lic;
-        private TaxstarConfig txc;
-
         public LicenseManagerDlg()
         {
             InitializeComponent();
@@ -24,8 +20,8 @@ namespace Selsarix
         /// </summary>
         public void GetData()
         {
-            txc = new TaxstarConfig();
-            lic = new TaxstarLicense();
+            TaxstarConfig txc = new TaxstarConfig();
+            TaxstarLicense lic = new TaxstarLicense();
             if (txc.Validator != "")
             {
                 lic.ReadLicense();

@@ -63,112 +63,287 @@ namespace Selsarix
         public decimal OrdinaryBusinessIncome
         {
             get { return _OrdinaryBusinessIncome; }
-            set { if (value != _OrdinaryBusinessIncome) { _OrdinaryBusinessIncome = value; _isDirty = true; } }
+            set
+            {
+                if (value != _OrdinaryBusinessIncome)
+                {
+                    _OrdinaryBusinessIncome = value;
+                    _isDirty = true;
+                }
+            }
         }
+
         public decimal NetRentalRealEstate
         {
             get { return _NetRentalRealEstate; }
-            set { if (value != _NetRentalRealEstate) { _NetRentalRealEstate = value; _isDirty = true; } }
+            set
+            {
+                if (value != _NetRentalRealEstate)
+                {
+                    _NetRentalRealEstate = value;
+                    _isDirty = true;
+                }
+            }
         }
+
         public decimal NetRentalOther
         {
             get { return _NetRentalOther; }
-            set { if (value != _NetRentalOther) { _NetRentalOther = value; _isDirty = true; } }
+            set
+            {
+                if (value != _NetRentalOther)
+                {
+                    _NetRentalOther = value;
+                    _isDirty = true;
+                }
+            }
         }
+
         public decimal GuaranteedPayments
         {
             get { return _GuaranteedPayments; }
-            set { if (value != _GuaranteedPayments) { _GuaranteedPayments = value; _isDirty = true; } }
+            set
+            {
+                if (value != _GuaranteedPayments)
+                {
+                    _GuaranteedPayments = value;
+                    _isDirty = true;
+                }
+            }
         }
+
         public decimal InterestIncome
         {
             get { return _InterestIncome; }
-            set { if (value != _InterestIncome) { _InterestIncome = value; _isDirty = true; } }
+            set
+            {
+                if (value != _InterestIncome)
+                {
+                    _InterestIncome = value;
+                    _isDirty = true;
+                }
+            }
         }
+
         public decimal OrdinaryDividends
         {
             get { return _OrdinaryDividends; }
-            set { if (value != _OrdinaryDividends) { _OrdinaryDividends = value; _isDirty = true; } }
+            set
+            {
+                if (value != _OrdinaryDividends)
+                {
+                    _OrdinaryDividends = value;
+                    _isDirty = true;
+                }
+            }
         }
+
         public decimal QualifiedDividends
         {
             get { return _QualifiedDividends; }
-            set { if (value != _QualifiedDividends) { _QualifiedDividends = value; _isDirty = true; } }
+            set
+            {
+                if (value != _QualifiedDividends)
+                {
+                    _QualifiedDividends = value;
+                    _isDirty = true;
+                }
+            }
         }
+
         public decimal Royalties
         {
             get { return _Royalties; }
-            set { if (value != _Royalties) { _Royalties = value; _isDirty = true; } }
+            set
+            {
+                if (value != _Royalties)
+                {
+                    _Royalties = value;
+                    _isDirty = true;
+                }
+            }
         }
+
         public decimal NetShortTermCapitalGain
         {
             get { return _NetShortTermCapitalGain; }
-            set { if (value != _NetShortTermCapitalGain) { _NetShortTermCapitalGain = value; _isDirty = true; } }
+            set
+            {
+                if (value != _NetShortTermCapitalGain)
+                {
+                    _NetShortTermCapitalGain = value;
+                    _isDirty = true;
+                }
+            }
         }
+
         public decimal NetLongTermCapitalGain
         {
             get { return _NetLongTermCapitalGain; }
-            set { if (value != _NetLongTermCapitalGain) { _NetLongTermCapitalGain = value; _isDirty = true; } }
+            set
+            {
+                if (value != _NetLongTermCapitalGain)
+                {
+                    _NetLongTermCapitalGain = value;
+                    _isDirty = true;
+                }
+            }
         }
+
         public decimal Collectibles
         {
             get { return _Collectibles; }
-            set { if (value != _Collectibles) { _Collectibles = value; _isDirty = true; } }
+            set
+            {
+                if (value != _Collectibles)
+                {
+                    _Collectibles = value;
+                    _isDirty = true;
+                }
+            }
         }
+
         public decimal UnrecapturedSection1250Gain
         {
             get { return _UnrecapturedSection1250Gain; }
-            set { if (value != _UnrecapturedSection1250Gain) { _UnrecapturedSection1250Gain = value; _isDirty = true; } }
+            set
+            {
+                if (value != _UnrecapturedSection1250Gain)
+                {
+                    _UnrecapturedSection1250Gain = value;
+                    _isDirty = true;
+                }
+            }
         }
+
         public decimal Section179Deduction
         {
             get { return _Section179Deduction; }
-            set { if (value != _Section179Deduction) { _Section179Deduction = value; _isDirty = true; } }
+            set
+            {
+                if (value != _Section179Deduction)
+                {
+                    _Section179Deduction = value;
+                    _isDirty = true;
+                }
+            }
         }
+
         public decimal TotalOtherIncome
         {
             get { return _TotalOtherIncome; }
-            set { if (value != _TotalOtherIncome) { _TotalOtherIncome = value; _isDirty = true; } }
+            set
+            {
+                if (value != _TotalOtherIncome)
+                {
+                    _TotalOtherIncome = value;
+                    _isDirty = true;
+                }
+            }
         }
+
         public decimal TotalOtherDeductions
         {
             get { return _TotalOtherDeductions; }
-            set { if (value != _TotalOtherDeductions) { _TotalOtherDeductions = value; _isDirty = true; } }
+            set
+            {
+                if (value != _TotalOtherDeductions)
+                {
+                    _TotalOtherDeductions = value;
+                    _isDirty = true;
+                }
+            }
         }
+
         public decimal TotalSelfEmployedEarnings
         {
             get { return _TotalSelfEmployedEarnings; }
-            set { if (value != _TotalSelfEmployedEarnings) { _TotalSelfEmployedEarnings = value; _isDirty = true; } }
+            set
+            {
+                if (value != _TotalSelfEmployedEarnings)
+                {
+                    _TotalSelfEmployedEarnings = value;
+                    _isDirty = true;
+                }
+            }
         }
+
         public decimal TotalCredits
         {
             get { return _TotalCredits; }
-            set { if (value != _TotalCredits) { _TotalCredits = value; _isDirty = true; } }
+            set
+            {
+                if (value != _TotalCredits)
+                {
+                    _TotalCredits = value;
+                    _isDirty = true;
+                }
+            }
         }
+
         public decimal TotalForeignTransactions
         {
             get { return _TotalForeignTransactions; }
-            set { if (value != _TotalForeignTransactions) { _TotalForeignTransactions = value; _isDirty = true; } }
+            set
+            {
+                if (value != _TotalForeignTransactions)
+                {
+                    _TotalForeignTransactions = value;
+                    _isDirty = true;
+                }
+            }
         }
+
         public decimal TotalAMTItems
         {
             get { return _TotalAMTItems; }
-            set { if (value != _TotalAMTItems) { _TotalAMTItems = value; _isDirty = true; } }
+            set
+            {
+                if (value != _TotalAMTItems)
+                {
+                    _TotalAMTItems = value;
+                    _isDirty = true;
+                }
+            }
         }
+
         public decimal TotalDistributions
         {
             get { return _TotalDistributions; }
-            set { if (value != _TotalDistributions) { _TotalDistributions = value; _isDirty = true; } }
+            set
+            {
+                if (value != _TotalDistributions)
+                {
+                    _TotalDistributions = value;
+                    _isDirty = true;
+                }
+            }
         }
+
         public decimal TotalOtherInformation
         {
             get { return _TotalOtherInformation; }
-            set { if (value != _TotalOtherInformation) { _TotalOtherInformation = value; _isDirty = true; } }
+            set
+            {
+                if (value != _TotalOtherInformation)
+                {
+                    _TotalOtherInformation = value;
+                    _isDirty = true;
+                }
+            }
         }
+
         public decimal Ownership
         {
             get { return _Ownership; }
-            set { if (value != _Ownership) { _Ownership = value; _isDirty = true; } }
+            set
+            {
+                if (value != _Ownership)
+                {
+                    _Ownership = value;
+                    _isDirty = true;
+                }
+            }
         }
 
         /// <summary>
@@ -179,47 +354,91 @@ namespace Selsarix
         public DataTable OtherIncomeList
         {
             get { return _OtherIncome.ItemTable; }
-            set { _OtherIncome.ItemTable = value; _isDirty = true; }
+            set
+            {
+                _OtherIncome.ItemTable = value;
+                _isDirty = true;
+            }
         }
+
         public DataTable OtherDeductionsList
         {
             get { return _OtherDeductions.ItemTable; }
-            set { _OtherDeductions.ItemTable = value; _isDirty = true; }
+            set
+            {
+                _OtherDeductions.ItemTable = value;
+                _isDirty = true;
+            }
         }
+
         public DataTable SelfEmployedEarningsList
         {
             get { return _SelfEmployedEarnings.ItemTable; }
-            set { _SelfEmployedEarnings.ItemTable = value; _isDirty = true; }
+            set
+            {
+                _SelfEmployedEarnings.ItemTable = value;
+                _isDirty = true;
+            }
         }
+
         public DataTable CreditsList
         {
             get { return _Credits.ItemTable; }
-            set { _Credits.ItemTable = value; _isDirty = true; }
+            set
+            {
+                _Credits.ItemTable = value;
+                _isDirty = true;
+            }
         }
+
         public DataTable ForeignTransactionsList
         {
             get { return _ForeignTransactions.ItemTable; }
-            set { _ForeignTransactions.ItemTable = value; _isDirty = true; }
+            set
+            {
+                _ForeignTransactions.ItemTable = value;
+                _isDirty = true;
+            }
         }
+
         public DataTable AMTItemsList
         {
             get { return _AMTItems.ItemTable; }
-            set { _AMTItems.ItemTable = value; _isDirty = true; }
+            set
+            {
+                _AMTItems.ItemTable = value;
+                _isDirty = true;
+            }
         }
+
         public DataTable TaxExemptList
         {
             get { return _TaxExempt.ItemTable; }
-            set { _TaxExempt.ItemTable = value; _isDirty = true; }
+            set
+            {
+                _TaxExempt.ItemTable = value;
+                _isDirty = true;
+            }
         }
+
         public DataTable DistributionsList
         {
             get { return _Distributions.ItemTable; }
-            set { _Distributions.ItemTable = value; _isDirty = true; }
+            set
+            {
+                _Distributions.ItemTable = value;
+                _isDirty = true;
+            }
         }
+
         public DataTable OtherInformationList
         {
             get { return _OtherInformation.ItemTable; }
-            set { _OtherInformation.ItemTable = value; _isDirty = true; }
+            set
+            {
+                _OtherInformation.ItemTable = value;
+                _isDirty = true;
+            }
         }
 
         #endregion
