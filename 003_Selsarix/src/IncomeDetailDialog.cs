@@ -158,6 +158,7 @@ namespace Selsarix
             }
 
             this.colCode.ItemsSource = this._OptionList.DefaultView;
+            this.colIncomeLoss.ItemsSource = this._ValueType.DefaultView;
 
             // Column layout is set before the rows are bound.
             this.SetDisplayOption();

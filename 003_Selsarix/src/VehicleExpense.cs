@@ -100,11 +100,11 @@ namespace Selsarix
                     }
                     if (w < tList.rmList.Rows.Count)
                     {
-                        // Rows flagged Del are removed from the store only when they already exist
-                        // there; a flagged row with no match is still added below with Del set.
+                        // Rows flagged Del mark their stored match Del, which TransactionList.Save
+                        // deletes; a flagged row with no match is still added below with Del set.
                         if (_ItemTable.Rows[n].Field<bool>("Del"))
                         {
-                            tList.rmList.Rows[w].Delete();
+                            tList.rmList.Rows[w].SetField("Del", true);
                         }
                         else
                         {

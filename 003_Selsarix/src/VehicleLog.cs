@@ -169,14 +169,14 @@ namespace Selsarix
 
 					DataRow dr;
 
-					// A matched row is either deleted or overwritten. A row that is flagged Del
-					// and has no stored match falls to the else branch and is still added, with
-					// its Del flag carried over.
+					// A matched row is either marked Del, for TransactionList.Save to delete, or
+					// overwritten. A row that is flagged Del and has no stored match falls to the
+					// else branch and is still added, with its Del flag carried over.
 					if (A < this.tList.rmList.Rows.Count)
 					{
 						if (this._ItemTable.Rows[i].Field<bool>("Del"))
 						{
-							this.tList.rmList.Rows[A].Delete();
+							this.tList.rmList.Rows[A].SetField<bool>("Del", true);
 						}
 						else
 						{

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.IO;
+using System.Linq;
 using System.Xml;
 using Xunit;
 
@@ -84,6 +85,39 @@ namespace Selsarix.Tests
         {
             public SavingUnionFees(string strProfileID) : base(strProfileID) { }
             public void SaveRows() { PostSave(); }
+        }
+
+        internal class SavingVehicleLog : VehicleLog
+        {
+            public SavingVehicleLog(string strProfileID) : base(strProfileID, "Falcon - ABC123") { }
+            public void SaveRows() { PostSave(); }
+        }
+
+        internal class SavingVehicleExpense : VehicleExpense
+        {
+            public SavingVehicleExpense(string strProfileID) : base(strProfileID, "Falcon - ABC123") { }
+            public void SaveRows() { PostSave(); }
+        }
+
+        /// <summary>
+        /// Saves three rows, ticks the first Del in a later session's instance and saves again:
+        /// the other two read back.
+        /// </summary>
+        static void FirstOfThreeTickedDel<T>(Func<string, T> make, Action<T> save, string column) where T : TableItemBase
+        {
+            string p = NewProfile();
+            T first = Stored(make(p));
+            foreach (string text in new[] { "Client", "Bank", "Site" })
+                Add(first, column, text);
+            save(first);
+
+            T later = Load(make(p));
+            later.ItemTable.Rows[0]["Del"] = true;
+            object[] kept = { later.ItemTable.Rows[1][column], later.ItemTable.Rows[2][column] };
+            save(later);
+
+            DataTable back = Load(make(p)).ItemTable;
+            Assert.Equal(kept.OrderBy(o => o), back.AsEnumerable().Select(r => r[column]).OrderBy(o => o));
         }
         #endregion
 
@@ -380,6 +414,13 @@ namespace Selsarix.Tests
                 "<description>Service</description><amount>350</amount>");
             Assert.Equal(350m, exp.TotalAmount);
             Assert.Contains("Service", Pdf(exp.PrintToPdf));
+        }
+
+        [Fact]
+        public void VehicleLogAndExpenseRowTickedDelInALaterSessionIsGone()
+        {
+            FirstOfThreeTickedDel(p => new SavingVehicleLog(p), l => l.SaveRows(), "Purpose");
+            FirstOfThreeTickedDel(p => new SavingVehicleExpense(p), e => e.SaveRows(), "Description");
         }
 
         [Fact]
