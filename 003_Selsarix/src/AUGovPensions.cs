@@ -498,21 +498,21 @@ namespace Selsarix
                                     break;
                                 case "gross_amount":
                                     string GrossAmount = xr.ReadElementContentAsString();
-                                    // An amount that does not parse is stored as 100, not zero.
-                                    temp = 100;
+                                    // An amount that does not parse is stored as zero.
+                                    temp = 0;
                                     if (!decimal.TryParse(GrossAmount, out temp))
                                     {
-                                        row.SetField("Value1", 100m);
+                                        row.SetField("Value1", 0m);
                                         break;
                                     }
                                     row.SetField("Value1", temp);
                                     break;
                                 case "tax_withheld":
                                     string TaxWithheld = xr.ReadElementContentAsString();
-                                    temp2 = 100;
+                                    temp2 = 0;
                                     if (!decimal.TryParse(TaxWithheld, out temp2))
                                     {
-                                        row.SetField("Value2", 100m);
+                                        row.SetField("Value2", 0m);
                                         break;
                                     }
                                     row.SetField("Value2", temp2);
