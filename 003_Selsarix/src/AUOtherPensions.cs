@@ -532,8 +532,10 @@ namespace Selsarix
                     // its default value from NewTransactionRow.
                     DataRow newRow = TransactionDataHelper.NewTransactionRow(tList.rmList);
 
-                    while (xr.Read())
+                    bool skipRead = false;
+                    while (skipRead || xr.Read())
                     {
+                        skipRead = false;
                         if (xr.NodeType == XmlNodeType.Element)
                         {
                             switch (xr.Name)
@@ -594,6 +596,8 @@ namespace Selsarix
                                     // Elements not listed above are skipped.
                                     continue;
                             }
+
+                            skipRead = true;
                         }
                     }
 
