@@ -238,10 +238,10 @@ namespace Selsarix
             this.comboCountry.ItemsSource = _dtCountry.DefaultView;
             if (_dtCountry.Rows.Count > 0)
             {
-                this.comboCountry.SelectedIndex = 0;
+                this.comboCountry.SelectedIndex = -1;
             }
 
-            if (_Profile.TaxJurisdiction == "Australia")
+            if (_Address.AddressCountry == "Australia")
             {
                 _dtState = CodesHelper.GetCodesList("StatesAU");
                 this.comboState.ItemsSource = _dtState.DefaultView;
@@ -256,7 +256,7 @@ namespace Selsarix
                     this.txtStateCounty.Visibility = System.Windows.Visibility.Visible;
                 }
             }
-            else if (_Profile.TaxJurisdiction == "USA")
+            else if (_Address.AddressCountry == "United States")
             {
                 _dtState = CodesHelper.GetCodesList("StatesUS");
                 this.comboState.ItemsSource = _dtState.DefaultView;
