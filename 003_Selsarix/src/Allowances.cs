@@ -384,7 +384,7 @@ namespace Selsarix
                     // The row is created before reading so that missing elements keep whatever
                     // defaults NewTransactionRow gives them.
                     DataRow MyRow = TransactionDataHelper.NewTransactionRow(tList.rmList);
-                    while (xr.Read())
+                    while ((xr.NodeType == XmlNodeType.Element && (xr.Name == "date" || xr.Name == "description" || xr.Name == "amount")) || xr.Read())
                     {
                         if (xr.NodeType == XmlNodeType.Element)
                         {
