@@ -364,19 +364,19 @@ namespace Selsarix
                                     // Imported text is stored as read, without
                                     // DataHelper.DecodeString, while values loaded from saved XML
                                     // are decoded. Saving later encodes whatever is held here.
-                                    _Name = xr.ReadElementContentAsString();
+                                    _Name = xr.ReadString();
                                     _isDirty = true;
                                     break;
                                 case "business_abn":
-                                    _ABN = xr.ReadElementContentAsString();
+                                    _ABN = xr.ReadString();
                                     _isDirty = true;
                                     break;
                                 case "business_description":
-                                    _Description = xr.ReadElementContentAsString();
+                                    _Description = xr.ReadString();
                                     _isDirty = true;
                                     break;
                                 case "business_period_start":
-                                    string strFrom = xr.ReadElementContentAsString();
+                                    string strFrom = xr.ReadString();
                                     // Parsing is handed to TX15Importer.ParseDate with the profile
                                     // start date as the fallback, so the value used for an
                                     // unreadable date comes from the profile and not from today's
@@ -385,12 +385,12 @@ namespace Selsarix
                                     _isDirty = true;
                                     break;
                                 case "business_period_end":
-                                    string strTo = xr.ReadElementContentAsString();
+                                    string strTo = xr.ReadString();
                                     _To = TX15Importer.ParseDate(strTo, _Profile.EndDate);
                                     _isDirty = true;
                                     break;
                                 case "business_type":
-                                    _Type = xr.ReadElementContentAsString();
+                                    _Type = xr.ReadString();
                                     // The export holds a flag here, not a type name. Only the
                                     // exact text "False" maps to "Non-primary"; every other value,
                                     // including empty or "false", becomes "Primary".
@@ -401,7 +401,7 @@ namespace Selsarix
                                     _isDirty = true;
                                     break;
                                 case "gst_registered":
-                                    _GST = xr.ReadElementContentAsString();
+                                    _GST = xr.ReadString();
                                     _isDirty = true;
                                     break;
                                 // Valuation date and value are read past and not stored; this type
