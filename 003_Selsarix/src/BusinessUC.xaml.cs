@@ -179,6 +179,7 @@ namespace Selsarix
                     {
                         _Details.Period = "Whole Year";
                     }
+                    txtPeriod.Text = _Details.Period;
                 }
                 else
                 {
@@ -388,7 +389,7 @@ namespace Selsarix
                     }
                     else
                     {
-                        if (_isNew)
+                        if (_isNew || _DisplayName != _OldDisplayName)
                         {
                             MessageBox.Show("The name chosen has been used for this profile. Please change the name and save again.", "Save failed", MessageBoxButton.OK, MessageBoxImage.Error);
                         }
@@ -1199,7 +1200,7 @@ namespace Selsarix
         {
             // ABN and GST are shown for every jurisdiction except "USA". Nothing here makes them
             // visible again.
-            if (_Profile.TaxJurisdiction == "USA")
+            if (_Profile != null && _Profile.TaxJurisdiction == "USA")
             {
                 lblABN.Visibility = Visibility.Collapsed;
                 txtABN2.Visibility = Visibility.Collapsed;
