@@ -894,7 +894,8 @@ namespace Selsarix
                 if (xr != null)
                 {
                     DataRow row = TransactionDataHelper.NewTransactionRow(tList.rmList);
-                    while (xr.Read())
+                    xr.Read();
+                    while (!xr.EOF)
                     {
                         if (xr.NodeType == XmlNodeType.Element)
                         {
@@ -1003,8 +1004,13 @@ namespace Selsarix
                                     }
                                     break;
                                 default:
+                                    xr.Read();
                                     break;
                             }
+                        }
+                        else
+                        {
+                            xr.Read();
                         }
                     }
                     // calc the closing
