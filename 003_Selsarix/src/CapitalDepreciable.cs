@@ -594,7 +594,7 @@ namespace Selsarix
                     // all fields are read. An exception before line 624 therefore leaves nothing
                     // behind.
                     DataRow row = TransactionDataHelper.NewTransactionRow(tList.rmList);
-                    while (xr.Read())
+                    while (xr.NodeType == XmlNodeType.Element || xr.Read())
                     {
                         if (xr.NodeType == XmlNodeType.Element)
                         {
@@ -642,6 +642,7 @@ namespace Selsarix
                                     }
                                     else
                                     {
+                                        sharePerc = new decimal(100);
                                         row.SetField("Percent1", new decimal(100));
                                     }
                                     
@@ -674,6 +675,7 @@ namespace Selsarix
                                     break;
                                 default:
                                     //unknown node
+                                    xr.Read();
                                     break;
                             }
                         }
