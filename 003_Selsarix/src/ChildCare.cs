@@ -543,8 +543,10 @@ namespace Selsarix
                     // The row is created before reading and only added to rmList after the whole
                     // reader is consumed, so a failure part-way through adds nothing.
                     DataRow row = TransactionDataHelper.NewTransactionRow(tList.rmList);
-                    while (xr.Read())
+                    bool bAdvanced = false;
+                    while (bAdvanced || xr.Read())
                     {
+                        bAdvanced = false;
                         // Only the elements named below are used. Everything else is skipped by
                         // Read().
                         switch (xr.NodeType.ToString())
@@ -555,6 +557,7 @@ namespace Selsarix
                                     case "date":
                                         {
                                             string strDate = xr.ReadElementContentAsString();
+                                            bAdvanced = true;
                                             // Only a 10-character date string is tried, for
                                             // example "2024-03-15". Any other length, or a failed
                                             // parse, falls back to the profile start date.
@@ -580,6 +583,7 @@ namespace Selsarix
                                     case "description":
                                         {
                                             string strDescription = xr.ReadElementContentAsString();
+                                            bAdvanced = true;
                                             // The description is stored as read, with no
                                             // EncodeString call.
                                             row.SetField<string>("Text1", strDescription);
@@ -589,6 +593,7 @@ namespace Selsarix
                                     case "gross_amount":
                                         {
                                             string strGross = xr.ReadElementContentAsString();
+                                            bAdvanced = true;
                                             dValue = new decimal(0);
                                             if (!decimal.TryParse(strGross, out dValue))
                                             {
@@ -604,6 +609,7 @@ namespace Selsarix
                                     case "rebate":
                                         {
                                             string strRebate = xr.ReadElementContentAsString();
+                                            bAdvanced = true;
                                             dValue = new decimal(0);
                                             if (!decimal.TryParse(strRebate, out dValue))
                                             {
@@ -619,6 +625,7 @@ namespace Selsarix
                                     case "net_payment":
                                         {
                                             string strNet = xr.ReadElementContentAsString();
+                                            bAdvanced = true;
                                             dValue = new decimal(0);
                                             if (!decimal.TryParse(strNet, out dValue))
                                             {
@@ -741,7 +748,7 @@ namespace Selsarix
                 row.Cells[4].VerticalAlignment = VerticalAlignment.Bottom;
                 row.Cells[4].Format.Font.Bold = true;
             }
-            else
+            else if (_Profile.TaxJurisdiction == "USA")
             {
                 row.Cells[1].AddParagraph("Care provider's name");
                 row.Cells[1].Format.Alignment = ParagraphAlignment.Left;
