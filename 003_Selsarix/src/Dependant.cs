@@ -376,8 +376,10 @@ namespace Selsarix
             {
                 if (xr != null)
                 {
-                    while (xr.Read())
+                    bool skipRead = false;
+                    while (skipRead || xr.Read())
                     {
+                        skipRead = false;
                         if (xr.NodeType == XmlNodeType.Element)
                         {
                             switch (xr.Name)
@@ -388,18 +390,22 @@ namespace Selsarix
                                     // stores.
                                     if (_DependantTitle == "Ms.") _DependantTitle = "Ms";
                                     _isDirty = true;
+                                    skipRead = true;
                                     break;
                                 case "first_name":
                                     _DependantFirstName = xr.ReadElementContentAsString();
                                     _isDirty = true;
+                                    skipRead = true;
                                     break;
                                 case "other_names":
                                     _DependantOtherNames = xr.ReadElementContentAsString();
                                     _isDirty = true;
+                                    skipRead = true;
                                     break;
                                 case "last_name":
                                     _DependantLastName = xr.ReadElementContentAsString();
                                     _isDirty = true;
+                                    skipRead = true;
                                     break;
                                 case "date_of_birth":
                                     DateTime tempDOB = DateTime.Today.Date;
@@ -410,14 +416,17 @@ namespace Selsarix
                                         _DependantDOB = tempDOB;
                                     else _DependantDOB = DateTime.Today.Date;
                                     _isDirty = true;
+                                    skipRead = true;
                                     break;
                                 case "relationship_to_taxpayer":
                                     _Relationship = xr.ReadElementContentAsString();
                                     _isDirty = true;
+                                    skipRead = true;
                                     break;
                                 case "separate_net_income":
                                     _DependantIncome = xr.ReadElementContentAsString();
                                     _isDirty = true;
+                                    skipRead = true;
                                     break;
                                 case "period":
                                     // GetAttribute returns null when the attribute is absent,
