@@ -898,6 +898,15 @@ namespace Selsarix
                         {
                             MessageBox.Show("Unable to delete " + _WorkpaperType + " Details", "Delete Item Failed", MessageBoxButton.OK, MessageBoxImage.Exclamation);
                         }
+                        else
+                        {
+                            _IsDirty = false;
+                            ClearData();
+                            SetSelectionCombo();
+                            btnSave.IsEnabled = false;
+                            btnCancel.IsEnabled = false;
+                            btnNew.IsEnabled = true;
+                        }
                     }
                 }
                 catch (System.Exception ex)
