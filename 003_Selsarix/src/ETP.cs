@@ -434,12 +434,15 @@ namespace Selsarix
                 if (xr != null)
                 {
                     DataRow ETPRow = TransactionDataHelper.NewTransactionRow(tList.rmList);
-                    while (xr.Read())
+                    bool readAhead = false;
+                    while (readAhead || xr.Read())
                     {
+                        readAhead = false;
                         switch (xr.NodeType)
                         {
 
                             case XmlNodeType.Element:
+                                readAhead = true;
                                 switch (xr.Name)
                                 {
 
@@ -498,6 +501,9 @@ namespace Selsarix
                                         {
                                             ETPRow.SetField<decimal>("Value2", 0.00m);
                                         }
+                                        break;
+                                    default:
+                                        readAhead = false;
                                         break;
                                 }
                                 break;
