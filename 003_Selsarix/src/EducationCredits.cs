@@ -1,5 +1,6 @@
 using System;
 using System.Data;
+using System.Globalization;
 using System.Xml;
 using System.Collections.Generic;
 using GalvaRo.Framework.Library;
@@ -140,8 +141,10 @@ namespace Selsarix
 				case "Amount":
 					tlAmount = 0;
 					// An amount that cannot be parsed, such as "12,5x" or an empty string, becomes
-					// 0 instead of throwing.
-					if (!decimal.TryParse(strNodeValue, out tlAmount))
+					// 0 instead of throwing. Amounts are written without group separators, so a
+					// comma is read as the decimal point.
+					if (!decimal.TryParse(strNodeValue.Replace(',', '.'), NumberStyles.AllowLeadingSign | NumberStyles.AllowDecimalPoint, CultureInfo.InvariantCulture, out tlAmount)
+						&& !decimal.TryParse(strNodeValue, out tlAmount))
 						row["Amount"] = 0;
 					else
 						row["Amount"] = tlAmount;
@@ -203,8 +206,8 @@ namespace Selsarix
 				xwriter.WriteElementString("SSN", DataHelper.EncodeString(row["SSN"].ToString()));
 				xwriter.WriteElementString("Type", DataHelper.EncodeString(row["Type"].ToString()));
 				// The amount is written with the current culture's ToString. A culture that uses a
-				// comma as the decimal separator writes 12,50, which TryParse reads back the same
-				// way only under the same culture.
+				// comma as the decimal separator writes 12,50, which SetRowValues reads back as
+				// 12.50 under any culture.
 				xwriter.WriteElementString("Amount", row["Amount"].ToString());
 				xwriter.WriteEndElement();
 
