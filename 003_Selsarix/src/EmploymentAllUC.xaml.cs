@@ -1,6 +1,7 @@
 using System;
 using System.Data;
 using System.Linq;
+using System.Runtime.ExceptionServices;
 using System.Windows;
 using System.Windows.Controls;
 
@@ -186,23 +187,37 @@ namespace Selsarix
 
         /// <summary>
         /// Saves every section, including ones whose tab was never opened or is hidden. If one save
-        /// throws, the remaining sections in this sequence are not saved, and the caller gets no
-        /// error.
+        /// throws, the remaining sections are still saved, and the first error is then rethrown
+        /// to the caller.
         /// </summary>
         public void SaveData()
         {
+            Exception firstError = null;
+            SaveSection(() => profAllowances.SaveData(), ref firstError);
+            SaveSection(() => profAUGovPensions.SaveData(), ref firstError);
+            SaveSection(() => profAUOtherPensions.SaveData(), ref firstError);
+            SaveSection(() => profETP.SaveData(), ref firstError);
+            SaveSection(() => profPaymentSummary.SaveData(), ref firstError);
+            SaveSection(() => profPersonalServices.SaveData(), ref firstError);
+            SaveSection(() => profUnion.SaveData(), ref firstError);
+            if (firstError != null)
+            {
+                ExceptionDispatchInfo.Capture(firstError).Throw();
+            }
+        }
+
+        private static void SaveSection(Action save, ref Exception firstError)
+        {
             try
             {
-                profAllowances.SaveData();
-                profAUGovPensions.SaveData();
-                profAUOtherPensions.SaveData();
-                profETP.SaveData();
-                profPaymentSummary.SaveData();
-                profPersonalServices.SaveData();
-                profUnion.SaveData();
+                save();
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                if (firstError == null)
+                {
+                    firstError = ex;
+                }
             }
         }
 
