@@ -553,9 +553,11 @@ namespace Selsarix
         void btnCancel_Click(object sender, RoutedEventArgs e)
         {
             ClearData();
-            // This restores the name saved by New. After an ordinary edit it is whatever was last
-            // stored there, which can be empty or stale.
-            _DisplayName = _OldDisplayName;
+            // This restores the name saved by New. After an ordinary edit the current name is kept.
+            if (_isNew == true)
+            {
+                _DisplayName = _OldDisplayName;
+            }
 
             try
             {
@@ -681,7 +683,14 @@ namespace Selsarix
             {
                 if (lic.Expires >= System.DateTime.Today.Date)
                 {
-                    SaveData();
+                    try
+                    {
+                        SaveData();
+                    }
+                    catch (Exception ex)
+                    {
+                        MessageBox.Show("An error occurred saving the data. Message is: " + ex.Message, "Error", MessageBoxButton.OK, MessageBoxImage.Error);
+                    }
                 }
                 _isSet = false;
 
