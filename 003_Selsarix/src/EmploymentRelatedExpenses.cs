@@ -640,12 +640,13 @@ namespace Selsarix
                                         break;
                                     case "share_percentage_deduction":
                                         string strShare = xr.ReadElementContentAsString();
-                                        // TryParse sets its out value to 0 on failure, so this 100
-                                        // does not survive a bad value. The row is given 100, but
-                                        // the share calculation below uses 0.
+                                        // TryParse sets its out value to 0 on failure, so a bad
+                                        // value is set back to 100 for both the row and the share
+                                        // calculation below.
                                         dclShare = 100;
                                         if (!decimal.TryParse(strShare, out dclShare))
                                         {
+                                            dclShare = 100;
                                             row.SetField<decimal>("Percent1", 100);
                                         }
                                         else
@@ -688,8 +689,8 @@ namespace Selsarix
 
                     // The shares are computed once after the whole element stream has been read,
                     // using the last value seen for each field. An amount or percentage that is
-                    // missing or unparseable counts as 0, although a missing
-                    // share_percentage_deduction is stored as 100 in Percent1.
+                    // missing counts as 0, as does an unparseable amount or private percentage,
+                    // while an unparseable share_percentage_deduction counts as 100.
                     dclShareAmount = dclAmount * dclShare / 100;
                     // This is the same split as TableRowChanged. Example: amount 200, share 50,
                     // private 25 gives 100 deductible, then 75 employment and 25 personal.
