@@ -125,7 +125,7 @@ namespace Selsarix
                     // are only flagged.
                     for (int intL = 0; intL < _Item.FilesList.Rows.Count; intL++)
                     {
-                        if (_Item.FilesList.Rows[intL].RowState != DataRowState.Deleted & _Item.FilesList.Rows[intL]["DelRow"].Equals(true))
+                        if (_Item.FilesList.Rows[intL].RowState != DataRowState.Deleted && _Item.FilesList.Rows[intL]["DelRow"].Equals(true))
                         {
                             deleteFlag = true;
                         }
@@ -134,6 +134,7 @@ namespace Selsarix
                     {
                         _Item = new FileAttachments(_ProfileID);
                         gridList.ItemsSource = _Item.FilesList.DefaultView;
+                        _Item.FilesList.RowChanged += new DataRowChangeEventHandler(MyTableRowChanged);
                     }
                 }
                 catch (Exception e)
