@@ -568,7 +568,8 @@ namespace Selsarix
                     // NewTransactionRow gives them.
                     DataRow dr = TransactionDataHelper.NewTransactionRow(tList.rmList);
 
-                    while (xr.Read())
+                    xr.Read();
+                    while (xr.ReadState == System.Xml.ReadState.Interactive)
                     {
                         if (xr.NodeType == XmlNodeType.Element)
                         {
@@ -648,8 +649,13 @@ namespace Selsarix
                                     else
                                         dr.SetField<decimal>("Value5", 0);
                                     break;
+                                default:
+                                    xr.Read();
+                                    break;
                             }
                         }
+                        else
+                            xr.Read();
                     }
                     // A fresh GUID is given here, so importing the same source twice creates two
                     // separate entries.
