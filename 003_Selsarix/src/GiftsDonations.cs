@@ -523,14 +523,18 @@ namespace Selsarix
                 {
                     DataRow row = TransactionDataHelper.NewTransactionRow(this.tList.rmList);
 
-                    while (xr.Read())
+                    bool blnAtNext = false;
+
+                    while (blnAtNext || xr.Read())
                     {
+                        blnAtNext = false;
                         if (xr.NodeType == XmlNodeType.Element)
                         {
                             switch (xr.Name)
                             {
                                 case "date":
                                     String strDate = xr.ReadElementContentAsString();
+                                    blnAtNext = true;
                                     DateTime tempDate;
 
                                     // Only ten-character dates are parsed, and they are parsed
@@ -551,6 +555,7 @@ namespace Selsarix
                                     break;
                                 case "charity_name":
                                     String strDescr = xr.ReadElementContentAsString();
+                                    blnAtNext = true;
                                     // The charity name is stored as it is read, without
                                     // DataHelper.EncodeString. Text1 written through
                                     // ConvertTransactionsFromTable, by contrast, is encoded.
@@ -558,6 +563,7 @@ namespace Selsarix
                                     break;
                                 case "share_percentage_expenses":
                                     String strPerc = xr.ReadElementContentAsString();
+                                    blnAtNext = true;
                                     // The percentage default of 100 applies only when the value
                                     // fails to parse. When the element is absent, Percent1 keeps
                                     // whatever NewTransactionRow set.
@@ -571,6 +577,7 @@ namespace Selsarix
                                     break;
                                 case "amount_paid":
                                     String strAmt = xr.ReadElementContentAsString();
+                                    blnAtNext = true;
                                     tempAmt = 0;
 
                                     if (decimal.TryParse(strAmt, out tempAmt))
@@ -581,6 +588,7 @@ namespace Selsarix
                                     break;
                                 case "share_expenses":
                                     String strPrn = xr.ReadElementContentAsString();
+                                    blnAtNext = true;
                                     tempAmt = 0;
 
                                     // The imported claimable amount is stored directly. It is not
