@@ -389,6 +389,7 @@ namespace Selsarix
 
                 this._isSet = true; // Unblock Event creation
                 this._isDirty = true;
+                this.DataChanged();
             }
 
             this.SetTotals();
