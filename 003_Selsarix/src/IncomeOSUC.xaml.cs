@@ -162,7 +162,7 @@ namespace Selsarix
         {
             try
             {
-                // Any exception stops the remaining saves without a message, so a section later in
+                // Any exception stops the remaining saves and is passed to the caller, so a section later in
                 // this order is skipped when an earlier one fails.
                 profOtherIncomeOS.SaveData();
                 profEmploymentIncomeOS.SaveData();
@@ -171,7 +171,7 @@ namespace Selsarix
             }
             catch (Exception)
             {
-                return;
+                throw;
             }
         }
 
