@@ -457,8 +457,10 @@ namespace Selsarix
             {
                 if (xr != null)
                 {
-                    while (xr.Read())
+                    bool consumed = false;
+                    while (consumed || xr.Read())
                     {
+                        consumed = false;
                         switch (xr.NodeType)
                         {
                             case XmlNodeType.Element:
@@ -466,21 +468,25 @@ namespace Selsarix
                                 {
                                     case "financial_institution":
                                         // ReadElementContentAsString advances past the end tag, so
-                                        // the next Read may skip a sibling element that follows
-                                        // with no whitespace between.
+                                        // the next Read is not called and the node it lands on is
+                                        // handled in the next pass.
                                         _Institution = xr.ReadElementContentAsString();
+                                        consumed = true;
                                         _isDirty = true;
                                         break;
                                     case "account_type":
                                         _AccountType = xr.ReadElementContentAsString();
+                                        consumed = true;
                                         _isDirty = true;
                                         break;
                                     case "account_name":
                                         _AccountName = xr.ReadElementContentAsString();
+                                        consumed = true;
                                         _isDirty = true;
                                         break;
                                     case "bsb":
                                         _BSB = xr.ReadElementContentAsString();
+                                        consumed = true;
                                         _isDirty = true;
                                         break;
                                     case "account_number":
@@ -491,6 +497,7 @@ namespace Selsarix
                                         {
                                             // imported clear
                                             _AccountNumber = xr.ReadElementContentAsString();
+                                            consumed = true;
                                         }
                                         else
                                         {
@@ -503,6 +510,7 @@ namespace Selsarix
                                         // As in SetNodeValues, unparsable text gives a share of 0
                                         // rather than 100.
                                         bool isInt = decimal.TryParse(xr.ReadElementContentAsString(), out _tryShareOfIncome);
+                                        consumed = true;
                                         if (isInt)
                                         {
                                             _ShareOfIncome = _tryShareOfIncome;
