@@ -470,7 +470,7 @@ namespace Selsarix
                     // more than once, its last value wins.
                     DataRow row = TransactionDataHelper.NewTransactionRow(tList.rmList);
                     
-                    while (xr.Read())
+                    while (!xr.EOF)
                     {
                         if (xr.NodeType == System.Xml.XmlNodeType.Element)
                         {
@@ -530,8 +530,13 @@ namespace Selsarix
                                     }
                                     row.SetField<decimal>("Value2", intl);
                                     break;
+                                default:
+                                    xr.Read();
+                                    break;
                             }
                         } // end element block
+                        else
+                            xr.Read();
                     } // end xr loop
 
                     // The ID, ProfileID and ProfileDataID are set after reading, so fields in the
