@@ -571,8 +571,10 @@ namespace Selsarix
                 if (xr != null)
                 {
                     DataRow row = TransactionDataHelper.NewTransactionRow(tList.rmList);
-                    while (xr.Read())
+                    bool bAdvanced = false;
+                    while (bAdvanced || xr.Read())
                     {
+                        bAdvanced = false;
                         switch (xr.NodeType)
                         {
                             case XmlNodeType.Element: // The node is an element.
@@ -580,6 +582,7 @@ namespace Selsarix
                                 {
                                     case "date":
                                         string _date = xr.ReadElementContentAsString();
+                                        bAdvanced = true;
                                         // Only a ten-character date that also parses is kept, and
                                         // it is stored as yyyyMMdd. Anything else falls back to
                                         // the profile's start date.
@@ -596,12 +599,14 @@ namespace Selsarix
                                         break;
                                     case "description":
                                         string _desc = xr.ReadElementContentAsString();
+                                        bAdvanced = true;
                                         // The description is stored exactly as it was read, with
                                         // no encoding step.
                                         row.SetField<string>("Text1", _desc);
                                         break;
                                     case "gross_interest":
                                         string _gross = xr.ReadElementContentAsString();
+                                        bAdvanced = true;
                                         dgrs = 0;
                                         if (!decimal.TryParse(_gross, out dgrs))
                                         {
@@ -612,6 +617,7 @@ namespace Selsarix
                                         break;
                                     case "tfn_tax_withheld":
                                         string _tax = xr.ReadElementContentAsString();
+                                        bAdvanced = true;
                                         dtax = 0;
                                         if (!decimal.TryParse(_tax, out dtax))
                                         {
