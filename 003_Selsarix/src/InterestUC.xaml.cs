@@ -101,7 +101,10 @@ namespace Selsarix
                     MessageBox.Show("There is a problem with this profile. Taxstar is unable to retrieve or create a " + _WorkpaperType + ".", "Load failed", MessageBoxButton.OK, MessageBoxImage.Error);
                 }
 
-                SetVisibility();
+                if (_Profile != null)
+                {
+                    SetVisibility();
+                }
 
                 hasInitialised = true;
             }
@@ -347,9 +350,9 @@ namespace Selsarix
 
                     try
                     {
-                        // The existence check uses the institution text. If a match exists, an
+                        // The existence check uses the description text. If a match exists, an
                         // existing account saves anyway, but a new one is refused.
-                        if (!ProfileDataHelper.ExistsProfileDataItem(_ProfileID, _AssetDetails, txtInstitution.Text))
+                        if (!ProfileDataHelper.ExistsProfileDataItem(_ProfileID, _AssetDetails, txtDescription.Text))
                         {
                             int iIndex = -1;
                             SaveData();
