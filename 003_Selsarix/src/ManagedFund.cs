@@ -252,8 +252,10 @@ namespace Selsarix
             {
                 if (xr != null)
                 {
-                    while (xr.Read())
+                    bool advanced = false;
+                    while (advanced || xr.Read())
                     {
+                        advanced = false;
                         if (xr.NodeType == XmlNodeType.Element)
                         {
                             decimal o;
@@ -263,27 +265,33 @@ namespace Selsarix
                                 // its end tag, and leaves the reader on the following node.
                                 case "managed_fund_name":
                                     _Name = xr.ReadElementContentAsString();
+                                    advanced = true;
                                     _isDirty = true;
                                     break;
                                 case "owners_names":
                                     _Owner = xr.ReadElementContentAsString();
+                                    advanced = true;
                                     _isDirty = true;
                                     break;
                                 case "investor_customer_number":
                                     _Number = xr.ReadElementContentAsString();
+                                    advanced = true;
                                     _isDirty = true;
                                     break;
                                 case "security_code":
                                     _Code = xr.ReadElementContentAsString();
+                                    advanced = true;
                                     _isDirty = true;
                                     break;
                                 case "trust_type":
                                     _TrustType = xr.ReadElementContentAsString();
+                                    advanced = true;
                                     _isDirty = true;
                                     break;
                                 // As with the load path, an unparseable share becomes 100.
                                 case "ownership_share":
                                     o = 100;
+                                    advanced = true;
                                     if (!decimal.TryParse(xr.ReadElementContentAsString(), out o))
                                     {
                                         _Ownership = 100;
