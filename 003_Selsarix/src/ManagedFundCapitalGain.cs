@@ -442,8 +442,10 @@ namespace Selsarix
 			{
                 if (xr != null)
                 {
-                    while (xr.Read())
+                    bool consumed = false;
+                    while (consumed || xr.Read())
                     {
+                        consumed = false;
                         switch (xr.NodeType)
                         {
                             case XmlNodeType.Element:
@@ -461,6 +463,7 @@ namespace Selsarix
                                         else
                                             _GrossIndexed = 0M;
                                         _isDirty = true;
+                                        consumed = true;
                                         break;
                                     case "gross_discount":
                                         decimal num2 = 0M;
@@ -469,6 +472,7 @@ namespace Selsarix
                                         else
                                             _GrossDiscount = 0M;
                                         _isDirty = true;
+                                        consumed = true;
                                         break;
                                     case "gross_other":
                                         decimal num3 = 0M;
@@ -477,6 +481,7 @@ namespace Selsarix
                                         else
                                             _GrossOther = 0M;
                                         _isDirty = true;
+                                        consumed = true;
                                         break;
                                     case "net_capital_gain":
                                         decimal num4 = 0M;
@@ -485,6 +490,7 @@ namespace Selsarix
                                         else
                                             _NetGain = 0M;
                                         _isDirty = true;
+                                        consumed = true;
                                         break;
                                     case "tax_deferred_distribution":
                                         decimal num5 = 0M;
@@ -493,6 +499,7 @@ namespace Selsarix
                                         else
                                             _Deferred = 0M;
                                         _isDirty = true;
+                                        consumed = true;
                                         break;                                    
                                 }
                                 break;
