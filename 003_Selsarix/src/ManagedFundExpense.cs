@@ -514,7 +514,7 @@ namespace Selsarix
                 {
                     DataRow row = TransactionDataHelper.NewTransactionRow(tList.rmList);
 
-                    while (xr.Read())
+                    while (!xr.EOF && (xr.NodeType == XmlNodeType.Element || xr.Read()))
                     {
                         switch (xr.NodeType)
                         {
@@ -573,6 +573,9 @@ namespace Selsarix
                                             row.SetField<decimal>("Value2", 0);
                                         else
                                             row.SetField<decimal>("Value2", iAmt);
+                                        break;
+                                    default:
+                                        xr.Read();
                                         break;
                                 }
 
