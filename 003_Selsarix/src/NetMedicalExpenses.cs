@@ -458,7 +458,7 @@ namespace Selsarix
                 {
                     DataRow row = TransactionDataHelper.NewTransactionRow(tList.rmList);
 
-                    while (xr.Read())
+                    while (!xr.EOF)
                     {
                         if (xr.NodeType == XmlNodeType.Element)
                         {
@@ -510,8 +510,13 @@ namespace Selsarix
                                     else
                                         row.SetField<decimal>("Value3", 0);
                                     break;
+                                default:
+                                    xr.Read();
+                                    break;
                             }
                         }
+                        else
+                            xr.Read();
                     }
 
                     // ID and ownership are set after reading, so every imported row gets a new
