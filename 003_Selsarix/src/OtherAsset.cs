@@ -277,8 +277,10 @@ namespace Selsarix
             {
                 if (xr != null)
                 {
-                    while (xr.Read())
+                    bool advanced = false;
+                    while (advanced || xr.Read())
                     {
+                        advanced = false;
                         if (xr.NodeType == XmlNodeType.Element)
                         {
                             switch (xr.Name)
@@ -291,14 +293,17 @@ namespace Selsarix
                                     break;
                                 case "asset_name":
                                     this._Name = xr.ReadElementContentAsString();
+                                    advanced = true;
                                     this._isDirty = true;
                                     break;
                                 case "owners_names":
                                     this._Owner = xr.ReadElementContentAsString();
+                                    advanced = true;
                                     this._isDirty = true;
                                     break;
                                 case "asset_description":
                                     this._Description = xr.ReadElementContentAsString();
+                                    advanced = true;
                                     this._isDirty = true;
                                     break;
                                 // An unparsable share becomes 100, as in SetNodeValues, and still
@@ -315,6 +320,7 @@ namespace Selsarix
                                         this._Ownership = dec;
                                         this._isDirty = true;
                                     }
+                                    advanced = true;
                                     break;
                             }
 
