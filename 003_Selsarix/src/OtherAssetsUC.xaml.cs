@@ -283,7 +283,11 @@ namespace Selsarix
                             int newIndex = -1;
                             int i;
                             SaveData();
+                            if (_IsDirty)
+                                return;
                             _OldDisplayName = _DisplayName;
+                            if (!_isNew && comboSelect.SelectedIndex != -1)
+                                dtSelectList.Rows[comboSelect.SelectedIndex]["DisplayName"] = _DisplayName;
 
                             // A new asset was saved with its details only, so the list is
                             // reloaded, the combo moved to the new row, and the cost, sales and
@@ -314,7 +318,8 @@ namespace Selsarix
                         }
                         else
                         {
-                            if (_isNew)
+                            // The lookup ignores case, so a change of case alone still finds this record.
+                            if (_isNew || string.Compare(_DisplayName, _OldDisplayName, true) != 0)
                             {
                                 MessageBox.Show("The name chosen has been used for this profile. Please change the name and save again.", "Save failed", MessageBoxButton.OK, MessageBoxImage.Error);
                             }
@@ -381,6 +386,12 @@ namespace Selsarix
                             if (!_isNew)
                             {
                                 SetDisplayName();
+                                _CapCost.Ownership = _Details.Ownership;
+                                _CapCost.DoTotals();
+                                SetCapCostTotals();
+                                _CapSales.Ownership = _Details.Ownership;
+                                _CapSales.DoTotals();
+                                SetCapSalesTotals();
                                 PopulateToSummary();
                                 PopulateFromSummary();
                             }
