@@ -510,7 +510,11 @@ namespace Selsarix
                     String strnodevalue;
                     row = TransactionDataHelper.NewTransactionRow(tList.rmList);
 
-                    while (xr.Read())
+                    // ReadElementContentAsString leaves the reader on the next node, so a field
+                    // element found there is handled before reading on.
+                    while ((xr.NodeType == XmlNodeType.Element &&
+                            (xr.Name == "date" || xr.Name == "description" || xr.Name == "share_percentage_expenses" ||
+                             xr.Name == "amount_paid" || xr.Name == "share_expenses")) || xr.Read())
                     {
                         if (xr.NodeType == XmlNodeType.Element)
                         {
