@@ -402,8 +402,10 @@ namespace Selsarix
                 {
                     DataRow dr = TransactionDataHelper.NewTransactionRow(tList.rmList);
 
-                    while (xr.Read())
+                    bool readNext = true;
+                    while (readNext ? xr.Read() : !xr.EOF)
                     {
+                        readNext = true;
                         switch (xr.NodeType)
                         {
                             case XmlNodeType.Element:
@@ -411,6 +413,7 @@ namespace Selsarix
                                 {
                                     case "date":
                                         string strDate = xr.ReadElementContentAsString();
+                                        readNext = false;
                                         // Only a 10-character date is parsed. Any other length, or
                                         // a parse failure, uses the profile start date. The date
                                         // is stored in the yyyyMMdd form that
@@ -428,10 +431,12 @@ namespace Selsarix
                                         break;
                                     case "description":
                                         string sDesc = xr.ReadElementContentAsString();
+                                        readNext = false;
                                         dr.SetField("Text1", sDesc);
                                         break;
                                     case "gross_amount":
                                         string sAmt = xr.ReadElementContentAsString();
+                                        readNext = false;
                                         tempValue = 0;
                                         // An unparseable gross_amount is stored as 0m so Value1
                                         // always holds a decimal.
