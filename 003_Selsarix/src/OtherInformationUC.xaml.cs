@@ -188,23 +188,23 @@ namespace Selsarix
         /// </summary>
         public void SaveData()
         {
-            // Sections are saved in this fixed order. The first exception stops the rest from
-            // saving and is swallowed without any message, so a failure early in the list silently
-            // skips every later section.
-            try
+            // Sections are saved in this fixed order. A section that throws does not stop the
+            // later ones; the messages of all that threw are passed on to the caller together.
+            string errors = "";
+            foreach (Action save in new Action[] { profChildCare.SaveData, profChildCareProviders.SaveData,
+                profMedicalExpenses.SaveData, profOtherIncome.SaveData, profStudentLoan.SaveData, profOtherCredits.SaveData })
             {
-                profChildCare.SaveData();
-                profChildCareProviders.SaveData();
-                profMedicalExpenses.SaveData();
-                profOtherIncome.SaveData();
-                profStudentLoan.SaveData();
-                profOtherCredits.SaveData();
-                
+                try
+                {
+                    save();
+                }
+                catch (Exception ex)
+                {
+                    errors += ex.Message + Environment.NewLine;
+                }
             }
-            catch (Exception)
-            {
-              
-            }
+            if (errors != "")
+                throw new Exception(errors.TrimEnd());
         }
 
         private void tabChildCareProviders_GotFocus(object sender, RoutedEventArgs e)
