@@ -447,9 +447,9 @@ namespace Selsarix
             table.SetEdge(0, 0, 2, 0, Edge.Box, BorderStyle.Single, 0.75, Color.Empty);
 
             Row rowDetail;
-            // The non-short-circuit & means this row is printed only when both unit values are
-            // non-empty. If either one is blank, the whole row is left out.
-            if (_StreetAddress.AddressUnitApt != "" & _PostalAddress.AddressUnitApt != "")
+            // With |, this row is printed when either unit value is non-empty. The blank side
+            // then shows an empty cell.
+            if (_StreetAddress.AddressUnitApt != "" | _PostalAddress.AddressUnitApt != "")
             {
                 rowDetail = table.AddRow();
                 row.Format.Font.Size = 10;
