@@ -332,13 +332,16 @@ namespace Selsarix
                 if (xr != null)
                 {
                     DateTime dummyDate;
-                    while (xr.Read())
+                    bool advanced = false;
+                    while (advanced || xr.Read())
                     {
+                        advanced = false;
                         // Every element in the whole stream is matched by name regardless of its
                         // parent, so an element with the same name elsewhere in the return also
                         // overwrites the field; the last one read wins.
                         if (xr.NodeType == System.Xml.XmlNodeType.Element)
                         {
+                            advanced = true;
                             // Element names here are lower case and differ from the saved names
                             // ("surname" maps to LastName, "initial" to OtherNames, "telephone" to
                             // Phone). No element fills Mobile, so an import keeps any mobile
@@ -368,7 +371,7 @@ namespace Selsarix
                                     // This value is always replaced by TryParse before it is read.
                                     dummyDate = DateTime.Today.Date;
                                     // ReadElementContentAsString already advances the reader past
-                                    // the element, so the outer Read moves on to the next node; an
+                                    // the element, so the loop skips its own Read for the next node; an
                                     // unparsable date falls back to today, as on load.
                                     if (!DateTime.TryParse(xr.ReadElementContentAsString(), out dummyDate))
                                     {
@@ -395,6 +398,9 @@ namespace Selsarix
                                 case "email":
                                     _Email = xr.ReadElementContentAsString();
                                     _isDirty = true;
+                                    break;
+                                default:
+                                    advanced = false;
                                     break;
                             }
                         }
