@@ -755,8 +755,10 @@ namespace Selsarix
 			{
 				if(xr != null)
 				{
-					while (xr.Read())
+					bool blnAdvanced = false;
+					while (blnAdvanced || xr.Read())
 					{
+						blnAdvanced = false;
 						if (xr.NodeType == XmlNodeType.Element)
 						{
 							switch (xr.Name)
@@ -765,6 +767,7 @@ namespace Selsarix
                                     if (!txc.StoreTFN)
                                         break;
 									_TFN = xr.ReadElementContentAsString();
+									blnAdvanced = true;
 									// We don't allow for spaces in the TFN so remove them
 									_TFN = _TFN.Replace(" ", "");
 									// Tell the software there have been changes
@@ -772,41 +775,50 @@ namespace Selsarix
 									break;
 								case "australian_business_number":
 									_ABN = xr.ReadElementContentAsString();
+									blnAdvanced = true;
 									// We don't allow for spaces in the ABN so remove them
 									_ABN = _ABN.Replace(" ", "");
 									_isDirty = true;
 									break;
 								case "tax_contact":
 									_AgentContact = xr.ReadElementContentAsString();
+									blnAdvanced = true;
 									_isDirty = true;
 									break;
 								case "tax_agent":
 									_AgentName = xr.ReadElementContentAsString();
+									blnAdvanced = true;
 									_isDirty = true;
 									break;
 								case "client_reference":
 									_Reference = xr.ReadElementContentAsString();
+									blnAdvanced = true;
 									_isDirty = true;
 									break;
 								case "account_name":
 									_AccountName = xr.ReadElementContentAsString();
+									blnAdvanced = true;
 									break;
 								case "bsb":
 									_AccountBSB = xr.ReadElementContentAsString();
+									blnAdvanced = true;
 									_isDirty = true;
 									break;
 								case "account_number":
                                     if (!txc.StoreAccountNumber)
                                         break;
 									_AccountNumber = xr.ReadElementContentAsString();
+									blnAdvanced = true;
 									_isDirty = true;
 									break;
 								case "exemption_entitlement":
 									_MedicareExemption = xr.ReadElementContentAsString() == "True";
+									blnAdvanced = true;
 									_isDirty = true;
 									break;
 								case "private_health_insurance":
 									_HealthInsurance = xr.ReadElementContentAsString() == "True";
+									blnAdvanced = true;
 									_isDirty = true;
 									break;
 								default:
