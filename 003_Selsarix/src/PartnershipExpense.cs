@@ -449,7 +449,7 @@ namespace Selsarix
                 if (xr != null)
                 {
                     DataRow dr = TransactionDataHelper.NewTransactionRow(tList.rmList);
-                    while (xr.Read())
+                    while (!xr.EOF)
                     {
                         if (xr.NodeType == XmlNodeType.Element)
                         {
@@ -508,8 +508,13 @@ namespace Selsarix
                                     else
                                         dr.SetField<decimal>("Value2", dResult);
                                     break;
+                                default:
+                                    xr.Read();
+                                    break;
                             }
                         }
+                        else
+                            xr.Read();
                     }
                     dr.SetField<string>("ID", Guid.NewGuid().ToString());
                     dr.SetField<string>("ProfileID", _ProfileID);
