@@ -423,7 +423,8 @@ namespace Selsarix
                 {
                     // ReadElementContentAsString moves the reader past the element it reads, so
                     // this loop goes on from the next node without skipping a sibling.
-                    while (xr.Read())
+                    xr.Read();
+                    while (!xr.EOF)
                     {
 
                         switch (xr.NodeType)
@@ -470,15 +471,18 @@ namespace Selsarix
                                         else { _TFNTax = 0; }
                                         break;
                                     default:
+                                        xr.Read();
                                         break;
                                 }
                                 break;
                             default:
+                                xr.Read();
                                 break;
                         }
                     }
                     // The item is marked dirty after any import that had a reader, even if no
                     // known element was found. A null reader changes nothing.
+                    SetShareIncome();
                     _isDirty = true;
                 }
             }
