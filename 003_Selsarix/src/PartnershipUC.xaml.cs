@@ -141,8 +141,7 @@ namespace Selsarix
         {
             // _isSet is cleared for the whole load, so filling the text boxes raises no dirty
             // state. It is restored even though an exception is rethrown, because the catch block
-            // wraps the exception and returns without restoring it... only on success is it
-            // restored.
+            // restores it before wrapping and rethrowing the exception.
             _isSet = false;
             if (_ProfileID != "")
             {
@@ -162,6 +161,7 @@ namespace Selsarix
                 }
                 catch (Exception exc)
                 {
+                    _isSet = true;
                     throw (new TXDataException(ErrorSeverity.Error, exc.Source, "Partnership getdata error", exc.Message));
                 }
             }
@@ -668,6 +668,7 @@ namespace Selsarix
                 _isSet = false;
                 _DisplayName = "";
                 _OldDisplayName = "";
+                comboSelect.ItemsSource = dtSelectList.DefaultView;
                 comboSelect.SelectedIndex = -1;
                 comboSelect.IsEnabled = false;
                 DisableData();
@@ -706,12 +707,14 @@ namespace Selsarix
                         // A record is looked up by profile, the "Partnership Details" item type
                         // and its display name. If no record has this name, the save is either a
                         // new record or a rename of the current one. If one does, it may be the
-                        // record being edited, which is saved in place, or a clash for a new
-                        // record, which is refused.
+                        // record being edited, which is saved in place, or a clash for a new or
+                        // renamed record, which is refused.
                         if (!ProfileDataHelper.ExistsProfileDataItem(_ProfileID, _AssetDetails, _DisplayName))
                         {
                             int intItem = -1;
                             SaveData();
+                            if (_IsDirty)
+                            { return; }
                             _OldDisplayName = _DisplayName;
                             // A new record saves only its details, because the income, expense and
                             // capital objects are not built for it. Once the details exist, the
@@ -749,7 +752,8 @@ namespace Selsarix
                         }
                         else
                         {
-                            if (_isNew)
+                            // The lookup ignores case, so a change of case alone still finds this record.
+                            if (_isNew || string.Compare(_DisplayName, _OldDisplayName, true) != 0)
                             {
                                 System.Windows.MessageBox.Show("The name chosen has been used for this profile. Please change the name and save again.", "Save failed", System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Error);
                             }
