@@ -631,8 +631,10 @@ namespace Selsarix
             {
                 if (xr != null)
                 {
-                    while (xr.Read())
+                    bool advanced = false;
+                    while (advanced || xr.Read())
                     {
+                        advanced = xr.NodeType == XmlNodeType.Element;
                         if (xr.NodeType == XmlNodeType.Element)
                         {
                             switch (xr.Name)
@@ -766,6 +768,7 @@ namespace Selsarix
                                     }
                                     break;
                                 case "lump_sum_a_type": _LumpSumAType = TX15Importer.StripString(xr.ReadElementContentAsString()); break;
+                                default: advanced = false; break;
 
                             }
                         }
