@@ -452,6 +452,12 @@ namespace Selsarix
             {
                 btnNew.IsEnabled = true;
             }
+            // Cancelling also abandons a pending new dependant.
+            if (_isSpouseNew == true)
+            {
+                _isSpouseNew = false;
+                comboFamilyMember.IsEnabled = true;
+            }
             ClearData();
             try
             {
@@ -462,11 +468,6 @@ namespace Selsarix
                 MessageBox.Show("An error occurred reading the data. Message is:\n\n" + ce.Message, "Error",
                 MessageBoxButton.OK, MessageBoxImage.Error);
 
-            }
-            // Cancelling also abandons a pending new dependant.
-            if (_isSpouseNew == true)
-            {
-                _isSpouseNew = false;
             }
         }
 
@@ -851,6 +852,7 @@ namespace Selsarix
                     {
                         // _PDSpouse must already be loaded here. If it is null, the exception is
                         // caught and shown as a read error, and the switch does not happen.
+                        SetSpouseMembers();
                         _PDSpouse.Save();
                     }
 
@@ -937,7 +939,8 @@ namespace Selsarix
         
 
         /// <summary>
-        /// Both branches reset the period to the profile's start and end dates. "Yes" locks the two
+        /// Both branches reset the period to the profile's start and end dates, except that "No"
+        /// keeps the dates while a dependant is being loaded. "Yes" locks the two
         /// dates. "No" unlocks them for editing. No selection counts as "No".
         /// </summary>
         private void comboFamilyFullYear_SelectionChanged(object sender, SelectionChangedEventArgs e)
@@ -970,10 +973,13 @@ namespace Selsarix
             }
             else
             {
-                dpSpouseDateFrom.SelectedDate = _Profile.StartDate;
-                dpSpouseDateFrom.DisplayDate = _Profile.StartDate;
-                dpSpouseDateTo.SelectedDate = _Profile.EndDate;
-                dpSpouseDateTo.DisplayDate = _Profile.EndDate;
+                if (_isSpouseSet)
+                {
+                    dpSpouseDateFrom.SelectedDate = _Profile.StartDate;
+                    dpSpouseDateFrom.DisplayDate = _Profile.StartDate;
+                    dpSpouseDateTo.SelectedDate = _Profile.EndDate;
+                    dpSpouseDateTo.DisplayDate = _Profile.EndDate;
+                }
                 dpSpouseDateFrom.IsEnabled = true;
                 dpSpouseDateFrom.Foreground = Brushes.Black;
                 dpSpouseDateTo.IsEnabled = true;
@@ -1549,8 +1555,8 @@ namespace Selsarix
                 {
                     txtRelationshipUS.Text = _PDSpouse.Relationship;
                 }
-                txtLivingArrangements.Text = _PDSpouse.DependantLivingArrangements;
                 comboLivingArrangements.SelectedIndex = -1;
+                txtLivingArrangements.Text = _PDSpouse.DependantLivingArrangements;
 
                 if (txtLivingArrangements.Text != "")
                 {
