@@ -194,10 +194,9 @@ namespace Selsarix
         public static bool DeleteItems(string strProfileID, string strWorkpaperType, string strDisplay)
         {
             bool blnReturn = true;
-            // This lookup does not filter on Workpaper, so it can find an item from a different
-            // workpaper than the delete does. It must run before the delete, while the row still
-            // exists, to capture its ID.
-            string strSQL = ProfileDataSelectBase() + " WHERE DisplayName='" + SqlValue(strDisplay) + "' AND ProfileID='" + SqlValue(strProfileID) + "'";
+            // This lookup uses the same filter as the delete, so it finds an item being deleted.
+            // It must run before the delete, while the row still exists, to capture its ID.
+            string strSQL = ProfileDataSelectBase() + " WHERE DisplayName='" + SqlValue(strDisplay) + "' AND ProfileID='" + SqlValue(strProfileID) + "' AND Workpaper='" + SqlValue(strWorkpaperType) + "'";
             try
             {
                 SQLCEDatabase sqlData = new SQLCEDatabase("TaxstarData");
