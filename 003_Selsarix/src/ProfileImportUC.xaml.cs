@@ -289,6 +289,7 @@ namespace Selsarix
 			//Load in the file
 			if (result == true)
 			{
+				XmlTextReader reader = null;
 				try
 				{
 					// Open document
@@ -296,7 +297,7 @@ namespace Selsarix
                     if (File.Exists(fileName) == true)
                     {
                         //Load taxstar interchange file
-                        XmlTextReader reader = new XmlTextReader(fileName);
+                        reader = new XmlTextReader(fileName);
                         // A null resolver stops the reader from loading external resources, such
                         // as a DTD, that the file refers to.
                         reader.XmlResolver = null;
@@ -309,11 +310,13 @@ namespace Selsarix
                         BackgroundWorker worker = (BackgroundWorker)sender;
 
                         int count = 0;
+                        bool advanced = false;
                         // Leaving on cancelled only takes effect after the current node has been
                         // handled. A Cancel choice returns from the method at once instead.
-                        while (reader.Read() && cancelled == false)
+                        while (((advanced && !reader.EOF) || reader.Read()) && cancelled == false)
                         {
                             count++;
+                            xmlString = "";
                             string message = "Importing Profile " + p.ProfileName + ". Processed {0} ...";
                             message = string.Format(message, count);
 
@@ -932,6 +935,10 @@ namespace Selsarix
                                     break;
                             }
 
+                            // ReadOuterXml leaves the reader on the node after the element, so
+                            // that node is handled next without another Read.
+                            advanced = xmlString != "";
+
                             // A cancel from the dialog stops the loop without setting cancelled,
                             // so the completion message is still shown.
                             if (worker.CancellationPending == true)
@@ -962,6 +969,13 @@ namespace Selsarix
 					// Any failure, including a malformed file, is wrapped in a fatal data
 					// exception. Rows saved before the failure are kept.
 					throw new TXDataException(ErrorSeverity.Fatal, excp.Source, "ProfileImport error", excp.Message);
+				}
+				finally
+				{
+					if (reader != null)
+					{
+						reader.Close();
+					}
 				}
 			}
 		}
