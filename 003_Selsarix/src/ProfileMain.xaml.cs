@@ -1116,48 +1116,59 @@ namespace Selsarix
 
         /// <summary>
         /// Every section control is saved, visible or not, in alphabetical order. An exception in
-        /// one stops the calls after it, and the exception is not passed on.
+        /// one does not stop the calls after it; the errors are shown to the user together at the
+        /// end, not passed on.
         /// </summary>
         private void SaveData()
         {
+            string errors = "";
+            // Each call is assumed to write that section's data for the current profile.
+            SaveSection(() => profAllowances.SaveData(), ref errors);
+            SaveSection(() => profAUGovPensions.SaveData(), ref errors);
+            SaveSection(() => profAUOtherPensions.SaveData(), ref errors);
+            SaveSection(() => profBusiness.SaveData(), ref errors);
+            SaveSection(() => profCapDeprecItems.SaveData(), ref errors);
+            SaveSection(() => profChildCare.SaveData(), ref errors);
+            SaveSection(() => profEducationExpenses.SaveData(), ref errors);
+            SaveSection(() => profEmploymentRelated.SaveData(), ref errors);
+            SaveSection(() => profETP.SaveData(), ref errors);
+            SaveSection(() => profFiles.SaveData(), ref errors);
+            SaveSection(() => profForeignIncome.SaveData(), ref errors);
+            SaveSection(() => profFund.SaveData(), ref errors);
+            SaveSection(() => profGiftsDonations.SaveData(), ref errors);
+            SaveSection(() => profInterest.SaveData(), ref errors);
+            SaveSection(() => profMedicalExpenses.SaveData(), ref errors);
+            SaveSection(() => profNotes.SaveData(), ref errors);
+            SaveSection(() => profOtherAsset.SaveData(), ref errors);
+            SaveSection(() => profOtherExpenses.SaveData(), ref errors);
+            SaveSection(() => profOtherIncome.SaveData(), ref errors);
+            SaveSection(() => profPartnership.SaveData(), ref errors);
+            SaveSection(() => profPaymentSummary.SaveData(), ref errors);
+            SaveSection(() => profPersonalDetails.SaveData(), ref errors);
+            SaveSection(() => profPersonalServices.SaveData(), ref errors);
+            SaveSection(() => profProperty.SaveData(), ref errors);
+            SaveSection(() => profShares.SaveData(), ref errors);
+            SaveSection(() => profStudentLoan.SaveData(), ref errors);
+            SaveSection(() => profTaxRelated.SaveData(), ref errors);
+            SaveSection(() => profUnion.SaveData(), ref errors);
+            SaveSection(() => profVehicle.SaveData(), ref errors);
+            if (errors != "")
+            {
+                MessageBox.Show("Taxstar encountered an error saving the profile data. Some changes may not have been saved. Message is: "
+                    + errors, "Error saving data", System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Error);
+            }
+        }
+
+        private void SaveSection(Action save, ref string errors)
+        {
             try
             {
-                // Each call is assumed to write that section's data for the current profile.
-                profAllowances.SaveData();
-                profAUGovPensions.SaveData();
-                profAUOtherPensions.SaveData();
-                profBusiness.SaveData();
-                profCapDeprecItems.SaveData();
-                profChildCare.SaveData();
-                profEducationExpenses.SaveData();
-                profEmploymentRelated.SaveData();
-                profETP.SaveData();
-                profFiles.SaveData();
-                profForeignIncome.SaveData();
-                profFund.SaveData();
-                profGiftsDonations.SaveData();
-                profInterest.SaveData();
-                profMedicalExpenses.SaveData();
-                profNotes.SaveData();
-                profOtherAsset.SaveData();
-                profOtherExpenses.SaveData();
-                profOtherIncome.SaveData();
-                profPartnership.SaveData();
-                profPaymentSummary.SaveData();
-                profPersonalDetails.SaveData();
-                profPersonalServices.SaveData();
-                profProperty.SaveData();
-                profShares.SaveData();
-                profStudentLoan.SaveData();
-                profTaxRelated.SaveData();
-                profUnion.SaveData();
-                profVehicle.SaveData();            
+                save();
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-                
+                errors += ex.Message + Environment.NewLine;
             }
-
         }
 
         /// <summary>
