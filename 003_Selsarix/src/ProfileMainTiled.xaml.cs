@@ -356,33 +356,52 @@ namespace Selsarix
         }
 
         /// <summary>
-        /// Saves only the sections that have been opened. The first section that throws stops the
-        /// saves after it, and the error is not reported.
+        /// Saves only the sections that have been opened. A section that throws does not stop the
+        /// saves after it, and the errors are reported together at the end.
         /// </summary>
         private void SaveData()
         {
+            string errors = "";
             try
             {
-                if (profBudget != null) profBudget.SaveData();
-                if (profBusiness != null) profBusiness.SaveData();
-                if (profEmployment != null) profEmployment.SaveData();
-                if (profEmploymentUSA != null) profEmploymentUSA.SaveData();
-                if (profFiles != null) profFiles.SaveData();
-                if (profFunds != null) profFunds.SaveData();
-                if (profInterest != null) profInterest.SaveData();
-                if (profNotes != null) profNotes.SaveData();
-                if (profOtherCapital != null) profOtherCapital.SaveData();
-                if (profOtherExpensesAll != null) profOtherExpensesAll.SaveData();
-                if (profOtherInfo != null) profOtherInfo.SaveData();
-                if (profPartnerships != null) profPartnerships.SaveData();
-                if (profPersonal != null) profPersonal.SaveData();
-                if (profProperties != null) profProperties.SaveData();
-                if (profShares != null) profShares.SaveData();
-                if (profVehicles != null) profVehicles.SaveData();
-                if (profIncomeOS != null) profIncomeOS.SaveData();
+                if (profBudget != null) SaveSection(() => profBudget.SaveData(), ref errors);
+                if (profBusiness != null) SaveSection(() => profBusiness.SaveData(), ref errors);
+                if (profEmployment != null) SaveSection(() => profEmployment.SaveData(), ref errors);
+                if (profEmploymentUSA != null) SaveSection(() => profEmploymentUSA.SaveData(), ref errors);
+                if (profFiles != null) SaveSection(() => profFiles.SaveData(), ref errors);
+                if (profFunds != null) SaveSection(() => profFunds.SaveData(), ref errors);
+                if (profInterest != null) SaveSection(() => profInterest.SaveData(), ref errors);
+                if (profNotes != null) SaveSection(() => profNotes.SaveData(), ref errors);
+                if (profOtherCapital != null) SaveSection(() => profOtherCapital.SaveData(), ref errors);
+                if (profOtherExpensesAll != null) SaveSection(() => profOtherExpensesAll.SaveData(), ref errors);
+                if (profOtherInfo != null) SaveSection(() => profOtherInfo.SaveData(), ref errors);
+                if (profPartnerships != null) SaveSection(() => profPartnerships.SaveData(), ref errors);
+                if (profPersonal != null) SaveSection(() => profPersonal.SaveData(), ref errors);
+                if (profProperties != null) SaveSection(() => profProperties.SaveData(), ref errors);
+                if (profShares != null) SaveSection(() => profShares.SaveData(), ref errors);
+                if (profVehicles != null) SaveSection(() => profVehicles.SaveData(), ref errors);
+                if (profIncomeOS != null) SaveSection(() => profIncomeOS.SaveData(), ref errors);
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                errors += ex.Message + Environment.NewLine;
+            }
+
+            if (errors != "")
+            {
+                MessageBox.Show("Taxstar encountered an error saving the Profile. Message is: " + errors, "Error saving Profile", MessageBoxButton.OK, MessageBoxImage.Error);
+            }
+        }
+
+        private void SaveSection(Action save, ref string errors)
+        {
+            try
+            {
+                save();
+            }
+            catch (Exception ex)
+            {
+                errors += ex.Message + Environment.NewLine;
             }
         }
 
