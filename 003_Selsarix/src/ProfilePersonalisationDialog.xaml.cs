@@ -309,6 +309,7 @@ namespace Selsarix
             // Both buttons are disabled even if the reload failed.
             btnCancel.IsEnabled = false;
             btnOk.IsEnabled = false;
+            _IsDirty = false;
         }
 
         private void btnDefault_Click(object sender, RoutedEventArgs e)
@@ -345,10 +346,12 @@ namespace Selsarix
         }
 
         /// <summary>
-        /// Both Checked and Unchecked are wired to this handler, so any toggle counts as a change.
+        /// Both Checked and Unchecked are wired to this handler, so any toggle counts as a change,
+        /// except while the settings are being loaded (_isSet false).
         /// </summary>
         private void Setting_Checked(object sender, RoutedEventArgs e)
         {
+            if (!_isSet) return;
             _IsDirty = true;
             btnOk.IsEnabled = true;
             btnCancel.IsEnabled = true;
