@@ -175,23 +175,25 @@ namespace Selsarix {
             string strL = "";
 
             if (xr != null) {
-               while (xr.Read()) {
+               xr.Read();
+               while (!xr.EOF) {
                   if (xr.NodeType == XmlNodeType.Element) {
                      switch (xr.Name) {
                         case "ID": //ID for the row
                            strL = xr.ReadElementContentAsString();
                            dr.SetField<string>("ID", strL);
-                           break;
+                           continue;
                         case "AssetName": //the GUID of the expected name for the workpaper
                            strL = xr.ReadElementContentAsString();
                            dr.SetField<string>("AssetName", strL);
-                           break;
+                           continue;
                         case "DisplayName": //the display name of the workpaer (for serialized)
                            strL = xr.ReadElementContentAsString();
                            dr.SetField<string>("DisplayName", strL);
-                           break;
+                           continue;
                      }
                   }
+                  xr.Read();
                }
                // The row is added even when no fields were found. If rmList holds an ID key, a
                // missing or repeated ID makes Add throw, and the catch below rethrows it.
