@@ -896,7 +896,7 @@ namespace Selsarix
             {
                 if (xr != null)
                 {
-                    while (xr.Read())
+                    while (!xr.EOF)
                     {
                         if (xr.NodeType == XmlNodeType.Element)
                         {
@@ -905,7 +905,7 @@ namespace Selsarix
                             {case "owners_names":
                                     {
                                         // ReadElementContentAsString moves the reader past the
-                                        // element's end tag before the loop's next Read call.
+                                        // element's end tag, so the loop does not read again.
                                         this._Owner = xr.ReadElementContentAsString();
                                         _isDirty = true;
                                         break;
@@ -985,13 +985,18 @@ namespace Selsarix
                                 // The valuation elements are recognised but not read, so their
                                 // values are not imported.
                                 case "date_property_valuation":
+                                    xr.Read();
                                     break;
                                 case "date_property_value":
+                                    xr.Read();
                                     break;
                                 default:
+                                     xr.Read();
                                      break;
                             }
                         }
+                        else
+                            xr.Read();
                     }
                 }
             }
