@@ -510,8 +510,10 @@ namespace Selsarix
                     // The whole reader is consumed into a single transaction row. If an element
                     // repeats, the later value overwrites the earlier one. Elements with other
                     // names are ignored.
-                    while (xr.Read())
+                    bool _read = false;
+                    while ((_read && !xr.EOF) || xr.Read())
                     {
+                        _read = false;
                         switch (xr.NodeType)
                         {
                             case XmlNodeType.Element:
@@ -519,6 +521,7 @@ namespace Selsarix
                                 {
                                     case "date":
                                         string strDate = xr.ReadElementContentAsString();
+                                        _read = true;
                                         // Only a ten-character date string is parsed. Any other
                                         // length, or text that fails to parse, falls back to the
                                         // profile start date.
@@ -536,10 +539,12 @@ namespace Selsarix
                                         break;
                                     case "description":
                                         _desc = xr.ReadElementContentAsString();
+                                        _read = true;
                                         dr.SetField("Text1", _desc);
                                         break;
                                     case "property_agent_amount":
                                         string strPropAmt = xr.ReadElementContentAsString();
+                                        _read = true;
                                         _propamt = 0;
                                         // decimal.TryParse sets _propamt to 0 on failure, so the
                                         // total computed after the loop matches what was stored in
@@ -551,6 +556,7 @@ namespace Selsarix
                                         break;
                                     case "owner_amount":
                                         string strOwnAmt = xr.ReadElementContentAsString();
+                                        _read = true;
                                         _ownramt = 0;
                                         if (decimal.TryParse(strOwnAmt, out _ownramt))
                                             dr.SetField("Value2", _ownramt);
