@@ -367,8 +367,8 @@ namespace Selsarix
             }
             txtPropertySaleAmount.Text = _Details.SalePrice.ToString("N2");
             txtPropertyChangeAmount.Text = _Details.ChangeAmount.ToString("N2");
-            // SetDetailsVisibility runs after the rented date has been set, and it resets the
-            // first-rented date picker to today.
+            // SetDetailsVisibility runs after the rented date has been set; it keeps that date
+            // while the rental section is shown and resets it to today when hidden.
             SetDetailsVisibility();
             lblCreated.Content = _Details.Created;
             lblUpdated.Content = _Details.Updated;
@@ -670,8 +670,25 @@ namespace Selsarix
 
                                 _isNew = false;
                             }
+                            else
+                            {
+                                // Reload the list so the selector holds the saved name. _isSet is
+                                // false while selecting so the entry is not loaded again.
+                                dtSelectList = ProfileDataItemListHelper.GetProfileDataList(_ProfileID, _AssetDetails);
+                                _isSet = false;
+                                comboSelect.ItemsSource = dtSelectList.DefaultView;
+                                for (int i = 0; i < dtSelectList.Rows.Count; i++)
+                                {
+                                    if (dtSelectList.Rows[i]["DisplayName"].ToString() == _DisplayName)
+                                    {
+                                        n = i;
+                                    }
+                                }
+                                comboSelect.SelectedIndex = n;
+                                _isSet = true;
+                            }
                         }
-                        else if (_isNew)
+                        else if (_isNew || _DisplayName != _OldDisplayName)
                         {
                             MessageBox.Show("The name chosen has been used for this profile. Please change the name and save again.", "Save failed", MessageBoxButton.OK, MessageBoxImage.Error);
                         }
@@ -915,6 +932,7 @@ namespace Selsarix
             txtOwner.Text = "";
             txtOwnership.Text = "100.00";
             comboPropertyPurpose.SelectedIndex = -1;
+            txtPropertyPurpose.Text = "";
             dpFirstRented.SelectedDate = _Profile.StartDate;
             dpFirstRented.DisplayDate = _Profile.StartDate;
             txtWeeksRented.Text = "0";
@@ -1367,6 +1385,8 @@ namespace Selsarix
                 {
                     try
                     {
+                        DataTable dtPropertyLiabilities = ProfileDataItemListHelper.GetProfileDataList(_ProfileID, _Details.ItemID, "Liability");
+                        DataTable dtPropertyInsurance = ProfileDataItemListHelper.GetProfileDataList(_ProfileID, _Details.ItemID, "Insurance");
                         if (!ProfileDataHelper.DeleteItems(_ProfileID, _WorkpaperType + " Details", msg))
                         {
                             MessageBox.Show("Unable to delete " + _WorkpaperType + " Details", "Delete Item Failed", MessageBoxButton.OK, MessageBoxImage.Warning);
@@ -1397,18 +1417,23 @@ namespace Selsarix
                             MessageBox.Show("Unable to delete " + _WorkpaperType + " Capital Summary", "Delete Item Failed", MessageBoxButton.OK, MessageBoxImage.Warning);
                             return;
                         }
-                        // Liability and insurance are removed here by the property's display name
-                        // under the "Property …" types. The tab delete buttons instead use the
-                        // bare "Insurance" and "Liability" types with the record's own name.
-                        if (!ProfileDataHelper.DeleteItems(_ProfileID, _WorkpaperType + " Liability", msg))
+                        // Liability and insurance are removed here by each record's own name under
+                        // the "Insurance" and "Liability" types, limited to this property's records.
+                        foreach (DataRow row in dtPropertyLiabilities.Rows)
                         {
-                            MessageBox.Show("Unable to delete " + _WorkpaperType + " Liability", "Delete Item Failed", MessageBoxButton.OK, MessageBoxImage.Warning);
-                            return;
+                            if (!ProfileDataHelper.DeleteItems(_ProfileID, "Liability", row["DisplayName"].ToString(), _Details.ItemID))
+                            {
+                                MessageBox.Show("Unable to delete " + _WorkpaperType + " Liability", "Delete Item Failed", MessageBoxButton.OK, MessageBoxImage.Warning);
+                                return;
+                            }
                         }
-                        if (!ProfileDataHelper.DeleteItems(_ProfileID, _WorkpaperType + " Insurance", msg))
+                        foreach (DataRow row in dtPropertyInsurance.Rows)
                         {
-                            MessageBox.Show("Unable to delete " + _WorkpaperType + " Insurance", "Delete Item Failed", MessageBoxButton.OK, MessageBoxImage.Warning);
-                            return;
+                            if (!ProfileDataHelper.DeleteItems(_ProfileID, "Insurance", row["DisplayName"].ToString(), _Details.ItemID))
+                            {
+                                MessageBox.Show("Unable to delete " + _WorkpaperType + " Insurance", "Delete Item Failed", MessageBoxButton.OK, MessageBoxImage.Warning);
+                                return;
+                            }
                         }
 
 
@@ -1765,6 +1790,7 @@ namespace Selsarix
                             MessageBox.Show("Unable to delete policy", "Delete Item Failed", MessageBoxButton.OK, MessageBoxImage.Warning);
                             return;
                         }
+                        _isInsuranceDirty = false;
                         ClearInsuranceData();
 
                         SetInsuranceCombo();
@@ -1788,9 +1814,11 @@ namespace Selsarix
             {
                 try
                 {
-                    if (lic.Expires >= System.DateTime.Today.Date)
+                    if (lic.Expires >= System.DateTime.Today.Date && _isInsuranceDirty)
                     {
+                        SetClassInsuranceData();
                         _Insurance.Save();
+                        _isInsuranceDirty = false;
                     }
                     _isInsuranceSet = false;
                     if (comboInsurance.SelectedIndex != -1)
@@ -1826,9 +1854,11 @@ namespace Selsarix
             {
                 try
                 {
-                    if (lic.Expires >= System.DateTime.Today.Date)
+                    if (lic.Expires >= System.DateTime.Today.Date && _isLiabilityDirty)
                     {
+                        SetClassLiabilityData();
                         _Liability.Save();
+                        _isLiabilityDirty = false;
                     }
                     _isLiabilitySet = false;
                     if (comboLiability.SelectedIndex != -1)
@@ -2031,9 +2061,13 @@ namespace Selsarix
                 lblPropertyAgentPhone.Visibility = Visibility.Visible;
                 lblPropertyAgentEmail.Visibility = Visibility.Visible;
                 lblPropertyAgentFax.Visibility = Visibility.Visible;
-                // Showing or hiding the rental section resets the first-rented date to today.
-                dpFirstRented.SelectedDate = System.DateTime.Today.Date;
-                dpFirstRented.DisplayDate = System.DateTime.Today.Date;
+                // Showing the rental section outside a load, or hiding it, resets the first-rented
+                // date to today.
+                if (_isSet)
+                {
+                    dpFirstRented.SelectedDate = System.DateTime.Today.Date;
+                    dpFirstRented.DisplayDate = System.DateTime.Today.Date;
+                }
                 dpFirstRented.Visibility = Visibility.Visible;
                 if (_Profile.TaxJurisdiction=="Australia")
                 {
@@ -2779,6 +2813,7 @@ namespace Selsarix
                             MessageBox.Show("Unable to delete liability", "Delete Item Failed", MessageBoxButton.OK, MessageBoxImage.Warning);
                             return;
                         }
+                        _isLiabilityDirty = false;
                         ClearLiabilityData();
 
                         SetLiabilityCombo();
