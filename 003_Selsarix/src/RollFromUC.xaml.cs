@@ -1093,12 +1093,12 @@ namespace Selsarix
                         tBus.Ownership = sBus.Ownership;
                         tBus.ABN = sBus.ABN;
                         tBus.Description = sBus.Description;
-                        // The business period is taken from the source profile's start and end
+                        // The business period is taken from the current profile's start and end
                         // dates, not from the source business record.
-                        tBus.From = sourceProfile.StartDate;
+                        tBus.From = thisProfile.StartDate;
                         tBus.GST = sBus.GST;
                         tBus.Period = sBus.Period;
-                        tBus.To = sourceProfile.EndDate;
+                        tBus.To = thisProfile.EndDate;
                         tBus.Type = sBus.Type;
                         #endregion
 
