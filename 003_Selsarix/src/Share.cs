@@ -260,8 +260,10 @@ namespace Selsarix
             {
                 if (xr != null)
                 {
-                    while (xr.Read())
+                    bool _skipRead = false;
+                    while (_skipRead || xr.Read())
                     {
+                        _skipRead = false;
                         decimal _decVal;
                         switch (xr.NodeType)
                         {
@@ -270,20 +272,25 @@ namespace Selsarix
                                 {
                                     case "company_entity":
                                         // ReadElementContentAsString moves the reader past the
-                                        // element, so the next Read call continues after it.
+                                        // element, so the loop handles the node it stops on
+                                        // before reading again.
                                         _Name = xr.ReadElementContentAsString();
+                                        _skipRead = true;
                                         _isDirty = true;
                                         break;
                                     case "account_name":
                                         _Owner = xr.ReadElementContentAsString();
+                                        _skipRead = true;
                                         _isDirty = true;
                                         break;
                                     case "srn_hin":
                                         _SRN = xr.ReadElementContentAsString();
+                                        _skipRead = true;
                                         _isDirty = true;
                                         break;
                                     case "security_code":
                                         _Code = xr.ReadElementContentAsString();
+                                        _skipRead = true;
                                         _isDirty = true;
                                         break;
                                     // Every recognised tag marks the record dirty, because an
@@ -291,6 +298,7 @@ namespace Selsarix
                                     // format.
                                     case "share_percentage":
                                         _decVal = 100;
+                                        _skipRead = true;
                                         // An unparsable percentage becomes 100, which matches how
                                         // SetNodeValues treats a bad value.
                                         if (!decimal.TryParse(xr.ReadElementContentAsString(), out _decVal))
