@@ -451,14 +451,16 @@ namespace Selsarix
                     // One reader fills one transaction row. If an element appears more than once,
                     // the later value replaces the earlier one.
                     DataRow nrow = TransactionDataHelper.NewTransactionRow(tList.rmList);
-                    while (xr.Read())
+                    bool bAdvanced = false;
+                    while (bAdvanced || xr.Read())
                     {
+                        bAdvanced = false;
                         if (xr.NodeType == XmlNodeType.Element)
                         {
                             switch (xr.Name)
                             {
                                 case "date":
-                                    strVal = xr.ReadElementContentAsString();
+                                    strVal = xr.ReadElementContentAsString(); bAdvanced = true;
                                     // Only ten-character date strings are parsed. Anything else,
                                     // or a ten-character string that fails to parse, falls back to
                                     // the profile start date.
@@ -479,13 +481,13 @@ namespace Selsarix
                                     }
                                     break;
                                 case "description":
-                                    strVal = xr.ReadElementContentAsString();
+                                    strVal = xr.ReadElementContentAsString(); bAdvanced = true;
                                     // The description is stored exactly as it is read, without
                                     // passing through EncodeString.
                                     nrow.SetField("Text1", strVal);
                                     break;
                                 case "share_percentage_expenses":
-                                    strVal = xr.ReadElementContentAsString();
+                                    strVal = xr.ReadElementContentAsString(); bAdvanced = true;
                                     // An unparseable share percent defaults to 100 rather than 0.
                                     dVal = 100;
                                     if (decimal.TryParse(strVal, out dVal))
@@ -498,7 +500,7 @@ namespace Selsarix
                                     }
                                     break;
                                 case "amount_paid":
-                                    strVal = xr.ReadElementContentAsString();
+                                    strVal = xr.ReadElementContentAsString(); bAdvanced = true;
                                     iVal = 0;
                                     if (decimal.TryParse(strVal, out iVal))
                                     {
@@ -510,7 +512,7 @@ namespace Selsarix
                                     }
                                     break;
                                 case "share_expenses":
-                                    strVal = xr.ReadElementContentAsString();
+                                    strVal = xr.ReadElementContentAsString(); bAdvanced = true;
                                     iVal = 0;
                                     if (decimal.TryParse(strVal, out iVal))
                                     {
