@@ -547,7 +547,7 @@ namespace Selsarix
                                 switch (xr.Name)
                                 {
                                     case "date":
-                                        string strDate = xr.ReadElementContentAsString();
+                                        string strDate = xr.ReadString();
                                         // Only 10-character dates are parsed. Anything else, or a
                                         // failed parse, falls back to the profile start date.
                                         if (strDate.Length != 10)
@@ -568,14 +568,14 @@ namespace Selsarix
                                         }
                                         break;
                                     case "description":
-                                        string strDescription = xr.ReadElementContentAsString();
+                                        string strDescription = xr.ReadString();
                                         // The description is stored as read, without EncodeString,
                                         // unlike ConvertTransactionsFromTable. Text1 is later
                                         // passed through DecodeString on load.
                                         row.SetField<string>("Text1", strDescription);
                                         break;
                                     case "franked_dividend":
-                                        string strFranked = xr.ReadElementContentAsString();
+                                        string strFranked = xr.ReadString();
                                         val = new decimal(0);
                                         if (Decimal.TryParse(strFranked, out val))
                                         {
@@ -587,7 +587,7 @@ namespace Selsarix
                                         }
                                         break;
                                     case "unfranked_dividend":
-                                        string strUnfranked = xr.ReadElementContentAsString();
+                                        string strUnfranked = xr.ReadString();
                                         val = new decimal(0);
                                         if (Decimal.TryParse(strUnfranked, out val))
                                         {
@@ -599,7 +599,7 @@ namespace Selsarix
                                         }
                                         break;
                                     case "franking_credit":
-                                        string strFranking = xr.ReadElementContentAsString();
+                                        string strFranking = xr.ReadString();
                                         val = new decimal(0);
                                         if (Decimal.TryParse(strFranking, out val))
                                         {
@@ -611,7 +611,7 @@ namespace Selsarix
                                         }
                                         break;
                                     case "tfn_tax_deducted":
-                                        string strTax = xr.ReadElementContentAsString();
+                                        string strTax = xr.ReadString();
                                         val = new decimal(0);
                                         if (Decimal.TryParse(strTax, out val))
                                         {
