@@ -353,6 +353,19 @@ namespace Selsarix {
                         int itemsDisplayIndex = -1; // default to nothing selected
                         SaveData();
                         _OldDisplayName = _DisplayName;
+                        if(_isNew == false) {
+                            // re-read combo so an existing holding shows its saved name
+                            dtSelectList = ProfileDataItemListHelper.GetProfileDataList(_ProfileID, _AssetDetails);
+                            _isSet = false;
+                            comboSelect.ItemsSource = dtSelectList.DefaultView;
+                            for(int i = 0; i < dtSelectList.Rows.Count; i++) {
+                                if(dtSelectList.Rows[i]["DisplayName"].ToString() == _DisplayName) {
+                                    itemsDisplayIndex = i;
+                                }
+                            }
+                            comboSelect.SelectedIndex = itemsDisplayIndex;
+                            _isSet = true;
+                        }
                         // check if this was a new record
                         if(_isNew == true) {
                             // re-read combo to display the item 
@@ -385,7 +398,7 @@ namespace Selsarix {
                         }
                     }
                     else {
-                        if(_isNew == true) {
+                        if(_isNew == true || _DisplayName != _OldDisplayName) {
                             MessageBox.Show("The name chosen has been used for this profile. Please change the name and save again.",
                                 "Save failed", MessageBoxButton.OK, MessageBoxImage.Stop);
                         }
@@ -491,9 +504,8 @@ namespace Selsarix {
                             _IsDirty = false;
                         }
                         else {
-                            // The guard above already requires _isSet, so the message shows
-                            // whenever name or SRN is blank or nothing was changed.
-                            if(_isSet == true) {
+                            // The message shows only when name or SRN is blank.
+                            if(txtShare.Text == "" | txtSRN.Text == "") {
                                 MessageBox.Show("Mandatory data needs to be provided. Please complete share name and SRN code fields.",
                                     "Missing data", MessageBoxButton.OK, MessageBoxImage.Warning);
                             }
