@@ -62,6 +62,7 @@ namespace Selsarix
             string strValue = "";
             bool bFName = false;
             bool bSName = false;
+            bool bMoved = false;
             try
             {
                 if (Directory.Exists(strPath))
@@ -73,8 +74,9 @@ namespace Selsarix
                         // No resolver is set, so external entities and DTDs named in the file are
                         // not fetched.
                         xr.XmlResolver = null;
-                        while (xr.Read())
+                        while (bMoved || xr.Read())
                         {
+                            bMoved = false;
                             if (xr.NodeType == XmlNodeType.Element)
                             {
                                 switch (xr.Name)
@@ -83,13 +85,15 @@ namespace Selsarix
                                         break;
                                     case "first_name":
                                         // ReadElementContentAsString moves the reader past the
-                                        // element. The loop's next Read then steps beyond that
-                                        // point.
+                                        // element. The loop then checks that node without
+                                        // another Read.
                                         strValue = xr.ReadElementContentAsString();
+                                        bMoved = true;
                                         if (strValue != "") { bFName = true; }
                                         break;
                                     case "surname":
                                         strValue = xr.ReadElementContentAsString();
+                                        bMoved = true;
                                         if (strValue != "") { bSName = true; }
                                         break;
                                 }
