@@ -294,22 +294,22 @@ namespace Selsarix
 														switch (xr1.Name)
 														{
 															case "section_1":
-																System.Xml.XmlReader xrSection1 = reader.ReadSubtree();
+																System.Xml.XmlReader xrSection1 = xr1.ReadSubtree();
 																objPersonal.TX15Import(xrSection1);
 																break;
 
 															case "section_2":
-																System.Xml.XmlReader xrSection2 = reader.ReadSubtree();
+																System.Xml.XmlReader xrSection2 = xr1.ReadSubtree();
 																objPersonal.TX15Import(xrSection2);
 																break;
 
 															case "section_3":
-																System.Xml.XmlReader xrSection3 = reader.ReadSubtree();
+																System.Xml.XmlReader xrSection3 = xr1.ReadSubtree();
 																objPAYG.TX15Import(xrSection3);
 																break;
 
 															case "section_4":
-																System.Xml.XmlReader xrSection4 = reader.ReadSubtree();
+																System.Xml.XmlReader xrSection4 = xr1.ReadSubtree();
 																objPersonal.TX15Import(xrSection4);
 																break;
 
