@@ -218,7 +218,7 @@ namespace Selsarix
 		{
 			ConvertTransactionsFromTable();
 
-			SaveTransactions();
+			if (!SaveTransactions()) return;
 
 			// _isSet is cleared during the refresh so reloading the table does not flag the item
 			// dirty or stamp defaults onto reloaded rows.
