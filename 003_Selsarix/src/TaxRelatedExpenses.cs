@@ -442,7 +442,8 @@ namespace Selsarix
                 if (xr != null)
                 {
                     DataRow drNewTransRow = TransactionDataHelper.NewTransactionRow(tList.rmList);
-                    while (xr.Read())
+                    while ((xr.NodeType == System.Xml.XmlNodeType.Element && (xr.Name == "date" || xr.Name == "description"
+                        || xr.Name == "share_percentage_expenses" || xr.Name == "amount_paid" || xr.Name == "share_expenses")) || xr.Read())
                     {
                         switch (xr.NodeType)
                         {
