@@ -318,11 +318,11 @@ namespace Selsarix
 
                 txtProfileName.Text = _Profile.ProfileName;
 
-                // Finds the row whose name matches the loaded profile and reselects it by index.
+                // Finds the row whose ID matches the loaded profile and reselects it by index.
                 // This relies on dtProfiles and the combo having the same row order.
                 for (int i = 0; i < dtProfiles.Rows.Count; i++)
                 {
-                    if (dtProfiles.Rows[i].ItemArray[1].ToString() == txtProfileName.Text)
+                    if (dtProfiles.Rows[i].ItemArray[0].ToString() == _ProfileID)
                     {
                         comboProfileName.SelectedIndex = i;
                         break;
@@ -1421,7 +1421,7 @@ namespace Selsarix
 
 		private void comboTaxJurisdiction_SelectionChanged(object sender, SelectionChangedEventArgs e)
 		{
-			// Index 4 (Other) has no case, so txtNewTaxJurisdiction keeps its previous text.
+			// Each index, including 4 (Other), sets txtNewTaxJurisdiction to its jurisdiction text.
 			// SaveData stores this text as the jurisdiction.
 			switch (comboTaxJurisdiction.SelectedIndex)
 			{
@@ -1436,6 +1436,9 @@ namespace Selsarix
 					break;
 				case 3:
 					txtNewTaxJurisdiction.Text = "NZ";
+					break;
+				case 4:
+					txtNewTaxJurisdiction.Text = "Other";
 					break;
 			}
 		}
