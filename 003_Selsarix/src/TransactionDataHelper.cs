@@ -294,7 +294,7 @@ namespace Selsarix
 
             DataTable dt = GetEmptyTransactionTable();
 
-            string strSQL = ProfileDataTransactionListSelect(strProfileDataID);
+            string strSQL = ProfileDataTransactionListSelect(strProfileDataID, strFilterCondition);
 
             if (strProfileDataID == "")
             {
@@ -439,9 +439,8 @@ namespace Selsarix
             R.SetField("Text3", "");
             R.SetField("Text4", "");
             R.SetField("Text5", "");
-            // An empty string is set on the DateTime column here and the conversion is left to
-            // SetField.
-            R.SetField("Date", "");
+            // The DateTime column starts as DBNull here and is left for the caller to set.
+            R.SetField<DateTime?>("Date", null);
             R.SetField("Value1", 0m);
             R.SetField("Value2", 0m);
             R.SetField("Value3", 0m);
