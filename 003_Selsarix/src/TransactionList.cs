@@ -141,6 +141,7 @@ namespace Selsarix
                 // Set to false so that events raised while the table is being filled are ignored;
                 // it stays false if loading throws.
                 _isSet = false;
+                DataTable oldList = rmList;
 
                 if (_isBudget)
                 {
@@ -157,9 +158,9 @@ namespace Selsarix
                         rmList = TransactionDataHelper.GetTransactionList(_ProfileDataID, _FilterCondition);
                     }
                 }
-                // Handlers are attached only once per instance. A later GetData replaces rmList
-                // with a new table that gets no handlers, so its edits neither set isDirty nor
-                // recompute totals.
+                // Handlers are moved from the previous table to the newly loaded one, so its
+                // edits set isDirty and recompute totals.
+                if (_Handlers) { UnsetOtherExpensesTableHandlers(oldList); }
                 if (!_Handlers) { SetTableHandlers(rmList); }
 
                _isSet = true;
