@@ -417,14 +417,16 @@ namespace Selsarix
         {
             string _tempstring = "";
             double _testD = 0;
+            bool _onNextNode = false;
 
             try
             {
                 if (xr != null)
                 {
 
-                    while (xr.Read())
+                    while (_onNextNode || xr.Read())
                     {
+                        _onNextNode = false;
                         switch (xr.NodeType)
                         {
                             case XmlNodeType.Element:
@@ -432,15 +434,14 @@ namespace Selsarix
                                 {
                                     case "type":
                                         // ReadElementContentAsString moves past the element, so
-                                        // the next Read skips one node; adjacent elements still
-                                        // import because the reader is already on the next
-                                        // element.
+                                        // the loop handles the node it stopped on without
+                                        // calling Read again.
                                         _PAYGQuery = xr.ReadElementContentAsString();
                                         _PAYGQuery = TX15Importer.StripString(_PAYGQuery);
                                         // The older format's "None" maps to this class's "No";
                                         // other values are kept as stripped.
                                         if (_PAYGQuery == "None") { _PAYGQuery = "No"; }
-                                        _isDirty = true;
+                                        _isDirty = true; _onNextNode = true;
                                         break;
 
                                     case "annual":
@@ -450,35 +451,35 @@ namespace Selsarix
                                         // An unreadable amount imports as 0 but still marks the
                                         // item dirty, the same as a valid value.
                                         _testD = 0; if (double.TryParse(_tempstring, out _testD)) { _PAYGAnnual = _testD; } else { _PAYGAnnual = 0; }
-                                        _isDirty = true;
+                                        _isDirty = true; _onNextNode = true;
                                         break;
                                     case "quarter_1":
                                         _tempstring = "";
                                         _tempstring = xr.ReadElementContentAsString();
                                         _tempstring = TX15Importer.StripString(_tempstring);
                                         _testD = 0; if (double.TryParse(_tempstring, out _testD)) { _PAYGQuarter1 = _testD; } else { _PAYGQuarter1 = 0; }
-                                        _isDirty = true;
+                                        _isDirty = true; _onNextNode = true;
                                         break;
                                     case "quarter_2":
                                         _tempstring = "";
                                         _tempstring = xr.ReadElementContentAsString();
                                         _tempstring = TX15Importer.StripString(_tempstring);
                                         _testD = 0; if (double.TryParse(_tempstring, out _testD)) { _PAYGQuarter2 = _testD; } else { _PAYGQuarter2 = 0; }
-                                        _isDirty = true;
+                                        _isDirty = true; _onNextNode = true;
                                         break;
                                     case "quarter_3":
                                         _tempstring = "";
                                         _tempstring = xr.ReadElementContentAsString();
                                         _tempstring = TX15Importer.StripString(_tempstring);
                                         _testD = 0; if (double.TryParse(_tempstring, out _testD)) { _PAYGQuarter3 = _testD; } else { _PAYGQuarter3 = 0; }
-                                        _isDirty = true;
+                                        _isDirty = true; _onNextNode = true;
                                         break;
                                     case "quarter_4":
                                         _tempstring = "";
                                         _tempstring = xr.ReadElementContentAsString();
                                         _tempstring = TX15Importer.StripString(_tempstring);
                                         _testD = 0; if (double.TryParse(_tempstring, out _testD)) { _PAYGQuarter4 = _testD; } else { _PAYGQuarter4 = 0; }
-                                        _isDirty = true;
+                                        _isDirty = true; _onNextNode = true;
                                         break;
 
                                     default:
