@@ -386,6 +386,8 @@ namespace Selsarix
                 else
                     xwriter.WriteElementString("FullYear", "No");
                 xwriter.WriteElementString("DateDisposal", _DateDisposal.ToShortDateString());
+                xwriter.WriteElementString("StartDate", _StartDate.ToShortDateString());
+                xwriter.WriteElementString("EndDate", _EndDate.ToShortDateString());
                 xwriter.WriteElementString("OpeningOdo", _OpeningOdo.ToString());
                 xwriter.WriteElementString("ClosingOdo", _ClosingOdo.ToString());
                 xwriter.WriteElementString("Distance", _Distance.ToString());
@@ -416,6 +418,8 @@ namespace Selsarix
                 else
                     xwriter.WriteElementString("FullYear", "No");
                 xwriter.WriteElementString("DateDisposal", _DateDisposal.ToShortDateString());
+                xwriter.WriteElementString("StartDate", _StartDate.ToShortDateString());
+                xwriter.WriteElementString("EndDate", _EndDate.ToShortDateString());
                 xwriter.WriteElementString("OpeningOdo", _OpeningOdo.ToString());
                 xwriter.WriteElementString("ClosingOdo", _ClosingOdo.ToString());
                 xwriter.WriteElementString("Distance", _Distance.ToString());
@@ -449,6 +453,8 @@ namespace Selsarix
                 else
                     xwriter.WriteElementString("FullYear", "No");
                 xwriter.WriteElementString("DateDisposal", _DateDisposal.ToShortDateString());
+                xwriter.WriteElementString("StartDate", _StartDate.ToShortDateString());
+                xwriter.WriteElementString("EndDate", _EndDate.ToShortDateString());
                 xwriter.WriteElementString("OpeningOdo", _OpeningOdo.ToString());
                 xwriter.WriteElementString("ClosingOdo", _ClosingOdo.ToString());
                 xwriter.WriteElementString("Distance", _Distance.ToString());
@@ -486,7 +492,7 @@ namespace Selsarix
             {
                 if (xr != null)
                 {
-                    while (xr.Read())
+                    while (xr.NodeType == XmlNodeType.Element || xr.Read())
                     {
                         if (xr.NodeType == XmlNodeType.Element)
                         {
@@ -610,6 +616,9 @@ namespace Selsarix
                                 case "notes":
                                     _Notes = xr.ReadElementContentAsString();
                                     _isDirty = true;
+                                    break;
+                                default:
+                                    xr.Read();
                                     break;
                             }
                         }
