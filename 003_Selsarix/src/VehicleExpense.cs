@@ -95,7 +95,7 @@ namespace Selsarix
                     // transaction matches, which the next test relies on.
                     for (w = 0; w < tList.rmList.Rows.Count; w++)
                     {
-                        if (tList.rmList.Rows[w].Field<string>("ID") == _ItemTable.Rows[n].Field<string>("ID"))
+                        if (tList.rmList.Rows[w].RowState != DataRowState.Deleted && tList.rmList.Rows[w].Field<string>("ID") == _ItemTable.Rows[n].Field<string>("ID"))
                             break;
                     }
                     if (w < tList.rmList.Rows.Count)
