@@ -484,9 +484,8 @@ namespace Selsarix
 				}
 
 				// _isSet is cleared before the SetField calls below because each of them fires
-				// this handler again; leaving it set would recurse. If an exception escapes,
-				// _isSet stays false, and later edits skip validation until something sets it
-				// again.
+				// this handler again; leaving it set would recurse. It is restored in a finally
+				// block, so an exception does not leave later edits without validation.
 				_isSet = false;
 				try
 				{
@@ -514,7 +513,10 @@ namespace Selsarix
 				{
 					throw new TXDataException(ErrorSeverity.Error, ex.Source, "VehicleLog changed row error", ex.Message);
 				}
-				_isSet = true;
+				finally
+				{
+					_isSet = true;
+				}
 				_isDirty = true;
 			}
 			// Totals are refreshed on every row change, even while _isSet is false, so
