@@ -860,9 +860,9 @@ namespace Selsarix
                         }
                         else
                         {
-                            // A name that already exists is a duplicate for a new fund. For an
-                            // existing fund it is taken as this same item and saved in place.
-                            if (_isNew)
+                            // A name that already exists is a duplicate for a new or renamed fund.
+                            // For an existing fund keeping its name it is saved in place.
+                            if (_isNew || _DisplayName != _OldDisplayName)
                             {
                                 System.Windows.MessageBox.Show("The name chosen has been used for this " +
                                     "profile. Please change the name and save again.", "Save failed", MessageBoxButton.OK, MessageBoxImage.Error);
@@ -1463,7 +1463,15 @@ namespace Selsarix
             // inside SaveData.
             if (lic.Expires >= DateTime.Today.Date)
             {
-                SaveData();
+                try
+                {
+                    SaveData();
+                }
+                catch (Exception ex)
+                {
+                    System.Windows.MessageBox.Show("An error occurred saving the data. Message is: " + ex.Message,
+                        "Error", MessageBoxButton.OK, MessageBoxImage.Error);
+                }
             }
         }
 
