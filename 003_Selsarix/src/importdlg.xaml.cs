@@ -96,9 +96,8 @@ namespace Selsarix
                                 DataRow dr = lstProfiles.NewRow();
                                 dr["DisplayName"] = yr + " - " + lst;
                                 dr["Path"] = directoriesPersonal[j];
-                                // The Year column is given the profile folder name, not the year
-                                // folder name.
-                                dr["Year"] = lst;
+                                // The Year column is given the year folder name.
+                                dr["Year"] = yr;
                                 lstProfiles.Rows.Add(dr);
                             }
                         }
@@ -262,6 +261,7 @@ namespace Selsarix
                         bool appCont = false;
 
                         bool cancel = false;
+                        bool pending = false;
 
                         bool newProfileName = true;
                         //Parse the file.
@@ -272,8 +272,9 @@ namespace Selsarix
                         // The loop stops at end of file or once cancel is set by an invalid file,
                         // invalid profile or a Cancel answer; worker cancellation is checked
                         // separately at the bottom of each pass.
-                        while ((reader.Read()) && cancel == false)
+                        while ((pending || reader.Read()) && cancel == false)
                         {
+                            pending = false;
                             recordid++;
                             // The counter counts every XML node read, not profile records, and is
                             // passed as the progress value.
@@ -281,6 +282,8 @@ namespace Selsarix
                             msg = string.Format(msg, recordid);
                             worker.ReportProgress(recordid, msg);
 
+                            int nodeLine = reader.LineNumber;
+                            int nodePos = reader.LinePosition;
                             switch (reader.NodeType)
                             {
                                 case XmlNodeType.Element: // The node is an element.
@@ -300,10 +303,8 @@ namespace Selsarix
                                             if (validProfile)
                                             {
                                                 // ReadOuterXml consumes the whole Profile element
-                                                // and leaves the reader on the node after it, so the
-                                                // next Read skips that node; sections are therefore
-                                                // expected not to follow each other with nothing in
-                                                // between.
+                                                // and leaves the reader on the node after it, which
+                                                // is handled on the next pass without another Read.
                                                 profileXml = reader.ReadOuterXml();
                                                 prof.ImportProfile(profileXml);
                                                 // Both the ID and the name must come out of the
@@ -815,6 +816,8 @@ namespace Selsarix
                             }
 
                             
+                            pending = !reader.EOF && (reader.LineNumber != nodeLine || reader.LinePosition != nodePos);
+
                             // Cancellation from the progress dialog is honoured only between
                             // nodes, so a section already being saved finishes first.
                             if (worker.CancellationPending)
