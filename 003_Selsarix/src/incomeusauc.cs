@@ -135,7 +135,7 @@ namespace Selsarix
 
         /// <summary>
         /// Saves each child in a fixed order; an exception from one skips the children after it and
-        /// is swallowed here, so the caller cannot tell that a save failed.
+        /// is passed on to the caller, which reports it.
         /// </summary>
         public void SaveData()
         {
@@ -146,9 +146,9 @@ namespace Selsarix
                 profOtherIncomeUSA.SaveData();
                 profDistributionsUS.SaveData();
             }
-            catch(Exception ex)
+            catch(Exception)
             {
-
+                throw;
             }
         }
     }
