@@ -1355,7 +1355,8 @@ namespace Selsarix
                 {
                     comboSettingsName.IsEnabled = false;
                 }
-                btnSaveAs.IsEnabled = false;
+                btnSaveAs.IsEnabled = true;
+                _isNew = false;
 
                 return;
             }
