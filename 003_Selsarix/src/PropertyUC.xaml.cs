@@ -688,7 +688,7 @@ namespace Selsarix
                                 _isSet = true;
                             }
                         }
-                        else if (_isNew || _DisplayName != _OldDisplayName)
+                        else if (_isNew || string.Compare(_DisplayName, _OldDisplayName, true) != 0)
                         {
                             MessageBox.Show("The name chosen has been used for this profile. Please change the name and save again.", "Save failed", MessageBoxButton.OK, MessageBoxImage.Error);
                         }
