@@ -398,7 +398,7 @@ namespace Selsarix {
                         }
                     }
                     else {
-                        if(_isNew == true || _DisplayName != _OldDisplayName) {
+                        if(_isNew == true || string.Compare(_DisplayName, _OldDisplayName, true) != 0) {
                             MessageBox.Show("The name chosen has been used for this profile. Please change the name and save again.",
                                 "Save failed", MessageBoxButton.OK, MessageBoxImage.Stop);
                         }
