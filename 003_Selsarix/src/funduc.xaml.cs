@@ -862,7 +862,7 @@ namespace Selsarix
                         {
                             // A name that already exists is a duplicate for a new or renamed fund.
                             // For an existing fund keeping its name it is saved in place.
-                            if (_isNew || _DisplayName != _OldDisplayName)
+                            if (_isNew || string.Compare(_DisplayName, _OldDisplayName, true) != 0)
                             {
                                 System.Windows.MessageBox.Show("The name chosen has been used for this " +
                                     "profile. Please change the name and save again.", "Save failed", MessageBoxButton.OK, MessageBoxImage.Error);
