@@ -464,7 +464,7 @@ namespace Selsarix
                             switch (xr.Name)
                             {
                                 case "date":
-                                    string strDate = xr.ReadElementContentAsString();
+                                    string strDate = xr.ReadString();
                                     DateTime dtTemp;
                                     // Only ten-character dates such as "30/06/2024" are parsed;
                                     // any other length, like the date fallback below, uses the
@@ -482,22 +482,22 @@ namespace Selsarix
                                     row.SetField("Date", _Profile.StartDate.ToString("yyyyMMdd"));
                                     break;
                                 case "payer_name":
-                                    string strPayerName = xr.ReadElementContentAsString();
+                                    string strPayerName = xr.ReadString();
                                     // Text fields are stored here without EncodeString, unlike
                                     // ConvertTransactionsFromTable, although
                                     // ConvertTransactionsToTable decodes them on the way back.
                                     row.SetField("Text1", strPayerName);
                                     break;
                                 case "benefit_type":
-                                    string strBenefitType = xr.ReadElementContentAsString();
+                                    string strBenefitType = xr.ReadString();
                                     row.SetField("Text2", strBenefitType);
                                     break;
                                 case "customer_number":
-                                    string strCustomerNumber = xr.ReadElementContentAsString();
+                                    string strCustomerNumber = xr.ReadString();
                                     row.SetField("Text3", strCustomerNumber);
                                     break;
                                 case "gross_amount":
-                                    string GrossAmount = xr.ReadElementContentAsString();
+                                    string GrossAmount = xr.ReadString();
                                     // An amount that does not parse is stored as zero.
                                     temp = 0;
                                     if (!decimal.TryParse(GrossAmount, out temp))
@@ -508,7 +508,7 @@ namespace Selsarix
                                     row.SetField("Value1", temp);
                                     break;
                                 case "tax_withheld":
-                                    string TaxWithheld = xr.ReadElementContentAsString();
+                                    string TaxWithheld = xr.ReadString();
                                     temp2 = 0;
                                     if (!decimal.TryParse(TaxWithheld, out temp2))
                                     {
