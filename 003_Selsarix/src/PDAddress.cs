@@ -302,11 +302,11 @@ namespace Selsarix
                                     case "address_first_section":
                                         if (strType == "Street")
                                         {
-                                            _StreetAddress.AddressStreet = xr.ReadElementContentAsString();
+                                            _StreetAddress.AddressStreet = xr.ReadString();
                                         }
                                         else
                                         {
-                                            _PostalAddress.AddressStreet = xr.ReadElementContentAsString();
+                                            _PostalAddress.AddressStreet = xr.ReadString();
                                         }
                                         break;
                                     // The second line is taken only for a street import. For a
@@ -315,47 +315,47 @@ namespace Selsarix
                                     case "address_second_section":
                                         if (strType == "Street")
                                         {
-                                            _StreetAddress.AddressStreet2 = xr.ReadElementContentAsString();
+                                            _StreetAddress.AddressStreet2 = xr.ReadString();
                                         }
                                         break;
                                     case "suburb":
                                         if (strType == "Street")
                                         {
-                                            _StreetAddress.AddressSuburb = xr.ReadElementContentAsString();
+                                            _StreetAddress.AddressSuburb = xr.ReadString();
                                         }
                                         else
                                         {
-                                            _PostalAddress.AddressSuburb = xr.ReadElementContentAsString();
+                                            _PostalAddress.AddressSuburb = xr.ReadString();
                                         }
                                         break;
                                     case "state":
                                         if (strType == "Street")
                                         {
-                                            _StreetAddress.AddressState = xr.ReadElementContentAsString();
+                                            _StreetAddress.AddressState = xr.ReadString();
                                         }
                                         else
                                         {
-                                            _PostalAddress.AddressState = xr.ReadElementContentAsString();
+                                            _PostalAddress.AddressState = xr.ReadString();
                                         }
                                         break;
                                     case "post_code":
                                         if (strType == "Street")
                                         {
-                                            _StreetAddress.AddressPostcode = xr.ReadElementContentAsString();
+                                            _StreetAddress.AddressPostcode = xr.ReadString();
                                         }
                                         else
                                         {
-                                            _PostalAddress.AddressPostcode = xr.ReadElementContentAsString();
+                                            _PostalAddress.AddressPostcode = xr.ReadString();
                                         }
                                         break;
                                     case "country":
                                         if (strType == "Street")
                                         {
-                                            _StreetAddress.AddressCountry = xr.ReadElementContentAsString();
+                                            _StreetAddress.AddressCountry = xr.ReadString();
                                         }
                                         else
                                         {
-                                            _PostalAddress.AddressCountry = xr.ReadElementContentAsString();
+                                            _PostalAddress.AddressCountry = xr.ReadString();
                                         }
                                         break;
                                     // Unrecognised elements skip the dirty flag below, so a file
