@@ -354,7 +354,7 @@ namespace Selsarix
                                 switch (xr.Name)
                                 {
                                     case "date":
-                                        strDate = xr.ReadElementContentAsString();
+                                        strDate = xr.ReadString();
                                         // Only 10-character dates are parsed; any other length
                                         // stores the profile start date.
                                         if (strDate.Length != 10)
@@ -372,13 +372,13 @@ namespace Selsarix
                                         }
                                         break;
                                     case "description":
-                                        strDescription = xr.ReadElementContentAsString();
+                                        strDescription = xr.ReadString();
                                         // The description is stored without EncodeString, unlike
                                         // rows written by ConvertTransactionsFromTable.
                                         newRow.SetField("Text1", strDescription);
                                         break;
                                     case "amount":
-                                        strTaxAmount = xr.ReadElementContentAsString();
+                                        strTaxAmount = xr.ReadString();
                                         taxAmount = new decimal(0);
                                         if (decimal.TryParse(strTaxAmount, out taxAmount))
                                         {
