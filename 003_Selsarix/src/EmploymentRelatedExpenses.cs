@@ -606,7 +606,7 @@ namespace Selsarix
                                 switch (xr.Name)
                                 {
                                     case "date_paid":
-                                        string strDatePaid = xr.ReadElementContentAsString();
+                                        string strDatePaid = xr.ReadString();
                                         // Only ten-character dates are parsed. Any other length,
                                         // or a date that fails to parse, falls back to the profile
                                         // start date. The stored text always uses yyyyMMdd so that
@@ -629,17 +629,17 @@ namespace Selsarix
                                         }
                                         break;
                                     case "description":
-                                        string strDescription = xr.ReadElementContentAsString();
+                                        string strDescription = xr.ReadString();
                                         // The description is stored as read, without EncodeString,
                                         // whereas ConvertTransactionsFromTable encodes Text1.
                                         row.SetField<string>("Text1", strDescription);
                                         break;
                                     case "work_deduction_type":
-                                        string strDeductionType = xr.ReadElementContentAsString();
+                                        string strDeductionType = xr.ReadString();
                                         row.SetField<string>("Text2", strDeductionType);
                                         break;
                                     case "share_percentage_deduction":
-                                        string strShare = xr.ReadElementContentAsString();
+                                        string strShare = xr.ReadString();
                                         // TryParse sets its out value to 0 on failure, so a bad
                                         // value is set back to 100 for both the row and the share
                                         // calculation below.
@@ -655,7 +655,7 @@ namespace Selsarix
                                         }
                                         break;
                                     case "private_use_percentage":
-                                        string strSharePrivate = xr.ReadElementContentAsString();
+                                        string strSharePrivate = xr.ReadString();
                                         dclSharePrivate = 0;
                                         if (!decimal.TryParse(strSharePrivate, out dclSharePrivate))
                                         {
@@ -667,7 +667,7 @@ namespace Selsarix
                                         }
                                         break;
                                     case "amount_paid":
-                                        string strAmount = xr.ReadElementContentAsString();
+                                        string strAmount = xr.ReadString();
                                         dclAmount = 0;
                                         if (!decimal.TryParse(strAmount, out dclAmount))
                                         {
