@@ -660,7 +660,14 @@ namespace Selsarix
         {
             if (lic.Expires >= System.DateTime.Today.Date)
             {
-                SaveData();
+                try
+                {
+                    SaveData();
+                }
+                catch (Exception ex)
+                {
+                    MessageBox.Show("An error occurred saving the data. Message is: " + ex.Message, "Error", MessageBoxButton.OK, MessageBoxImage.Error);
+                }
             }
         }
 
