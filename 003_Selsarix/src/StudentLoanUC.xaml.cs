@@ -179,7 +179,7 @@ namespace Selsarix
         {
             // Does nothing unless there are unsaved edits. Buttons and the dirty flag are reset
             // only after a successful save.
-            if (lic.Expires >= DateTime.Today.Date && _IsDirty)
+            if (_IsDirty && lic.Expires >= DateTime.Today.Date)
             {
                 try //save updated data
                 {
