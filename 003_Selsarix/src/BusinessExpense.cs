@@ -315,7 +315,7 @@ namespace Selsarix
                 if (xr != null)
                 {
                     DataRow newRow = TransactionDataHelper.NewTransactionRow(tList.rmList);
-                    while (xr.Read())
+                    while ((xr.NodeType == XmlNodeType.Element && (xr.Name == "date" || xr.Name == "description" || xr.Name == "amount")) || xr.Read())
                     {
                         switch (xr.NodeType)
                         {

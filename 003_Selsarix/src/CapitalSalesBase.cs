@@ -615,7 +615,7 @@ namespace Selsarix
 
                     // Reads the whole remaining stream into a single transaction row. If an
                     // element repeats, the last value wins.
-                    while (xr.Read())
+                    while (xr.NodeType == XmlNodeType.Element || xr.Read())
                     {
                         if (xr.NodeType == XmlNodeType.Element)
                         {
@@ -699,6 +699,9 @@ namespace Selsarix
                                     {
                                         NewRow.SetField<decimal>("Int1", 0);
                                     }
+                                    break;
+                                default:
+                                    xr.Read();
                                     break;
                             }
                         }

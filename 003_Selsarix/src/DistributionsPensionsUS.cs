@@ -512,10 +512,9 @@ namespace Selsarix
                         }
                         else
                         {
-                            // An unreadable TotalEmployeeContributions loads as 100, not 0 as the
-                            // other money amounts do; keep this in mind if a file with a bad value
-                            // shows an unexpected figure.
-                            _TotalEmployeeContributions = 100;
+                            // An unreadable TotalEmployeeContributions loads as 0, as the other
+                            // money amounts do.
+                            _TotalEmployeeContributions = 0;
                         }
                     }
                     break;

@@ -389,7 +389,7 @@ namespace Selsarix
                             switch (xr.Name)
                             {
                                 case "date":
-                                    string sDateStr = xr.ReadElementContentAsString();
+                                    string sDateStr = xr.ReadString();
                                     DateTime dt;
                                     // Only a 10-character date string is given to
                                     // DateTime.TryParse, which follows the current culture. Any
@@ -407,18 +407,18 @@ namespace Selsarix
                                         row.SetField<string>("Date", _Profile.StartDate.ToString("yyyyMMdd"));
                                     break;
                                 case "description":
-                                    string pDesc = xr.ReadElementContentAsString();
+                                    string pDesc = xr.ReadString();
                                     // Imported text is stored as read and is not passed through
                                     // EncodeString. ConvertTransactionsToTable later runs
                                     // DecodeString on Text1 and Text2.
                                     row.SetField<string>("Text1", pDesc);
                                     break;
                                 case "child_name":
-                                    string pCN = xr.ReadElementContentAsString();
+                                    string pCN = xr.ReadString();
                                     row.SetField<string>("Text2", pCN);
                                     break;
                                 case "amount":
-                                    string pAmt = xr.ReadElementContentAsString();
+                                    string pAmt = xr.ReadString();
                                     // A failed parse stores 0 in Value1, and tuFeePaid keeps
                                     // whatever TryParse left in it, which is 0. The last amount
                                     // read is the base used below.

@@ -152,7 +152,7 @@ namespace Selsarix
 
         /// <summary>
         /// Saves every section, including ones whose tab was never opened or is hidden. If one save
-        /// throws, the remaining sections are not saved, and the caller gets no error.
+        /// throws, the remaining sections are not saved, and the exception is passed to the caller.
         /// </summary>
         public void SaveData()
         {
@@ -167,6 +167,7 @@ namespace Selsarix
             }
             catch (Exception)
             {
+                throw;
             }
         }
 

@@ -477,23 +477,23 @@ namespace Selsarix
                         {
                             default: continue;
                             case "partnership_name":
-                                this._Name = xr.ReadElementContentAsString();
+                                this._Name = xr.ReadString();
                                 break;
                             case "owners_names":
-                                this._Owner = xr.ReadElementContentAsString();
+                                this._Owner = xr.ReadString();
                                 break;
                             case "desc_main_business":
-                                this._Description = xr.ReadElementContentAsString();
+                                this._Description = xr.ReadString();
                                 break;
                             case "partnership_tfn":
                                 if(txc.StoreTFN)
                                 {
-                                    this._TFN = xr.ReadElementContentAsString();
+                                    this._TFN = xr.ReadString();
                                 }
                                 break;
                             case "ownership_share":
                                 decimal decOwn = 100m;
-                                if (!decimal.TryParse(xr.ReadElementContentAsString(), out decOwn))
+                                if (!decimal.TryParse(xr.ReadString(), out decOwn))
                                 {
                                     _Ownership = 100m;
                                 }

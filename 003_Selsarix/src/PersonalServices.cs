@@ -539,7 +539,7 @@ namespace Selsarix
                 {
                     DataRow row = TransactionDataHelper.NewTransactionRow(tList.rmList);
 
-                    while (xr.Read())
+                    while ((xr.NodeType == System.Xml.XmlNodeType.Element && (xr.Name == "date" || xr.Name == "payer_name" || xr.Name == "gross_amount" || xr.Name == "tax_withheld")) || xr.Read())
                     {
                         switch (xr.NodeType)
                         {

@@ -625,8 +625,10 @@ namespace Selsarix
                     DataRow dr = TransactionDataHelper.NewTransactionRow(tList.rmList);
                     // Reads to the end of the reader, so the caller should pass a reader scoped to
                     // a single item; every element read adds to the same new row.
-                    while (xr.Read())
+                    bool _read = false;
+                    while ((_read && !xr.EOF) || xr.Read())
                     {
+                        _read = false;
                         switch (xr.NodeType)
                         {
                             case XmlNodeType.Element:
@@ -635,6 +637,7 @@ namespace Selsarix
                                     case "date":
                                         // YYYY-MM-DD
                                         string dt = xr.ReadElementContentAsString();
+                                        _read = true;
                                         DateTime newDt;
                                         // Only 10-character text such as "2024-03-15" is tried.
                                         // Anything else, or text that fails to parse, becomes the
@@ -653,9 +656,11 @@ namespace Selsarix
                                         break;
                                     case "description":
                                         dr.SetField<string>("Text1", xr.ReadElementContentAsString());
+                                        _read = true;
                                         break;
                                     case "share_percentage_expenses":
                                         string share_percent = xr.ReadElementContentAsString();
+                                        _read = true;
                                         // A failed TryParse sets sa to 0, so it is reset to 100 in
                                         // the else branch to keep the full-share default.
                                         sa = 100;
@@ -671,6 +676,7 @@ namespace Selsarix
                                         break;
                                     case "property_agent_amount":
                                         string paamt = xr.ReadElementContentAsString();
+                                        _read = true;
                                         paa = 0;
                                         if (decimal.TryParse(paamt, out paa))
                                         {
@@ -681,6 +687,7 @@ namespace Selsarix
                                         break;
                                     case "owner_amount":
                                         string oamt = xr.ReadElementContentAsString();
+                                        _read = true;
                                         oa = 0;
                                         if (decimal.TryParse(oamt, out oa))
                                         {

@@ -414,7 +414,7 @@ namespace Selsarix
                     System.Data.DataRow row = TransactionDataHelper.NewTransactionRow(tList.rmList);
                     DateTime dt;
 
-                    while (xr.Read())
+                    while ((xr.NodeType == XmlNodeType.Element && (xr.Name == "date" || xr.Name == "description" || xr.Name == "amount")) || xr.Read())
                     {
                         switch (xr.NodeType)
                         {
