@@ -61,6 +61,26 @@ namespace Selsarix.Tests
         }
 
         [Fact]
+        public void DeleteItems_KeepsTheTransactionsOfTheSameNameInAnotherWorkpaper()
+        {
+            InsertItem("A1", "P1", "Share Details", "Alpha Bank");
+            InsertItem("B1", "P1", "Interest Details", "Alpha Bank");
+            foreach (string id in new[] { "A1", "B1" })
+            {
+                TransactionList tList = new TransactionList(id);
+                tList.ProfileID = "P1";
+                tList.GetData();
+                tList.rmList.Rows.Add(tList.rmList.NewRow());
+                Assert.True(tList.Save());
+            }
+
+            Assert.True(ProfileDataHelper.DeleteItems("P1", "Interest Details", "Alpha Bank"));
+
+            Assert.Single(TransactionDataHelper.GetTransactionList("A1").Rows);
+            Assert.Empty(TransactionDataHelper.GetTransactionList("B1").Rows);
+        }
+
+        [Fact]
         public void ProfileDataList_OfAParent_HoldsOnlyItsChildren()
         {
             InsertItem("C1", "P1", "Insurance", "Home cover", "H1");

@@ -1,5 +1,6 @@
 using System;
 using System.Data;
+using System.Globalization;
 using Xunit;
 
 namespace Selsarix.Tests
@@ -82,6 +83,11 @@ namespace Selsarix.Tests
             Assert.Equal("Centrelink", stored.Rows[0]["Text1"]);
             Assert.Equal("20240315", stored.Rows[0]["Date"]);
             Assert.Equal(1200.50m, stored.Rows[0].Field<decimal>("Value1"));
+
+            // A row with no whitespace between its elements, and a blank tax withheld.
+            wp.TX15Import(Tx15("<row><payer_name>DVA</payer_name><gross_amount>300</gross_amount><tax_withheld></tax_withheld></row>"));
+            Assert.Equal(300m, wp.TranList.rmList.Rows[1].Field<decimal>("Value1"));
+            Assert.Equal(0m, wp.TranList.rmList.Rows[1].Field<decimal>("Value2"));
         }
 
         [Fact]
@@ -215,6 +221,25 @@ namespace Selsarix.Tests
             string text = Pdf(wp.PrintToPdf);
             Assert.Contains("Bob", text);
             Assert.Contains("2,000.00", text);
+        }
+
+        [Fact]
+        public void EducationCredits_AmountExportedWithADecimalCommaIsImportedAsWritten()
+        {
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("en-AU");
+            try
+            {
+                EducationCredits wp = Load(new EducationCredits(_ProfileID));
+                // 1200,50 is how an export made under a comma-decimal culture writes 1200.50.
+                wp.ImportItem("<EducationCredits><Item><ID>e1</ID><StudentName>Ann</StudentName><Type>Hope</Type>"
+                    + "<Amount>1200,50</Amount></Item></EducationCredits>", true);
+                Assert.Equal(1200.50m, wp.TotalAmount);
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
         }
         #endregion
 
@@ -360,6 +385,17 @@ namespace Selsarix.Tests
             ChildCareProviders copy = Load(new ChildCareProviders(_ProfileID));
             copy.ImportItem(Part(Xml(wp.ExportLocalXML), "ChildCareProviders"), true);
             Assert.Equal("1 Main St", copy.ItemTable.Rows[0]["ProviderAddress"]);
+        }
+
+        [Fact]
+        public void ChildCare_PrintsForAJurisdictionOtherThanAustraliaOrUsa()
+        {
+            Profile uk = new Profile { ProfileName = "Jones", ProfileYear = "2024", TaxJurisdiction = "UK" };
+            Assert.True(uk.Save());
+            ChildCare wp = Load(new ChildCare(uk.ProfileID));
+            Add(wp, "Description", "Nursery", "GrossPayment", 500m, "CCBPaid", 200m);
+
+            Assert.Contains("Total", Pdf(wp.PrintToPdf));
         }
         #endregion
 

@@ -30,7 +30,7 @@ namespace Selsarix.Tests
             return sw.ToString();
         }
 
-        /// <summary>Old-format files hold one element a line, which the TX15 readers rely on.</summary>
+        /// <summary>Old-format files as they are written, one element a line.</summary>
         static XmlReader Reader(string xml) => XmlReader.Create(new StringReader(xml.Replace("><", ">\n<")));
 
         /// <summary>
@@ -85,6 +85,12 @@ namespace Selsarix.Tests
         {
             public SavingUnionFees(string strProfileID) : base(strProfileID) { }
             public void SaveRows() { PostSave(); }
+        }
+
+        internal class StoringVehicle : Vehicle
+        {
+            public StoringVehicle(string strProfileID) : base(strProfileID) { }
+            public string StoredXml() { return CompileItemXML(); }
         }
 
         internal class SavingVehicleLog : VehicleLog
@@ -189,6 +195,12 @@ namespace Selsarix.Tests
             string text = Pdf(back.PrintToPdf);
             Assert.Contains("52,000.50", text);
             Assert.Contains("9,800.00", text);
+
+            var imported = Load(new PaymentSummary(NewProfile()));
+            imported.TX15Import(Tx15("<section_1><employer_name>Acme</employer_name><tax_withheld>9800</tax_withheld>"
+                + "<gross_payments>52000.50</gross_payments></section_1>"));
+            Assert.Equal(9800, imported.TaxWithheld);
+            Assert.Equal(52000.5, imported.GrossPayments);
         }
 
         [Fact]
@@ -233,6 +245,18 @@ namespace Selsarix.Tests
             string text = Pdf(back.PrintToPdf);
             Assert.Contains("15,000.0", text);
             Assert.Contains("From:", text);
+        }
+
+        [Fact]
+        public void VehiclePeriodDatesSurviveTheStoredXml()
+        {
+            var car = Load(new StoringVehicle(NewProfile()));
+            car.StartDate = new DateTime(2019, 8, 15);
+            car.EndDate = new DateTime(2020, 3, 31);
+            var back = Load(new Vehicle(NewProfile()));
+            Assert.True(back.ImportItem(car.StoredXml(), false));
+            Assert.Equal(new DateTime(2019, 8, 15), back.StartDate);
+            Assert.Equal(new DateTime(2020, 3, 31), back.EndDate);
         }
         #endregion
 
