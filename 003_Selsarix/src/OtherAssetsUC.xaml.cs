@@ -120,6 +120,7 @@ namespace Selsarix
                 }
                 catch (Exception ex)
                 {
+                    _isSet = true;
                     throw new TXDataException(GalvaRo.Framework.Library.ErrorSeverity.ERR, ex.Source, "GetData", ex.Message);
                 }
             }
@@ -245,6 +246,7 @@ namespace Selsarix
                 _isSet = false;
                 _DisplayName = "";
                 _OldDisplayName = "";
+                comboSelect.ItemsSource = dtSelectList.DefaultView;
                 comboSelect.SelectedIndex = -1;
                 comboSelect.IsEnabled = false;
                 DisableData();

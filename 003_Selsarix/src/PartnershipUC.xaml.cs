@@ -716,6 +716,8 @@ namespace Selsarix
                             if (_IsDirty)
                             { return; }
                             _OldDisplayName = _DisplayName;
+                            if (!_isNew && comboSelect.SelectedIndex != -1)
+                                dtSelectList.Rows[comboSelect.SelectedIndex]["DisplayName"] = _DisplayName;
                             // A new record saves only its details, because the income, expense and
                             // capital objects are not built for it. Once the details exist, the
                             // list is reloaded, the new entry is selected, and GetOtherData
@@ -854,6 +856,12 @@ namespace Selsarix
                                 SetDisplayName();
                                 // The summary is refreshed from the current cost, sales and
                                 // ownership values before it is saved.
+                                _CapCost.Ownership = _Details.Ownership;
+                                _CapCost.DoTotals();
+                                SetCapCostTotals();
+                                _CapSales.Ownership = _Details.Ownership;
+                                _CapSales.DoTotals();
+                                SetCapSalesTotals();
                                 PopulateToSummary();
                                 PopulateFromSummary();
                             }
