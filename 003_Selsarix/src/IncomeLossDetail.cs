@@ -496,9 +496,9 @@ namespace Selsarix
                     row.SetField<string>("IRSCode", "");
                     row.SetField<string>("IncomeLoss", "");
                     row.SetField<string>("Currency", "");
-                    row.SetField<int>("Amount", (int)100);  
-                    row.SetField<int>("AmountConverted", (int)0);  
-                    row.SetField<int>("ExchangeRate", (int)0);
+                    row.SetField<int>("Amount", 100);  
+                    row.SetField<int>("AmountConverted", 0);  
+                    row.SetField<int>("ExchangeRate", 0);
                 }
                 catch (Exception ex)
                 {
@@ -538,8 +538,7 @@ namespace Selsarix
         /// </summary>
         public bool TX15Import(XmlReader xr)
         {
-            bool fReturn = true;
-            return fReturn;
+            return true;
         }
         /// <summary>
         /// The table has a four-column header row with a shaded Total row at the bottom showing

@@ -340,7 +340,7 @@ namespace Selsarix
             }
             catch (Exception error)
             {
-                throw new TXDataException(ErrorSeverity.Error, error.Source, (string)"PersonalServices XML compile argument error", error.Message);
+                throw new TXDataException(ErrorSeverity.Error, error.Source, "PersonalServices XML compile argument error", error.Message);
             }
         }
 
@@ -367,7 +367,7 @@ namespace Selsarix
             }
             catch (Exception error)
             {
-                throw new TXDataException(ErrorSeverity.Error, error.Source, (string)"PersonalServices XML compile argument error", error.Message);
+                throw new TXDataException(ErrorSeverity.Error, error.Source, "PersonalServices XML compile argument error", error.Message);
             }
         }
 
@@ -399,7 +399,7 @@ namespace Selsarix
             }
             catch (Exception error)
             {
-                throw new TXDataException(ErrorSeverity.Error, error.Source, (string)"PersonalServices XML compile argument error", error.Message);
+                throw new TXDataException(ErrorSeverity.Error, error.Source, "PersonalServices XML compile argument error", error.Message);
             }
         }
 
@@ -437,7 +437,7 @@ namespace Selsarix
             }
             catch (Exception error)
             {
-                throw new TXDataException(ErrorSeverity.Error, error.Source, (string)"PersonalServices XML compile argument error", error.Message);
+                throw new TXDataException(ErrorSeverity.Error, error.Source, "PersonalServices XML compile argument error", error.Message);
             }
         }
 
@@ -483,7 +483,7 @@ namespace Selsarix
                 }
                 catch (Exception error)
                 {
-                    throw new TXDataException(ErrorSeverity.Error, error.Source, (string)"PersonalServices new row error", error.Message);
+                    throw new TXDataException(ErrorSeverity.Error, error.Source, "PersonalServices new row error", error.Message);
                 }
             }
 

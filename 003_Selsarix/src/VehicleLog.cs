@@ -474,13 +474,13 @@ namespace Selsarix
 				// as 0 instead of throwing.
 				if (!Decimal.TryParse(dr["StartOdo"].ToString(),out odoStart))
 				{
-					odoStart = (decimal)0;
+					odoStart = 0;
 				}
 
 				decimal odoEnd;
 				if (!Decimal.TryParse(dr["EndOdo"].ToString(),out odoEnd))
 				{
-					odoEnd = (decimal)0;
+					odoEnd = 0;
 				}
 
 				// _isSet is cleared before the SetField calls below because each of them fires
