@@ -160,19 +160,12 @@ namespace Selsarix
         /// </summary>
         public void SaveData()
         {
-            try
-            {
-                // Any exception stops the remaining saves and is passed to the caller, so a section later in
-                // this order is skipped when an earlier one fails.
-                profOtherIncomeOS.SaveData();
-                profEmploymentIncomeOS.SaveData();
-                profAllowancesOSOS.SaveData();
-                profEmploymentRelatedExpensesOS.SaveData();
-            }
-            catch (Exception)
-            {
-                throw;
-            }
+            // Any exception stops the remaining saves and is passed to the caller, so a section
+            // later in this order is skipped when an earlier one fails.
+            profOtherIncomeOS.SaveData();
+            profEmploymentIncomeOS.SaveData();
+            profAllowancesOSOS.SaveData();
+            profEmploymentRelatedExpensesOS.SaveData();
         }
 
         private void tabAllowancesOS_GotFocus(object sender, RoutedEventArgs e)

@@ -156,19 +156,12 @@ namespace Selsarix
         /// </summary>
         public void SaveData()
         {
-            try
-            {
-                profEmploymentRelated.SaveData();
-                profCapDeprecItems.SaveData();
-                profGiftsDonations.SaveData();
-                profTaxRelated.SaveData();
-                profEducationExpenses.SaveData();
-                profOtherExpenses.SaveData();
-            }
-            catch (Exception)
-            {
-                throw;
-            }
+            profEmploymentRelated.SaveData();
+            profCapDeprecItems.SaveData();
+            profGiftsDonations.SaveData();
+            profTaxRelated.SaveData();
+            profEducationExpenses.SaveData();
+            profOtherExpenses.SaveData();
         }
 
 

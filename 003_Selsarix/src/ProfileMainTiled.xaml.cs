@@ -362,30 +362,23 @@ namespace Selsarix
         private void SaveData()
         {
             string errors = "";
-            try
-            {
-                if (profBudget != null) SaveSection(() => profBudget.SaveData(), ref errors);
-                if (profBusiness != null) SaveSection(() => profBusiness.SaveData(), ref errors);
-                if (profEmployment != null) SaveSection(() => profEmployment.SaveData(), ref errors);
-                if (profEmploymentUSA != null) SaveSection(() => profEmploymentUSA.SaveData(), ref errors);
-                if (profFiles != null) SaveSection(() => profFiles.SaveData(), ref errors);
-                if (profFunds != null) SaveSection(() => profFunds.SaveData(), ref errors);
-                if (profInterest != null) SaveSection(() => profInterest.SaveData(), ref errors);
-                if (profNotes != null) SaveSection(() => profNotes.SaveData(), ref errors);
-                if (profOtherCapital != null) SaveSection(() => profOtherCapital.SaveData(), ref errors);
-                if (profOtherExpensesAll != null) SaveSection(() => profOtherExpensesAll.SaveData(), ref errors);
-                if (profOtherInfo != null) SaveSection(() => profOtherInfo.SaveData(), ref errors);
-                if (profPartnerships != null) SaveSection(() => profPartnerships.SaveData(), ref errors);
-                if (profPersonal != null) SaveSection(() => profPersonal.SaveData(), ref errors);
-                if (profProperties != null) SaveSection(() => profProperties.SaveData(), ref errors);
-                if (profShares != null) SaveSection(() => profShares.SaveData(), ref errors);
-                if (profVehicles != null) SaveSection(() => profVehicles.SaveData(), ref errors);
-                if (profIncomeOS != null) SaveSection(() => profIncomeOS.SaveData(), ref errors);
-            }
-            catch (Exception ex)
-            {
-                errors += ex.Message + Environment.NewLine;
-            }
+            if (profBudget != null) SaveSection(() => profBudget.SaveData(), ref errors);
+            if (profBusiness != null) SaveSection(() => profBusiness.SaveData(), ref errors);
+            if (profEmployment != null) SaveSection(() => profEmployment.SaveData(), ref errors);
+            if (profEmploymentUSA != null) SaveSection(() => profEmploymentUSA.SaveData(), ref errors);
+            if (profFiles != null) SaveSection(() => profFiles.SaveData(), ref errors);
+            if (profFunds != null) SaveSection(() => profFunds.SaveData(), ref errors);
+            if (profInterest != null) SaveSection(() => profInterest.SaveData(), ref errors);
+            if (profNotes != null) SaveSection(() => profNotes.SaveData(), ref errors);
+            if (profOtherCapital != null) SaveSection(() => profOtherCapital.SaveData(), ref errors);
+            if (profOtherExpensesAll != null) SaveSection(() => profOtherExpensesAll.SaveData(), ref errors);
+            if (profOtherInfo != null) SaveSection(() => profOtherInfo.SaveData(), ref errors);
+            if (profPartnerships != null) SaveSection(() => profPartnerships.SaveData(), ref errors);
+            if (profPersonal != null) SaveSection(() => profPersonal.SaveData(), ref errors);
+            if (profProperties != null) SaveSection(() => profProperties.SaveData(), ref errors);
+            if (profShares != null) SaveSection(() => profShares.SaveData(), ref errors);
+            if (profVehicles != null) SaveSection(() => profVehicles.SaveData(), ref errors);
+            if (profIncomeOS != null) SaveSection(() => profIncomeOS.SaveData(), ref errors);
 
             if (errors != "")
             {

@@ -139,17 +139,10 @@ namespace Selsarix
         /// </summary>
         public void SaveData()
         {
-            try
-            {
-                profWagesUSA.SaveData();
-                profPensionsUSA.SaveData();
-                profOtherIncomeUSA.SaveData();
-                profDistributionsUS.SaveData();
-            }
-            catch(Exception)
-            {
-                throw;
-            }
+            profWagesUSA.SaveData();
+            profPensionsUSA.SaveData();
+            profOtherIncomeUSA.SaveData();
+            profDistributionsUS.SaveData();
         }
     }
 }
