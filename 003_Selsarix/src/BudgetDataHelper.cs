@@ -225,10 +225,9 @@ namespace Selsarix
                                 }
                             }
                         }
-                        else
+                        else if (dsUpdated.Rows[i].Field<Boolean>("Del").Equals(false))
                         {
-                            // A row marked Del that is not found in the database is inserted
-                            // rather than skipped.
+                            // A row marked Del that is not found in the database is skipped.
                             if (!mDB.Insert("[BudgetTrans]", parameters))
                             {
                                 bResults = false;

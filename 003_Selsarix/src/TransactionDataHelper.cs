@@ -232,10 +232,9 @@ namespace Selsarix
                 else
                 {
                     // Tables from the database lack "Del", so it is added here to give the same
-                    // shape as the empty table. Rows already loaded get DBNull in "Del", not
-                    // false, because the default applies only to new rows.
-                    dt.Columns.Add("Del", typeof(System.Boolean));
-                    dt.Columns["Del"].DefaultValue = false;
+                    // shape as the empty table. The default is set before the column is added,
+                    // so rows already loaded get false in "Del" too.
+                    dt.Columns.Add(new DataColumn("Del", typeof(System.Boolean)) { DefaultValue = false });
                 }
                 return dt;
             }
@@ -272,8 +271,7 @@ namespace Selsarix
                 }
                 else
                 {
-                    dt.Columns.Add("Del", typeof(System.Boolean));
-                    dt.Columns["Del"].DefaultValue = false;
+                    dt.Columns.Add(new DataColumn("Del", typeof(System.Boolean)) { DefaultValue = false });
                 }
                 return dt;
             }
@@ -310,8 +308,7 @@ namespace Selsarix
                 }
                 else
                 {
-                    dt.Columns.Add("Del", typeof(System.Boolean));
-                    dt.Columns["Del"].DefaultValue = false;
+                    dt.Columns.Add(new DataColumn("Del", typeof(System.Boolean)) { DefaultValue = false });
                 }
                 return dt;
             }
@@ -330,7 +327,7 @@ namespace Selsarix
         {
             bool blnResult = true;
             // Each row is handled on its own. An existing ID is deleted or updated depending on
-            // "Del", and an unknown ID is inserted. A failed Insert, Update or Delete sets the
+            // "Del", and an unknown ID is inserted unless it is ticked "Del". A failed Insert, Update or Delete sets the
             // result to false but the loop carries on, while an exception stops the loop and
             // earlier rows stay saved.
             if (dsUpdated.Rows.Count > 0)
@@ -382,8 +379,8 @@ namespace Selsarix
 
                         if (ExistsProfileDataTransactionItem(strSQL) == true)
                         {
-                            // Field<Boolean> throws on DBNull. Rows loaded from the database
-                            // before "Del" existed must have it set before saving.
+                            // Field<Boolean> throws on DBNull. Loaded rows get false from the
+                            // column default, and new rows from NewTransactionRow.
                             if (dsUpdated.Rows[R].Field<Boolean>("Del") == true)
                             {
                                 // The row must be deleted from the table
@@ -402,9 +399,9 @@ namespace Selsarix
                                 }
                             }
                         }
-                        else
+                        else if (dsUpdated.Rows[R].Field<Boolean>("Del") == false)
                         {
-                            // Insert new
+                            // Insert new, unless it was ticked Del before it was ever stored
                             if (!clsDataAccess.Insert("[Transaction]", dctKeyValue))
                             {
                                 blnResult = false;

@@ -129,13 +129,15 @@ namespace Selsarix.Tests
             TransactionList tList = new TransactionList("I1");
             tList.GetData();
             tList.rmList.Rows.Add(tList.rmList.NewRow());
+            tList.rmList.Rows.Add(tList.rmList.NewRow());
             Assert.True(tList.Save());
 
+            // The other loaded row is saved as it was loaded.
             DataTable dtStored = TransactionDataHelper.GetTransactionList("I1");
             dtStored.Rows[0].SetField("Del", true);
             Assert.True(TransactionDataHelper.SaveProfileDataTransaction(dtStored));
 
-            Assert.Equal(0, TransactionDataHelper.GetTransactionList("I1").Rows.Count);
+            Assert.Equal(1, TransactionDataHelper.GetTransactionList("I1").Rows.Count);
         }
 
         [Fact]

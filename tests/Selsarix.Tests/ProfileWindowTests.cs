@@ -74,6 +74,8 @@ namespace Selsarix.Tests
             }
             first["Del"] = true;
             Assert.True(BudgetDataHelper.SaveProfileDataBudgetTransaction(dt));
+            // Saved again, as after a failed save: the deleted row is not put back.
+            Assert.True(BudgetDataHelper.SaveProfileDataBudgetTransaction(dt));
 
             DataTable after = BudgetDataHelper.GetBudgetTransactionList(_ProfileID);
             Assert.Equal(3, after.Rows.Count);

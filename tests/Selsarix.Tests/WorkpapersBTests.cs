@@ -421,6 +421,8 @@ namespace Selsarix.Tests
             var fees = Load(new SavingUnionFees(NewProfile()));
             Add(fees, "PayeeName", "Union", "Amount", 480m);
             Add(fees, "PayeeName", "Guild", "Amount", 120m);
+            Add(fees, "PayeeName", "Typo", "Amount", 1m);
+            fees.ItemTable.Rows[2]["Del"] = true;
             fees.SaveRows();
             object kept = fees.ItemTable.Rows[1]["PayeeName"];
             fees.ItemTable.Rows[0]["Del"] = true;
