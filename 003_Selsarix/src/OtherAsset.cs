@@ -1,5 +1,5 @@
 using System;
-
+using System.Globalization;
 using System.Xml;
 using GalvaRo.Framework.Library;
 
@@ -161,10 +161,10 @@ namespace Selsarix
                         s = strNodeValue;
                         decimal d;
                                          
-                        // Parsed with the current culture, the same culture ToString uses when
-                        // writing. A value that fails to parse becomes 100 rather than raising an
-                        // error.
-                        if (!decimal.TryParse(s, out d))
+                        // ToString writes no group separators, so a comma is read as the decimal
+                        // point whatever culture wrote or reads it. A value that fails to parse
+                        // becomes 100 rather than raising an error.
+                        if (!decimal.TryParse(s.Replace(',', '.'), NumberStyles.AllowLeadingSign | NumberStyles.AllowDecimalPoint, CultureInfo.InvariantCulture, out d))
                         {
                             _Ownership = 100;
                         }
@@ -204,8 +204,8 @@ namespace Selsarix
                 xwriter.WriteElementString("Name", DataHelper.EncodeString(this._Name));
                 xwriter.WriteElementString("Owner", DataHelper.EncodeString(this._Owner));
                 xwriter.WriteElementString("Description", DataHelper.EncodeString(this._Description));
-                // Written with the current culture's number format, so "12.5" reads back as 12.5
-                // only under a culture with the same decimal separator.
+                // Written with the current culture's decimal separator, which SetNodeValues reads
+                // under any culture.
                 xwriter.WriteElementString("Ownership", this._Ownership.ToString());
             }
             catch (Exception err)

@@ -243,10 +243,9 @@ namespace Selsarix
                 xwriter.WriteElementString("FirstName", DataHelper.EncodeString(_FirstName));
                 xwriter.WriteElementString("OtherNames", DataHelper.EncodeString(_OtherNames));
                 xwriter.WriteElementString("LastName", DataHelper.EncodeString(_LastName));
-                // The date is written with the current culture's short date format and read back
-                // with DateTime.TryParse, so a file saved under one culture may parse to a
-                // different date or fail under another.
-                xwriter.WriteElementString("DOB", _DOB.ToShortDateString());
+                // The date is written year first, which DateTime.TryParse reads back the same
+                // under any culture.
+                xwriter.WriteElementString("DOB", _DOB.ToString("yyyy-MM-dd"));
                 xwriter.WriteElementString("Gender", _Gender);
                 xwriter.WriteElementString("Phone", _Phone);
                 xwriter.WriteElementString("Mobile", _Mobile);
@@ -272,7 +271,7 @@ namespace Selsarix
                 xwriter.WriteElementString("FirstName", DataHelper.EncodeString(_FirstName));
                 xwriter.WriteElementString("OtherNames", DataHelper.EncodeString(_OtherNames));
                 xwriter.WriteElementString("LastName", DataHelper.EncodeString(_LastName));
-                xwriter.WriteElementString("DOB", _DOB.ToShortDateString());
+                xwriter.WriteElementString("DOB", _DOB.ToString("yyyy-MM-dd"));
                 xwriter.WriteElementString("Gender", _Gender);
                 xwriter.WriteElementString("Phone", _Phone);
                 xwriter.WriteElementString("Mobile", _Mobile);
@@ -299,7 +298,7 @@ namespace Selsarix
                 xwriter.WriteElementString("FirstName", DataHelper.EncodeString(_FirstName));
                 xwriter.WriteElementString("OtherNames", DataHelper.EncodeString(_OtherNames));
                 xwriter.WriteElementString("LastName", DataHelper.EncodeString(_LastName));
-                xwriter.WriteElementString("DOB", _DOB.ToShortDateString());
+                xwriter.WriteElementString("DOB", _DOB.ToString("yyyy-MM-dd"));
                 xwriter.WriteElementString("Gender", _Gender);
                 xwriter.WriteElementString("Phone", _Phone);
                 xwriter.WriteElementString("Mobile", _Mobile);

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Xml;
@@ -162,6 +163,44 @@ namespace Selsarix.Tests
             var asset = Load(new OtherAsset(NewProfile()) { Name = "Painting", Description = "Oil", Ownership = 50 });
             var back = RoundTrip(asset, p => new OtherAsset(p), (a, w) => a.ExportLocalXML(w));
             Assert.Contains("Painting", Pdf(back.PrintToPdf));
+
+            // Exported with a decimal point, imported under a comma-decimal culture.
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            try
+            {
+                CultureInfo.CurrentCulture = new CultureInfo("en-AU");
+                asset.Ownership = 12.5m;
+                string xml = Xml(w => asset.ExportLocalXML(w));
+                CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+                var moved = Load(new OtherAsset(NewProfile()));
+                Assert.True(moved.ImportItem(xml, false));
+                Assert.Equal(12.5m, moved.Ownership);
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
+        }
+
+        [Fact]
+        public void PersonalDetails_BirthDateExportedUnderOneCultureIsImportedUnderAnother()
+        {
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            try
+            {
+                CultureInfo.CurrentCulture = new CultureInfo("en-US");
+                var person = Load(new PDPersonalDetails(NewProfile()));
+                person.DOB = new DateTime(1980, 4, 3);
+                string xml = Xml(w => person.ExportLocalXML(w));
+                CultureInfo.CurrentCulture = new CultureInfo("en-AU");
+                var back = Load(new PDPersonalDetails(NewProfile()));
+                Assert.True(back.ImportItem(xml, false));
+                Assert.Equal(new DateTime(1980, 4, 3), back.DOB);
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
         }
 
         [Fact]
