@@ -1315,9 +1315,9 @@ namespace Selsarix
                         {
                             System.Windows.MessageBox.Show("Unable to delete " + _WorkpaperType + " Income", "Delete Item Failed", System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Exclamation);
                         }
-                        else if (!ProfileDataHelper.DeleteItems(_ProfileID, _WorkpaperType + " Income", strItem))
+                        else if (!ProfileDataHelper.DeleteItems(_ProfileID, _WorkpaperType + " Income US", strItem))
                         {
-                            System.Windows.MessageBox.Show("Unable to delete " + _WorkpaperType + " Income", "Delete Item Failed", System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Exclamation);
+                            System.Windows.MessageBox.Show("Unable to delete " + _WorkpaperType + " Income US", "Delete Item Failed", System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Exclamation);
                         }
                         else if (!ProfileDataHelper.DeleteItems(_ProfileID, _WorkpaperType + " Expenses", strItem))
                         {

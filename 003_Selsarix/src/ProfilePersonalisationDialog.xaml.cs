@@ -74,11 +74,15 @@ namespace Selsarix
                 // now personalisation settings
                 _Settings = new ProfilePersonalisation(_ProfileID);
 
-                // Checkboxes are only overwritten when stored XML exists. Otherwise they keep
-                // whatever state they already had.
+                // The checkboxes are set from the stored XML, or to the defaults where there is
+                // none, so a reload also throws away unsaved ticks.
                 if (_Settings.Settings.XMLData != "")
                 {
                     LoadSettings();
+                }
+                else
+                {
+                    SetDefault();
                 }
                 _Profile = new Profile(_ProfileID);
             }

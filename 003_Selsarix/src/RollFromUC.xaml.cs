@@ -173,6 +173,7 @@ namespace Selsarix
                 // DoRoll is ever invoked some other way.
                 System.ComponentModel.BackgroundWorker sndr = (System.ComponentModel.BackgroundWorker)sender;
 
+                bool blnRolled = true;          // false once any section fails
                 Int32 intStatus = 0;            // status actions change as we add more here
                 intStatus++;
                 // Fifteen steps are counted. intStatus runs from 1 to 15, one increment before
@@ -183,12 +184,11 @@ namespace Selsarix
                 // in progress. A section that is absent still advances the count.
                 sndr.ReportProgress(intStatus, status); // send progress in terms of a completed step, so send it first
 
-                // Each section is rolled only if the source holds that data item. The bool results
-                // of the Roll methods are not checked, so a failed section does not stop later
-                // ones.
+                // Each section is rolled only if the source holds that data item. A failed section
+                // does not stop later ones, but the roll is not reported complete.
                 if (ProfileDataHelper.ExistsProfileDataItem(_SourceID, "Personal Details"))
                 {
-                    RollPersonalDetails();
+                    blnRolled &= RollPersonalDetails();
                 }
 
                 intStatus++;
@@ -197,7 +197,7 @@ namespace Selsarix
 
                 if (ProfileDataHelper.ExistsProfileDataItem(_SourceID, "Tax Details"))
                 {
-                    RollTaxDetails();
+                    blnRolled &= RollTaxDetails();
                 }
 
                 intStatus++;
@@ -206,7 +206,7 @@ namespace Selsarix
 
                 if (ProfileDataHelper.ExistsProfileDataItem(_SourceID, "Address"))
                 {
-                    RollAddress();
+                    blnRolled &= RollAddress();
                 }
 
                 intStatus++;
@@ -215,7 +215,7 @@ namespace Selsarix
 
                 if (ProfileDataHelper.ExistsProfileDataItem(_SourceID, "Spouse"))
                 {
-                    RollSpouse();
+                    blnRolled &= RollSpouse();
                 }
 
                 intStatus++;
@@ -225,7 +225,7 @@ namespace Selsarix
 
                 if (ProfileDataHelper.ExistsProfileDataItem(_SourceID, "Payment Summary Details"))
                 {
-                    RollPaymentSummary();
+                    blnRolled &= RollPaymentSummary();
                 }
                 
                 intStatus++;
@@ -234,7 +234,7 @@ namespace Selsarix
 
                 if (ProfileDataHelper.ExistsProfileDataItem(_SourceID, "Interest Details"))
                 {
-                   RollInterest();
+                   blnRolled &= RollInterest();
                 }
 
                 intStatus++;
@@ -243,7 +243,7 @@ namespace Selsarix
 
                 if (ProfileDataHelper.ExistsProfileDataItem(_SourceID, "Share Details"))
                 {
-                   RollShare();
+                   blnRolled &= RollShare();
                 }
 
                 intStatus++;
@@ -252,7 +252,7 @@ namespace Selsarix
 
                 if (ProfileDataHelper.ExistsProfileDataItem(_SourceID, "Property Details"))
                 {
-                    RollProperty();
+                    blnRolled &= RollProperty();
                 }
 
                 intStatus++;
@@ -261,7 +261,7 @@ namespace Selsarix
 
                 if (ProfileDataHelper.ExistsProfileDataItem(_SourceID, "Fund Details"))
                 {
-                    RollFund();
+                    blnRolled &= RollFund();
                 }
 
                 intStatus++;
@@ -270,7 +270,7 @@ namespace Selsarix
 
                 if (ProfileDataHelper.ExistsProfileDataItem(_SourceID, "Partnership Details"))
                 {
-                    RollPartnership();
+                    blnRolled &= RollPartnership();
                 }
 
                 intStatus++;
@@ -279,7 +279,7 @@ namespace Selsarix
 
                 if (ProfileDataHelper.ExistsProfileDataItem(_SourceID, "Business Details"))
                 {
-                    RollBusiness();
+                    blnRolled &= RollBusiness();
                 }
 
                 intStatus++;
@@ -288,7 +288,7 @@ namespace Selsarix
 
                 if (ProfileDataHelper.ExistsProfileDataItem(_SourceID, "OtherAssets Details"))
                 {
-                    RollOtherAssets();
+                    blnRolled &= RollOtherAssets();
                 }
 
                 intStatus++;
@@ -297,7 +297,7 @@ namespace Selsarix
 
                 if (ProfileDataHelper.ExistsProfileDataItem(_SourceID, "Vehicle Details"))
                 {
-                    RollVehicle();
+                    blnRolled &= RollVehicle();
                 }
 
                 intStatus++;
@@ -306,7 +306,7 @@ namespace Selsarix
 
                 if (ProfileDataHelper.ExistsProfileDataItem(_SourceID, "Form W2 Details"))
                 {
-                    RollFormW2();
+                    blnRolled &= RollFormW2();
                 }
 
                 intStatus++;
@@ -315,7 +315,13 @@ namespace Selsarix
 
                 if (ProfileDataHelper.ExistsProfileDataItem(_SourceID, "EmploymentIncomeOS"))
                 {
-                    RollForeignIncome();
+                    blnRolled &= RollForeignIncome();
+                }
+
+                if (!blnRolled)
+                {
+                    MessageBox.Show("One or more sections could not be rolled from Profile " + sourceProfile.ProfileName + ".", "Roll From", MessageBoxButton.OK, MessageBoxImage.Warning);
+                    e.Cancel = true;
                 }
                
             }
@@ -324,6 +330,7 @@ namespace Selsarix
                 // Any exception that escapes a section ends the remaining sections. Sections
                 // already saved stay saved.
                 MessageBox.Show("An error occurred rolling data forward. Message:\n\n" + ex.Message, "Error", MessageBoxButton.OK, MessageBoxImage.Error);
+                e.Cancel = true;
             }
         }
 
@@ -365,8 +372,8 @@ namespace Selsarix
                 tPerDeet.Phone = sPerDeet.Phone;
                 tPerDeet.Title = sPerDeet.Title;
 
-                // Each Roll method returns false on any exception and true otherwise. The caller
-                // does not check the result.
+                // Each Roll method returns false on any exception and true otherwise. DoRoll
+                // then does not report the roll complete.
                 tPerDeet.Save();
                 tPerDeet = null;
                 sPerDeet = null;

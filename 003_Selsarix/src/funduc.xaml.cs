@@ -1666,7 +1666,7 @@ namespace Selsarix
                             System.Windows.MessageBox.Show("Unable to delete " + _WorkpaperType + " Capital Summary",
                                 "Delete Item Failed", MessageBoxButton.OK, MessageBoxImage.Exclamation);
                         }
-                        else if (!ProfileDataHelper.DeleteItems(_ProfileID, _WorkpaperType + " Capital Summary", sDisplayName))
+                        else if (!ProfileDataHelper.DeleteItems(_ProfileID, _WorkpaperType + " CapitalGain", sDisplayName))
                         {
                             System.Windows.MessageBox.Show("Unable to delete " + _WorkpaperType + " CapitalGains",
                                 "Delete Item Failed", MessageBoxButton.OK, MessageBoxImage.Exclamation);
