@@ -327,9 +327,9 @@ namespace Selsarix
         {
             bool blnResult = true;
             // Each row is handled on its own. An existing ID is deleted or updated depending on
-            // "Del", and an unknown ID is inserted unless it is ticked "Del". A failed Insert, Update or Delete sets the
-            // result to false but the loop carries on, while an exception stops the loop and
-            // earlier rows stay saved.
+            // "Del", and an unknown ID is inserted unless it is ticked "Del". A failed Insert,
+            // Update or Delete sets the result to false but the loop carries on, while an
+            // exception stops the loop and earlier rows stay saved.
             if (dsUpdated.Rows.Count > 0)
             {
                 for (int R = 0; R < dsUpdated.Rows.Count; R++)
